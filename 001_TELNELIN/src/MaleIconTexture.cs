@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Icon asset type with no members of its own beyond IconTexture.
+/// </summary>
+public class MaleIconTexture : IconTexture {
+}
