@@ -1,6 +1,7 @@
 using System;
 
 using System.Collections.Generic;
+using TELNELIN.Common;
 using System.Text;
 
 

@@ -40,12 +40,12 @@ namespace TELNELIN.Model {
         /// sent explicitly.
         /// </summary>
         public void Deserialize(Dictionary<string, object> obj) {
-            this.uuid = obj.ContainsKey("uuid") ? (string)Api.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
-            this.eventId = obj.ContainsKey("eventId") ? (string)Api.Extensions.Convert(obj["eventId"], typeof(string)) : default(string);
-            this.accumulatedCredit = obj.ContainsKey("accumulatedCredit") ? (int)Api.Extensions.Convert(obj["accumulatedCredit"], typeof(int)) : default(int);
-            this.progress = obj.ContainsKey("progress") ? (float)Api.Extensions.Convert(obj["progress"], typeof(float)) : default(float);
-            this.actionPoints = obj.ContainsKey("actionPoints") ? (string)Api.Extensions.Convert(obj["actionPoints"], typeof(string)) : default(string);
-            this.active = obj.ContainsKey("active") ? (bool)Api.Extensions.Convert(obj["active"], typeof(bool)) : default(bool);
+            this.uuid = obj.ContainsKey("uuid") ? (string)Common.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
+            this.eventId = obj.ContainsKey("eventId") ? (string)Common.Extensions.Convert(obj["eventId"], typeof(string)) : default(string);
+            this.accumulatedCredit = obj.ContainsKey("accumulatedCredit") ? (int)Common.Extensions.Convert(obj["accumulatedCredit"], typeof(int)) : default(int);
+            this.progress = obj.ContainsKey("progress") ? (float)Common.Extensions.Convert(obj["progress"], typeof(float)) : default(float);
+            this.actionPoints = obj.ContainsKey("actionPoints") ? (string)Common.Extensions.Convert(obj["actionPoints"], typeof(string)) : default(string);
+            this.active = obj.ContainsKey("active") ? (bool)Common.Extensions.Convert(obj["active"], typeof(bool)) : default(bool);
         }
 
         /// <summary>
@@ -107,8 +107,8 @@ namespace TELNELIN.Model {
         /// before iterating.
         /// </summary>
         public void Deserialize(Dictionary<string, object> obj) {
-            this.currentEvents = obj.ContainsKey("currentEvents") ? (List<CurrentEvent>)Api.Extensions.Convert(obj["currentEvents"], typeof(List<CurrentEvent>)) : default(List<CurrentEvent>);
-            this.meta = obj.ContainsKey("meta") ? (ListMeta)Api.Extensions.Convert(obj["meta"], typeof(ListMeta)) : default(ListMeta);
+            this.currentEvents = obj.ContainsKey("currentEvents") ? (List<CurrentEvent>)Common.Extensions.Convert(obj["currentEvents"], typeof(List<CurrentEvent>)) : default(List<CurrentEvent>);
+            this.meta = obj.ContainsKey("meta") ? (ListMeta)Common.Extensions.Convert(obj["meta"], typeof(ListMeta)) : default(ListMeta);
         }
 
         public Dictionary<String, object> Serialize() {
@@ -173,13 +173,13 @@ namespace TELNELIN.Model {
         /// apart from a real timestamp except by that value.
         /// </summary>
         public void Deserialize(Dictionary<string, object> obj) {
-            this.uuid = obj.ContainsKey("uuid") ? (string)Api.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
-            this.deviceId = obj.ContainsKey("deviceId") ? (string)Api.Extensions.Convert(obj["deviceId"], typeof(string)) : default(string);
-            this.deviceOperatingSystem = obj.ContainsKey("deviceOperatingSystem") ? (string)Api.Extensions.Convert(obj["deviceOperatingSystem"], typeof(string)) : default(string);
-            this.deviceVersion = obj.ContainsKey("deviceVersion") ? (string)Api.Extensions.Convert(obj["deviceVersion"], typeof(string)) : default(string);
-            this.player = obj.ContainsKey("player") ? (Player)Api.Extensions.Convert(obj["player"], typeof(Player)) : default(Player);
-            this.createdAt = obj.ContainsKey("createdAt") ? (DateTime)Api.Extensions.Convert(obj["createdAt"], typeof(DateTime)) : default(DateTime);
-            this.updatedAt = obj.ContainsKey("updatedAt") ? (DateTime)Api.Extensions.Convert(obj["updatedAt"], typeof(DateTime)) : default(DateTime);
+            this.uuid = obj.ContainsKey("uuid") ? (string)Common.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
+            this.deviceId = obj.ContainsKey("deviceId") ? (string)Common.Extensions.Convert(obj["deviceId"], typeof(string)) : default(string);
+            this.deviceOperatingSystem = obj.ContainsKey("deviceOperatingSystem") ? (string)Common.Extensions.Convert(obj["deviceOperatingSystem"], typeof(string)) : default(string);
+            this.deviceVersion = obj.ContainsKey("deviceVersion") ? (string)Common.Extensions.Convert(obj["deviceVersion"], typeof(string)) : default(string);
+            this.player = obj.ContainsKey("player") ? (Player)Common.Extensions.Convert(obj["player"], typeof(Player)) : default(Player);
+            this.createdAt = obj.ContainsKey("createdAt") ? (DateTime)Common.Extensions.Convert(obj["createdAt"], typeof(DateTime)) : default(DateTime);
+            this.updatedAt = obj.ContainsKey("updatedAt") ? (DateTime)Common.Extensions.Convert(obj["updatedAt"], typeof(DateTime)) : default(DateTime);
         }
 
         public Dictionary<String, object> Serialize() {

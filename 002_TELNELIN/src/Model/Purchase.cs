@@ -56,16 +56,16 @@ namespace TELNELIN.Model {
         /// was absent.
         /// </summary>
         public void Deserialize(Dictionary<string, object> obj) {
-            this.uuid = obj.ContainsKey("uuid") ? (string)Api.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
-            this.receiptId = obj.ContainsKey("receiptId") ? (string)Api.Extensions.Convert(obj["receiptId"], typeof(string)) : default(string);
-            this.receiptData = obj.ContainsKey("receiptData") ? (string)Api.Extensions.Convert(obj["receiptData"], typeof(string)) : default(string);
-            this.store = obj.ContainsKey("store") ? (string)Api.Extensions.Convert(obj["store"], typeof(string)) : default(string);
-            this.quantity = obj.ContainsKey("quantity") ? (int)Api.Extensions.Convert(obj["quantity"], typeof(int)) : default(int);
-            this.purchasedAt = obj.ContainsKey("purchasedAt") ? (DateTime)Api.Extensions.Convert(obj["purchasedAt"], typeof(DateTime)) : default(DateTime);
-            this.status = obj.ContainsKey("status") ? (string)Api.Extensions.Convert(obj["status"], typeof(string)) : default(string);
-            this.softCurrency = obj.ContainsKey("softCurrency") ? (int)Api.Extensions.Convert(obj["softCurrency"], typeof(int)) : default(int);
-            this.hardCurrency = obj.ContainsKey("hardCurrency") ? (int)Api.Extensions.Convert(obj["hardCurrency"], typeof(int)) : default(int);
-            this.energy = obj.ContainsKey("energy") ? (int)Api.Extensions.Convert(obj["energy"], typeof(int)) : default(int);
+            this.uuid = obj.ContainsKey("uuid") ? (string)Common.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
+            this.receiptId = obj.ContainsKey("receiptId") ? (string)Common.Extensions.Convert(obj["receiptId"], typeof(string)) : default(string);
+            this.receiptData = obj.ContainsKey("receiptData") ? (string)Common.Extensions.Convert(obj["receiptData"], typeof(string)) : default(string);
+            this.store = obj.ContainsKey("store") ? (string)Common.Extensions.Convert(obj["store"], typeof(string)) : default(string);
+            this.quantity = obj.ContainsKey("quantity") ? (int)Common.Extensions.Convert(obj["quantity"], typeof(int)) : default(int);
+            this.purchasedAt = obj.ContainsKey("purchasedAt") ? (DateTime)Common.Extensions.Convert(obj["purchasedAt"], typeof(DateTime)) : default(DateTime);
+            this.status = obj.ContainsKey("status") ? (string)Common.Extensions.Convert(obj["status"], typeof(string)) : default(string);
+            this.softCurrency = obj.ContainsKey("softCurrency") ? (int)Common.Extensions.Convert(obj["softCurrency"], typeof(int)) : default(int);
+            this.hardCurrency = obj.ContainsKey("hardCurrency") ? (int)Common.Extensions.Convert(obj["hardCurrency"], typeof(int)) : default(int);
+            this.energy = obj.ContainsKey("energy") ? (int)Common.Extensions.Convert(obj["energy"], typeof(int)) : default(int);
         }
 
         /// <summary>

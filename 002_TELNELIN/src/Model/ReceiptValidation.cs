@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using TELNELIN.Common;
-using Json;
 using System.ComponentModel.DataAnnotations;
 
 namespace TELNELIN.Model {

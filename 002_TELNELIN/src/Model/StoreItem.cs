@@ -55,18 +55,18 @@ namespace TELNELIN.Model {
         /// were omitted therefore reads as unavailable and not on sale.
         /// </summary>
         public void Deserialize(Dictionary<string, object> obj) {
-            this.uuid = obj.ContainsKey("uuid") ? (string)Api.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
-            this.googleId = obj.ContainsKey("googleId") ? (string)Api.Extensions.Convert(obj["googleId"], typeof(string)) : default(string);
-            this.amazonId = obj.ContainsKey("amazonId") ? (string)Api.Extensions.Convert(obj["amazonId"], typeof(string)) : default(string);
-            this.appleId = obj.ContainsKey("appleId") ? (string)Api.Extensions.Convert(obj["appleId"], typeof(string)) : default(string);
-            this.available = obj.ContainsKey("available") ? (bool)Api.Extensions.Convert(obj["available"], typeof(bool)) : default(bool);
+            this.uuid = obj.ContainsKey("uuid") ? (string)Common.Extensions.Convert(obj["uuid"], typeof(string)) : default(string);
+            this.googleId = obj.ContainsKey("googleId") ? (string)Common.Extensions.Convert(obj["googleId"], typeof(string)) : default(string);
+            this.amazonId = obj.ContainsKey("amazonId") ? (string)Common.Extensions.Convert(obj["amazonId"], typeof(string)) : default(string);
+            this.appleId = obj.ContainsKey("appleId") ? (string)Common.Extensions.Convert(obj["appleId"], typeof(string)) : default(string);
+            this.available = obj.ContainsKey("available") ? (bool)Common.Extensions.Convert(obj["available"], typeof(bool)) : default(bool);
             // priceDiscount, quantityBonus and quantity are read as float here, unlike the int
             // quantity in Purchase, so a value such as 1.5 keeps its fraction.
-            this.priceDiscount = obj.ContainsKey("priceDiscount") ? (float)Api.Extensions.Convert(obj["priceDiscount"], typeof(float)) : default(float);
-            this.quantityBonus = obj.ContainsKey("quantityBonus") ? (float)Api.Extensions.Convert(obj["quantityBonus"], typeof(float)) : default(float);
-            this.quantity = obj.ContainsKey("quantity") ? (float)Api.Extensions.Convert(obj["quantity"], typeof(float)) : default(float);
-            this.onSale = obj.ContainsKey("onSale") ? (bool)Api.Extensions.Convert(obj["onSale"], typeof(bool)) : default(bool);
-            this.gameUuid = obj.ContainsKey("gameUuid") ? (string)Api.Extensions.Convert(obj["gameUuid"], typeof(string)) : default(string);
+            this.priceDiscount = obj.ContainsKey("priceDiscount") ? (float)Common.Extensions.Convert(obj["priceDiscount"], typeof(float)) : default(float);
+            this.quantityBonus = obj.ContainsKey("quantityBonus") ? (float)Common.Extensions.Convert(obj["quantityBonus"], typeof(float)) : default(float);
+            this.quantity = obj.ContainsKey("quantity") ? (float)Common.Extensions.Convert(obj["quantity"], typeof(float)) : default(float);
+            this.onSale = obj.ContainsKey("onSale") ? (bool)Common.Extensions.Convert(obj["onSale"], typeof(bool)) : default(bool);
+            this.gameUuid = obj.ContainsKey("gameUuid") ? (string)Common.Extensions.Convert(obj["gameUuid"], typeof(string)) : default(string);
         }
 
         /// <summary>
@@ -131,8 +131,8 @@ namespace TELNELIN.Model {
         public ListMeta meta { get; private set; }
 
         public void Deserialize(Dictionary<string, object> obj) {
-            this.storeItems = obj.ContainsKey("storeItems") ? (List<StoreItem>)Api.Extensions.Convert(obj["storeItems"], typeof(List<StoreItem>)) : default(List<StoreItem>);
-            this.meta = obj.ContainsKey("meta") ? (ListMeta)Api.Extensions.Convert(obj["meta"], typeof(ListMeta)) : default(ListMeta);
+            this.storeItems = obj.ContainsKey("storeItems") ? (List<StoreItem>)Common.Extensions.Convert(obj["storeItems"], typeof(List<StoreItem>)) : default(List<StoreItem>);
+            this.meta = obj.ContainsKey("meta") ? (ListMeta)Common.Extensions.Convert(obj["meta"], typeof(ListMeta)) : default(ListMeta);
         }
 
         public Dictionary<String, object> Serialize() {
@@ -175,8 +175,8 @@ namespace TELNELIN.Model {
         public ListMeta meta { get; private set; }
 
         public void Deserialize(Dictionary<string, object> obj) {
-            this.players = obj.ContainsKey("players") ? (List<Player>)Api.Extensions.Convert(obj["players"], typeof(List<Player>)) : default(List<Player>);
-            this.meta = obj.ContainsKey("meta") ? (ListMeta)Api.Extensions.Convert(obj["meta"], typeof(ListMeta)) : default(ListMeta);
+            this.players = obj.ContainsKey("players") ? (List<Player>)Common.Extensions.Convert(obj["players"], typeof(List<Player>)) : default(List<Player>);
+            this.meta = obj.ContainsKey("meta") ? (ListMeta)Common.Extensions.Convert(obj["meta"], typeof(ListMeta)) : default(ListMeta);
         }
 
         public Dictionary<String, object> Serialize() {
