@@ -1,5 +1,4 @@
 using System;
-using JsonFx.Json;
 using TELNELIN;
 
 public class AdColonyHelper 

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using LA_NetworkApi.Social;
 using TELNELIN;
-using UI.Facebook;
 
 /// <summary>
 /// Displays the relationship panel for the hub area.

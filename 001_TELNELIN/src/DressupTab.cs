@@ -23,6 +23,8 @@ public class DressupTab : MonoBehaviour
     Shoes,
     Other,
     None,
+    // The tutorial's outfit step is done on the shirts tab.
+    Outfit = Shirts,
   }
 
   [SerializeField]

@@ -1,4 +1,3 @@
-using stellar_common;
 using UnityEngine;
 
 /// <summary>

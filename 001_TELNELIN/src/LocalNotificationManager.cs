@@ -127,7 +127,7 @@ internal class LocalNotificationGame {
     }
 
     private void ScheduleQuestAvailableNotification() {
-        List<elveNex.Quest> activeQuests = elveNex.GameQuestManager.activeQuests;
+        List<elveNex.Quest> activeQuests = new List<elveNex.Quest>(elveNex.GameQuestManager.activeQuests);
         for(int i = 0; i < activeQuests.Count; ++i) {
             elveNex.Quest quest = activeQuests[i];
             if(quest == null) {
@@ -159,7 +159,7 @@ internal class LocalNotificationGame {
         // TimeSpan.
         System.TimeSpan hoursBeforeExpiration = new System.TimeSpan(0, System.Convert.ToInt32(m_Values[0]), 0);
 
-        List<elveNex.Quest> activeQuests = elveNex.GameQuestManager.activeQuests;
+        List<elveNex.Quest> activeQuests = new List<elveNex.Quest>(elveNex.GameQuestManager.activeQuests);
         for(int i = 0; i < activeQuests.Count; ++i) {
             elveNex.Quest quest = activeQuests[i];
             if(quest == null) {

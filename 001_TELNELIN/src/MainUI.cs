@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using elveNex;	//used by chat indc.
 using TELNELIN;
+using DropRewardSize = RewardTracker.Size;
 
 /// <summary>
 /// This component will act as the main hub for all other sub-hubs.

@@ -187,7 +187,7 @@ public class ParallaxManager : MonoBehaviour
 		return FindSetFromTransform(_trans.parent);
 	}
 	
-	public float PositionToOffset(Transform _trans, float _offset)
+	public float PositionToOffset(Transform _trans, float _offset = 0f)
 	{
 		ParallaxSet set = FindSetFromTransform(_trans);
 		if (set == null)    return 0;

@@ -660,8 +660,9 @@ public class QuestArcManager
         metaQuestGroup.proceduralQuests = proceduralList;
         ServeNextArc();
         metaQuestGroup.Save();
-        // When no arc could start, a quest is tried again straight away with the new queue.
-        if (GameQuestManager.activeQuestCount == 0)
+        // When no arc could start, a quest is tried again straight away with the new queue (an empty
+        // queue would only come back here).
+        if (GameQuestManager.activeQuestCount == 0 && proceduralList.Count > 0)
         {
             TryServeQuest();
         }

@@ -1,4 +1,3 @@
-using BitwiseAssets.UtilToolKit;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -152,7 +152,7 @@ public class SoundPlayer : MonoBehaviour
 		QueueSound(soundname, pitch, volume, false);
 	}
 
-	public void PlayModalSound(string soundname, float pitch, float volume)
+	public void PlayModalSound(string soundname, float pitch = 1f, float volume = 1f)
 	{
 		QueueSound(soundname, pitch, volume, true);
 	}

@@ -522,7 +522,7 @@ public class VALNEBEXTextUI : MonoBehaviour {
                         answerImg.color = m_answerDefaultColor;
                     }
 
-					string dialogText = Localizer.GetLocalizedString ("$script_" + answers [i].m_dialogId);
+					dialogText = Localizer.GetLocalizedString ("$script_" + answers [i].m_dialogId);
 
 					// Lines with the placeholder, or lines already containing the duration text,
 					// get the duration shown beside them. The empty check keeps Contains("") from

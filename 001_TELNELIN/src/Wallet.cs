@@ -435,7 +435,7 @@ public class Wallet : UniqueAndPersistent {
             return;
         }
 
-        if(TELNELINGateway.instance != null && updateServer && TELNELINGateway.instance.apiHost != TELNELINGateway.LASAPIHost.None && TELNELINGateway.instance != null && TELNELINGateway.instance.playerInfo != null && TELNELINGateway.instance.playerInfo.walletInfo != null) { 
+        if(TELNELINGateway.instance != null && updateServer && TELNELINGateway.instance.apiHost != TELNELINGateway.Host.Disabled && TELNELINGateway.instance != null && TELNELINGateway.instance.playerInfo != null && TELNELINGateway.instance.playerInfo.walletInfo != null) { 
             TELNELINGateway.instance.playerInfo.walletInfo.PushUpdatedWallet();
         }
 

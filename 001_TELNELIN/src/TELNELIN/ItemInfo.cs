@@ -41,7 +41,7 @@ namespace TELNELIN
 			m_lockedItems = new bool[1500];
 
 			// Do nothing for offline mode
-			if(TELNELINGateway.instance.apiHost == TELNELINGateway.ApiEnvironment.None)
+			if(TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled)
 				return;
 
 			// The listeners are added after the request is sent; the results arrive as queued

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TELNELIN.Api;
 using TELNELIN.Model;
 using wfHttps;
-using wfDS;
 
 namespace TELNELIN {
     /// <summary>
@@ -48,7 +47,7 @@ namespace TELNELIN {
         /// </summary>
         public void Initialize() {
             // no connecting to API  
-            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.ApiTarget.OFFLINE ) {
+            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled ) {
                 return;
             }
             else {

@@ -46,7 +46,7 @@ namespace TELNELIN {
             m_errorHandler = null;
 
             // no connecting to API            
-            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.ApiTarget.OFFLINE ) {
+            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled ) {
                 return;
             } else {
 

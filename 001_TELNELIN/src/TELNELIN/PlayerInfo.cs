@@ -8,7 +8,6 @@ using TELNELIN.Api;
 using TELNELIN.Model;
 
 using wfHttps;
-using wfDS;
 
 namespace TELNELIN {
     /// <summary>
@@ -198,7 +197,7 @@ namespace TELNELIN {
 
         public void Initialize() {
             // no connecting to API            
-            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.ApiTarget.OFFLINE ) {
+            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled ) {
                 player = DefaultPlayer();
             } else {
                 if ( CanLoad() ) {
@@ -265,7 +264,7 @@ namespace TELNELIN {
         /// Skipped when OFFLINE, where the player exists only locally.
         /// </summary>
         private void Push() {
-            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.ApiTarget.OFFLINE ) {
+            if ( TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled ) {
                 return; // Don't push if we are offline
             }
 

@@ -49,7 +49,7 @@ namespace TELNELIN
                 m_itemNames[i] = names[i].ToLower();
             }
 
-            if (TELNELINGateway.instance.apiHost != TELNELINGateway.HostType.LOCAL)
+            if (TELNELINGateway.instance.apiHost != TELNELINGateway.Host.Disabled)
             {
                 if (CanLoad())
                 {

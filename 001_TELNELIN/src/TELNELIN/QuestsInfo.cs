@@ -45,7 +45,7 @@ namespace TELNELIN
 
         public void Initialize()
         {
-            if (TELNELINGateway.instance.apiHost == TELNELINGateway.HostType.LOCAL)
+            if (TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled)
             {
                 return;
             }

@@ -398,10 +398,10 @@ namespace TELNELIN
                 string txt = "Your client is too far out of date. Please update to enjoy the new features.";
                 string buttonTxt = "Ok";
 
-                if (InternalLocalizer.Instance.IsReady())
+                if (Localizer.IsReady())
                 {
-                    txt = InternalLocalizer.Instance.GetLocalizedString("$server_client_out_of_date");
-                    buttonTxt = InternalLocalizer.Instance.GetLocalizedString("$generic_popup_ok");
+                    txt = Localizer.GetLocalizedString("$server_client_out_of_date");
+                    buttonTxt = Localizer.GetLocalizedString("$generic_popup_ok");
                 }
 
                 GenericMessagePopup.instance.DisplayMessage(txt, buttonTxt, Application.Quit);
@@ -502,10 +502,10 @@ namespace TELNELIN
             string txt = "The server could not be reached. Please try again later.";
             string buttonTxt = "Ok";
 
-            if (InternalLocalizer.Instance.IsReady())
+            if (Localizer.IsReady())
             {
-                txt = InternalLocalizer.Instance.GetLocalizedString("$server_notreached");
-                buttonTxt = InternalLocalizer.Instance.GetLocalizedString("$generic_popup_ok");
+                txt = Localizer.GetLocalizedString("$server_notreached");
+                buttonTxt = Localizer.GetLocalizedString("$generic_popup_ok");
             }
            
             GenericMessagePopup.instance.QueueMessage(txt, buttonTxt, CheckServerValidity);
@@ -520,10 +520,10 @@ namespace TELNELIN
             string txt = "The server could not be reached. Please try again later.";
             string buttonTxt = "Ok";
 
-            if (InternalLocalizer.Instance.IsReady())
+            if (Localizer.IsReady())
             {
-                txt = InternalLocalizer.Instance.GetLocalizedString("$server_notreached");
-                buttonTxt = InternalLocalizer.Instance.GetLocalizedString("$generic_popup_ok");
+                txt = Localizer.GetLocalizedString("$server_notreached");
+                buttonTxt = Localizer.GetLocalizedString("$generic_popup_ok");
             }
 
             GenericMessagePopup.instance.QueueMessage(txt, buttonTxt, callback);
@@ -580,6 +580,7 @@ namespace TELNELIN
                     playerInfo.Initialize();
                 }
 
+                PlayerSaveData.Initialize();
                 SetState(State.Idle);
             }
             else
@@ -1016,7 +1017,7 @@ namespace TELNELIN
             }
         }
 
-        public List<Quest> GetCompleteQuestList()
+        public List<TELNELIN.Model.Quest> GetCompleteQuestList()
         {
             if (TELNELINGateway.instance.apiHost != Host.Disabled && playerInfo != null && playerInfo.questInfo != null)
             {

@@ -101,7 +101,7 @@ namespace  TELNELIN
 
 			// Offline there is no server call and no refresh listener; the wallet is built only
 			// from local values.
-			if (TELNELINGateway.instance.apiHost == TELNELINWebService.Host.Offline)
+			if (TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled)
 			{
 				//Do nothing but give a new wallet populated with the spirit information.
 				wallet = GetUpdatedWallet(useNewWallet: true);
@@ -174,7 +174,7 @@ namespace  TELNELIN
 		{
 			// A null wallet, as returned by GetUpdatedWallet when nothing is ready, is skipped
 			// without a request.
-			if (TELNELINGateway.instance.apiHost == TELNELINWebService.Host.Offline || wallet == null)
+			if (TELNELINGateway.instance.apiHost == TELNELINGateway.Host.Disabled || wallet == null)
 				return;
 
 			var walletId = wallet.uuid;

@@ -213,7 +213,7 @@ namespace TELNELIN
 			// Add throws if the caller already set method or createdAt; the same dictionary must
 			// not be passed twice.
 			data.Add("method", type);
-            data.Add("createdAt", TELNELIN.TimeManager.Now);
+            data.Add("createdAt", TimeManager.Now);
 			if (data.ContainsKey("player_id") == false)
 			{
                 data.Add("player_id", SystemInfo.deviceUniqueIdentifier);

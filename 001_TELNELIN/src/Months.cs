@@ -1,0 +1,18 @@
+/// <summary>
+/// Calendar months, numbered as DateTime.Month.
+/// </summary>
+public enum Months
+{
+    January = 1,
+    February,
+    March,
+    April,
+    May,
+    June,
+    July,
+    August,
+    September,
+    October,
+    November,
+    December,
+}
