@@ -10,6 +10,8 @@ using Xunit;
 
 namespace TELNELIN.Tests
 {
+    using Wallet = TELNELIN.Model.Wallet;
+
     public class ServerFixture : IDisposable
     {
         public readonly ServerStandIn server = new ServerStandIn(ServerStandIn.FreePort());
