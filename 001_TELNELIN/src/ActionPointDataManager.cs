@@ -12,11 +12,11 @@ public class ActionPointDataManager : AssetData
     public ExternalQuestData.ActionData[] m_actions = new ExternalQuestData.ActionData[0];
     public ExternalQuestData.ActionRewardData[] m_standardRewards = new ExternalQuestData.ActionRewardData[0];
 
-    private static ActionPointDataManager s_data;
+    private static ActionPointDataManager m_data;
 
     public static bool isLoaded
     {
-        get { return s_data != null; }
+        get { return m_data != null; }
     }
 
     public static void Load()
@@ -27,7 +27,7 @@ public class ActionPointDataManager : AssetData
             {
                 Debug.LogError("[ActionPointDataManager] " + kAssetName + " could not be loaded!");
             }
-            s_data = data;
+            m_data = data;
         });
     }
 
@@ -36,11 +36,11 @@ public class ActionPointDataManager : AssetData
     /// </summary>
     public static ExternalQuestData.ActionData GetActionData(string actionPointID)
     {
-        if (s_data == null)
+        if (m_data == null)
         {
             return null;
         }
-        return Array.Find(s_data.m_actions, a => string.Equals(a.m_actionID, actionPointID, StringComparison.InvariantCultureIgnoreCase));
+        return Array.Find(m_data.m_actions, a => string.Equals(a.m_actionID, actionPointID, StringComparison.InvariantCultureIgnoreCase));
     }
 
     /// <summary>
@@ -51,9 +51,9 @@ public class ActionPointDataManager : AssetData
     {
         ExternalQuestData.ActionRewardData best = null;
         ExternalQuestData.ActionRewardData cheapest = null;
-        if (s_data != null)
+        if (m_data != null)
         {
-            foreach (ExternalQuestData.ActionRewardData row in s_data.m_standardRewards)
+            foreach (ExternalQuestData.ActionRewardData row in m_data.m_standardRewards)
             {
                 if (row.m_energyCost <= energyCost && (best == null || row.m_energyCost > best.m_energyCost))
                 {

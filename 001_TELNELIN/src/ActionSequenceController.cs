@@ -15,14 +15,14 @@ public static class ActionSequenceController
         public DateTime startTime;
     }
 
-    private static Dictionary<string, Sequence> s_active = new Dictionary<string, Sequence>(StringComparer.InvariantCultureIgnoreCase);
+    private static Dictionary<string, Sequence> m_active = new Dictionary<string, Sequence>(StringComparer.InvariantCultureIgnoreCase);
 
     public static void StartActionSequence(string actionSequenceID, Quest q, DateTime startTime)
     {
         Sequence sequence = new Sequence();
         sequence.quest = q;
         sequence.startTime = startTime;
-        s_active[actionSequenceID] = sequence;
+        m_active[actionSequenceID] = sequence;
 
         if (World.instance != null && World.instance.currentRoom != null && World.instance.currentRoom.eventManager != null)
         {
@@ -32,7 +32,7 @@ public static class ActionSequenceController
 
     public static void CompleteActionSequence(string actionSequenceID)
     {
-        s_active.Remove(actionSequenceID);
+        m_active.Remove(actionSequenceID);
     }
 
     /// <summary>
@@ -41,12 +41,12 @@ public static class ActionSequenceController
     public static Sequence GetActionSequence(string actionSequenceID)
     {
         Sequence sequence;
-        s_active.TryGetValue(actionSequenceID, out sequence);
+        m_active.TryGetValue(actionSequenceID, out sequence);
         return sequence;
     }
 
     public static void Reset()
     {
-        s_active.Clear();
+        m_active.Clear();
     }
 }

@@ -4,8 +4,8 @@ using elveNex;
 
 /// <summary>
 /// The lines of one conversation, read from its script rows. The world's instance
-/// (World.conversation) also runs the conversation a character starts: one at a time, announcing
-/// begin, end and cancel to its listeners and "Start Dialog" / "Complete Dialog" to the quests.
+/// (World.conversation) also starts the conversation a character starts: one at a time, announcing
+/// its begin to its listeners and "Start Dialog" to the quests.
 /// </summary>
 public class DialogConversation
 {
@@ -66,37 +66,11 @@ public class DialogConversation
         Load(conv);
 
         string durationKey = m_conversationId + GameQuestManager.kQuestDurationSave;
-        string questDuration = SaveManager.HasData(durationKey, "savefile") ? SaveManager.Load<string>(durationKey, "savefile") : string.Empty;
+        string questDuration = SaveManager.LoadOrGetDefault(durationKey, string.Empty, "savefile");
 
         QuestMessage.SendBasicQuestMessage("Start Dialog", m_conversationId);
         if (onConversationBegin != null)
             onConversationBegin(this, conversation.speaker, GetQuestName(m_conversationId), questDuration);
-    }
-
-    /// <summary>
-    /// Ends the running conversation; one that restarts does not count as completed.
-    /// </summary>
-    public void EndConversation(bool restart)
-    {
-        CharacterConversation ended = m_currentConversation;
-        if (ended == null)
-            return;
-
-        m_currentConversation = null;
-        if (!restart)
-            QuestMessage.SendBasicQuestMessage("Complete Dialog", ended.dialogConversationId);
-        if (onConversationEnd != null)
-            onConversationEnd(ended, restart);
-    }
-
-    public void CancelConversation()
-    {
-        if (m_currentConversation == null)
-            return;
-
-        m_currentConversation = null;
-        if (onConversationCancelled != null)
-            onConversationCancelled();
     }
 
     public void RegisterForConversationBegin(Action<DialogConversation, CharacterBase, string, string> callback) { onConversationBegin += callback; }

@@ -9,8 +9,7 @@ public static class DurableItemTracker
 
 	public static bool IsOwned(string itemId)
 	{
-		string key = string.Format(kSaveKey, itemId);
-		return SaveManager.HasData(key, kSaveFile) && SaveManager.Load<bool>(key, kSaveFile);
+		return SaveManager.Load<bool>(string.Format(kSaveKey, itemId), kSaveFile);
 	}
 
 	public static void SetOwned(string itemId)

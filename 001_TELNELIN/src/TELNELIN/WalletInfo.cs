@@ -71,8 +71,8 @@ namespace  TELNELIN
 			walletDict["spirit"] = Wallet.instance.Spirit;
 			walletDict["spiritRank"] = (int)Wallet.instance.spiritRank;
 			walletDict["highestSpiritRankAchieved"] = (int)Wallet.instance.highestSpiritRankAchieved;
-			walletDict["clothingSpirit"] = Wallet.instance.ClothingSocial;
-			walletDict["clothingSocial"] = Wallet.instance.ClothingSpirit;
+			walletDict["clothingSpirit"] = Wallet.instance.ClothingSpirit;
+			walletDict["clothingSocial"] = Wallet.instance.ClothingSocial;
 
 			TELNELIN.Model.Wallet result = (TELNELIN.Model.Wallet)walletDict;
 			return result;
