@@ -27,6 +27,7 @@ namespace UnityEngine
         {
             readonly Queue<Action> m_posted = new Queue<Action>();
             public override void Post(SendOrPostCallback d, object state) { lock (m_posted) m_posted.Enqueue(() => d(state)); }
+            public void Clear() { lock (m_posted) m_posted.Clear(); }
             public void Run()
             {
                 while (true)
@@ -78,6 +79,7 @@ namespace UnityEngine
             s_objects.Clear(); s_routines.Clear(); s_timers.Clear(); s_destroys.Clear();
             Time.Reset();
             quitRequested = false;
+            s_context.Clear();
             UseMainThread();
         }
 

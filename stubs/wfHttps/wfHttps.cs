@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace wfHttps
 {
@@ -55,19 +56,29 @@ namespace wfHttps
         public static void Send(string method, string url, Dictionary<string, string> headers, byte[] body, string contentType,
             Action<wfHttpsResponse> onSuccess, Action<wfHttpsException> onError)
         {
-            var request = new HttpRequestMessage(new HttpMethod(method), url);
-            if (body != null)
+            var cancel = new CancellationTokenSource(defaultTimeout);
+            Task<HttpResponseMessage> sending;
+            try
             {
-                request.Content = new ByteArrayContent(body);
-                request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
+                var request = new HttpRequestMessage(new HttpMethod(method), url);
+                if (body != null)
+                {
+                    request.Content = new ByteArrayContent(body);
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
+                }
+                if (headers != null)
+                {
+                    foreach (var header in headers) request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+                sending = client.SendAsync(request, cancel.Token);
             }
-            if (headers != null)
+            catch (Exception e)
             {
-                foreach (var header in headers) request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                // A request that can't even be sent (such as one to an empty host) fails like any other.
+                sending = Task.FromException<HttpResponseMessage>(e);
             }
             SynchronizationContext context = SynchronizationContext.Current;
-            var cancel = new CancellationTokenSource(defaultTimeout);
-            client.SendAsync(request, cancel.Token).ContinueWith(task =>
+            sending.ContinueWith(task =>
             {
                 Action deliver;
                 if (task.IsFaulted || task.IsCanceled)

@@ -25,10 +25,10 @@ namespace TELNELIN.Tests
             server.Stop();
         }
 
-        void StartGame(string minimumClientVersion)
+        void StartGame(string minimumClientVersion, bool serverUp = true)
         {
             server = new ServerStandIn(ServerStandIn.FreePort(), minimumClientVersion);
-            server.Start();
+            if (serverUp) server.Start();
             Engine.Reset();
             ((IDictionary)typeof(MessageCenter).GetField("m_listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             string root = AppContext.BaseDirectory;
@@ -62,6 +62,19 @@ namespace TELNELIN.Tests
             Assert.Equal(15, Wallet.instance.Energy);
             Assert.True(SaveManager.Load<bool>(TELNELINGateway.kUseLocalSaveKey, "des"));
             Assert.False(GenericMessagePopup.instance.isDisplayingMessage);
+        }
+
+        [Fact]
+        public void UnreachableServerIsRetriedFromThePopup()
+        {
+            StartGame("1.0.0", serverUp: false);
+
+            RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
+            Assert.Contains("could not be reached", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            server.Start();
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+
+            RunUntil(() => server.requests.Contains("GET /api/serverinfo/self/"));
         }
 
         [Fact]
