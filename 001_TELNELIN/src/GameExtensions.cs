@@ -9,7 +9,7 @@ using UnityEngine;
 public static class GameExtensions
 {
     /// <summary>
-    /// The value of a key as T (numbers are converted, e.g. a parsed long read as int); default(T) if absent.
+    /// The value of a key as T (numbers are converted, e.g. a parsed long read as int or as an enum); default(T) if absent.
     /// </summary>
     public static T Get<T>(this Dictionary<string, object> dictionary, string key)
     {
@@ -18,6 +18,8 @@ public static class GameExtensions
             return default(T);
         if (value is T)
             return (T)value;
+        if (typeof(T).IsEnum)
+            return (T)Enum.ToObject(typeof(T), value);
         return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 
 /// <summary>
 /// A named message with named parameters, delivered to listeners through MessageCenter.
@@ -37,14 +36,7 @@ public class Message
     /// </summary>
     public T GetParameter<T>(string key)
     {
-        object value;
-        if (!parameters.TryGetValue(key, out value) || value == null)
-            return default(T);
-        if (value is T)
-            return (T)value;
-        if (typeof(T).IsEnum)
-            return (T)Enum.ToObject(typeof(T), value);
-        return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+        return parameters.Get<T>(key);
     }
 
     /// <summary>
