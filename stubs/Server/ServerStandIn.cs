@@ -125,7 +125,7 @@ namespace TELNELIN.Server
             if (s.Length <= 2 && a == "serverinfo" && !post)
                 return new JsonObject { ["minimumClientVersion"] = minimumClientVersion, ["time"] = Now() };
             if (s.Length == 2 && a == "oauth2" && s[1] == "token" && post)
-                return CreateToken(AsObject(body));
+                return CreateToken();
             if (s.Length == 2 && a == "purchasevalidationflag" && !post)
                 return new JsonObject { ["enabled"] = purchaseValidation };
             if (s.Length == 3 && a == "purchases" && s[1] == "receiptvalidation" && post)
@@ -185,18 +185,11 @@ namespace TELNELIN.Server
             return record.data.DeepClone();
         }
 
-        JsonNode CreateToken(JsonObject request)
+        static JsonNode CreateToken()
         {
-            string accessToken = RandomToken();
-            JsonObject token = new JsonObject {
-                ["accessToken"] = accessToken, ["tokenType"] = "Bearer", ["refreshToken"] = RandomToken(),
+            return new JsonObject {
+                ["accessToken"] = RandomToken(), ["tokenType"] = "Bearer", ["refreshToken"] = RandomToken(),
                 ["expiresAt"] = Stamp(DateTime.UtcNow.AddHours(1)), ["expiresIn"] = 3600L };
-            JsonObject stored = (JsonObject)token.DeepClone();
-            stored["deviceId"] = Str(request["deviceId"]);
-            stored["clientId"] = Str(request["clientId"]);
-            stored["grantType"] = Str(request["grantType"]);
-            Collection("tokens")[accessToken] = new Record { data = stored };
-            return token;
         }
 
         static JsonObject ListOf(string collection, IEnumerable<Record> records)
