@@ -35,14 +35,14 @@ public static class Boot
         return new GameObject("World", typeof(World)).GetComponent<World>();
     }
 
-    // The popup prefab: an overlay panel with its texts, images and buttons, wired as the prefab is.
+    // The popup prefab: an overlay, and a panel with its texts, images and buttons, wired as the prefab is.
     static void CreatePopup()
     {
         GameObject root = new GameObject("UI Alert");
         root.SetActive(false);
         GenericMessagePopup popup = root.AddComponent<GenericMessagePopup>();
         GameObject panel = Child(root, "Panel");
-        Set(popup, "m_messagePopUpObject", panel);
+        Set(popup, "m_messagePopUpObject", Child(root, "Overlay"));
         Set(popup, "m_canvasGroup", root.AddComponent<CanvasGroup>());
         Set(popup, "m_messageTexts", new[] { Child(panel, "Message").AddComponent<Text>(), Child(panel, "Message2").AddComponent<Text>() });
         Set(popup, "m_messageImages", new[] { Child(panel, "Image").AddComponent<Image>(), Child(panel, "Image2").AddComponent<Image>() });

@@ -1,5 +1,5 @@
 // The start: does the engine's part and no more. It sets the data and save folders, builds the boot scene and runs
-// frames until the game quits, Ctrl-C, or the frame count given.
+// frames until the game quits, Ctrl-C, or the frame count given; then it tells every object that the program ends.
 // Settings: --data DIR (default 001_TELNELIN/Resources), --saves DIR (default: the engine's), --frames N,
 // --server URL (default TELNELIN_SERVER or http://127.0.0.1:8080/api: the server stand-in).
 // The screen is the console: a text that comes into view or changes is printed; a typed line clicks the button with
@@ -49,6 +49,7 @@ public static class Program
             }
             Thread.Sleep(1000 / 30);
         }
+        Engine.SendToAll("OnApplicationQuit");
         return 0;
     }
 

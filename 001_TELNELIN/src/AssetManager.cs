@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// Loads named assets through Resources and keeps them until released. Loads finish at once, so
-/// the callbacks run before the call returns; a missing asset is handed over as null.
+/// Loads named assets through Resources and keeps them until released. The asynchronous loads hand
+/// their assets over on a later frame; a missing asset is handed over as null.
 /// </summary>
 public static class AssetManager
 {
@@ -15,14 +16,20 @@ public static class AssetManager
     {
         T asset = GetObject<T>(assetName);
         if (callback != null)
-            callback(asset);
+            Later(() => callback(asset));
     }
 
     public static void GetObjectListAsync<T>(string[] assetNames, Action<T[]> callback)
     {
         T[] assets = assetNames.Select(GetObject<T>).ToArray();
         if (callback != null)
-            callback(assets);
+            Later(() => callback(assets));
+    }
+
+    // The frame loop's context runs what is posted to it at the start of the next frame.
+    private static void Later(Action action)
+    {
+        SynchronizationContext.Current.Post(state => action(), null);
     }
 
     /// <summary>

@@ -72,6 +72,13 @@ namespace UnityEngine
             Input.ClearFrameState();
         }
 
+        // A message the engine sends to every running script, such as OnApplicationQuit, OnApplicationPause or OnApplicationFocus.
+        public static void SendToAll(string message, object arg = null)
+        {
+            foreach (var mb in s_objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<MonoBehaviour>()).ToArray())
+                if (Alive(mb)) Send(mb, message, arg);
+        }
+
         // Clears every object, coroutine, timer and the clock (for tests); old objects compare equal to null afterwards.
         public static void Reset()
         {

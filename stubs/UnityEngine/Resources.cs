@@ -33,6 +33,7 @@ namespace UnityEngine
                 using (JsonDocument doc = JsonDocument.Parse(File.ReadAllBytes(file + ".json")))
                     Fill(so, doc.RootElement);
                 so.name = Path.GetFileName(path);
+                Engine.FindMethod(type, "OnEnable", 0)?.Invoke(so, null); // as the engine does once an asset is loaded
                 return so;
             }
             else if (new[] { typeof(Sprite), typeof(Texture), typeof(AudioClip), typeof(Material), typeof(Font) }.Any(t => t.IsAssignableFrom(type)))

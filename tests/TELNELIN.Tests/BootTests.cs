@@ -1,17 +1,10 @@
 using System;
-using System.Collections;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using TELNELIN;
 using TELNELIN.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TELNELIN.Tests
 {
@@ -27,27 +20,10 @@ namespace TELNELIN.Tests
 
         void StartGame(string minimumClientVersion, bool serverUp = true)
         {
-            server = new ServerStandIn(ServerStandIn.FreePort(), minimumClientVersion);
-            if (serverUp) server.Start();
-            Engine.Reset();
-            ((IDictionary)typeof(MessageCenter).GetField("m_listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-            string root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "TELNELIN.sln"))) root = Path.GetDirectoryName(root);
-            Engine.resourcesPath = Path.Combine(root, "001_TELNELIN", "Resources");
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "telnelin-boot-" + Guid.NewGuid());
-            Boot.CreateScene("http://127.0.0.1:" + server.port + "/api");
+            server = TestGame.Boot(minimumClientVersion, serverUp);
         }
 
-        static void RunUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(15), "the game did not get there");
-                Engine.RunFrame();
-                Thread.Sleep(2);
-            }
-        }
+        static void RunUntil(Func<bool> done) { TestGame.RunUntil(done); }
 
         [Fact]
         public void BootsThroughServerHandshakeToIdle()

@@ -26,7 +26,7 @@ namespace TELNELIN.Common
             }
             if (type == typeof(DateTime))
             {
-                return DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+                return DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
             }
             if (type.IsEnum)
             {
