@@ -37,5 +37,25 @@ namespace TELNELIN.Tests
 
             Assert.Equal(new[] { 120, 7, 40 }, new[] { wallet.Cash, wallet.Gems, wallet.Experience });
         }
+
+        [Fact]
+        public void EnergyComesBackOverTimeAndDuringAPause()
+        {
+            TestGame.Reset();
+            Wallet wallet = StartWallet();
+            new GameObject("TimeManager").AddComponent<TimeManager>();
+            wallet.Energy = 5;
+            TestGame.Set(wallet, "nextEnergyTime", TimeManager.Now.Ticks - 1);
+
+            TestGame.RunUntil(() => wallet.Energy != 5);
+            Assert.Equal(6, SaveManager.Load<int>("Energy", "savefile"));
+
+            Engine.SendToAll("OnApplicationPause", true);
+            TimeManager.Initialize(DateTime.Now.AddMinutes(12));
+            Engine.SendToAll("OnApplicationPause", false);
+
+            Assert.Equal(8, SaveManager.Load<int>("Energy", "savefile"));
+            Assert.InRange(wallet.GetTimeUntilEnergy().TotalMinutes, 2.9, 3);
+        }
     }
 }
