@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Linq;
 using TELNELIN;
 using UnityEngine;
@@ -10,17 +12,22 @@ namespace TELNELIN.Tests
     // The economy: the wallet's balances, energy over time, levels, spirit ranks, the HUD, the store and purchases.
     public class EconomyTests
     {
-        // The wallet as World's mandatory load starts it, on the test's level and spirit-rank tables.
+        // The wallet as World's mandatory load starts it, on the test's level table and the shipped spirit ranks.
         static Wallet StartWallet()
         {
             TestGame.Write("LevelTable.json", "{\"levels\":[{\"experienceToLevel\":0},{\"experienceToLevel\":100,\"cashReward\":50,\"gemReward\":2},{\"experienceToLevel\":300}]}");
-            TestGame.Write("SpiritRanks.json", "{\"m_spiritRanks\":[{\"m_spiritRank\":\"Unlabelled\"},{\"m_spiritRank\":\"NewKid\",\"m_minSpiritRequired\":10,\"m_spiritRankIcon\":\"NewKidIcon\"},"
-                + "{\"m_spiritRank\":\"Memorable\",\"m_minSpiritRequired\":50,\"m_spiritRankIcon\":\"MemorableIcon\"},{\"m_spiritRank\":\"Extraordinary\",\"m_minSpiritRequired\":150},"
-                + "{\"m_spiritRank\":\"Champion\",\"m_minSpiritRequired\":400},{\"m_spiritRank\":\"Legendary\",\"m_minSpiritRequired\":1000}]}");
+            TestGame.Write("SpiritRanks.json", File.ReadAllText(Path.Combine(TestGame.ShippedData, "SpiritRanks.json")));
             Wallet wallet = new GameObject("Wallet").AddComponent<Wallet>();
             wallet.InitializeWallet();
             TestGame.RunUntil(() => wallet.initialized);
             return wallet;
+        }
+
+        // The sound player and the message popup as the boot scene holds them.
+        static void StartPopup()
+        {
+            new GameObject("SoundPlayer", typeof(SoundPlayer));
+            typeof(global::Boot).GetMethod("CreatePopup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
         [Fact]
@@ -56,6 +63,28 @@ namespace TELNELIN.Tests
 
             Assert.Equal(8, SaveManager.Load<int>("Energy", "savefile"));
             Assert.InRange(wallet.GetTimeUntilEnergy().TotalMinutes, 2.9, 3);
+        }
+
+        [Fact]
+        public void SpiritRankUpRestartsTheLegendGauge()
+        {
+            TestGame.Reset();
+            StartPopup();
+            Wallet wallet = StartWallet();
+            wallet.Spirit = 30;
+            LegendStatusPanel panel = TestGame.Make<LegendStatusPanel>();
+            panel.spiritFill.gameObject.AddComponent<Animator>();
+            TestGame.Frames(1);
+            Assert.Equal(0.5f, panel.spiritFill.fillAmount);
+            Wallet.SpiritRank raised = Wallet.SpiritRank.Count;
+            wallet.OnStatusIncrease += rank => raised = rank;
+
+            wallet.Spirit = 60;
+            TestGame.Frames(1);
+
+            Assert.Equal(Wallet.SpiritRank.Memorable, raised);
+            Assert.Equal(Wallet.SpiritRank.Memorable, wallet.spiritRank);
+            Assert.Equal(0f, panel.spiritFill.fillAmount);
         }
     }
 }
