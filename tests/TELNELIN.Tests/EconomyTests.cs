@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Linq;
 using TELNELIN;
+using TELNELIN.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,8 +11,15 @@ using Xunit;
 namespace TELNELIN.Tests
 {
     // The economy: the wallet's balances, energy over time, levels, spirit ranks, the HUD, the store and purchases.
-    public class EconomyTests
+    public class EconomyTests : IDisposable
     {
+        ServerStandIn server;
+
+        public void Dispose()
+        {
+            server?.Stop();
+        }
+
         // The wallet as World's mandatory load starts it, on the test's level table and the shipped spirit ranks.
         static Wallet StartWallet()
         {
@@ -85,6 +93,34 @@ namespace TELNELIN.Tests
             Assert.Equal(Wallet.SpiritRank.Memorable, raised);
             Assert.Equal(Wallet.SpiritRank.Memorable, wallet.spiritRank);
             Assert.Equal(0f, panel.spiritFill.fillAmount);
+        }
+
+        [Fact]
+        public void HudShowsTheWalletAndTicksASpend()
+        {
+            server = TestGame.Boot();
+            Wallet wallet = Wallet.instance;
+            TestGame.RunUntil(() => wallet.initialized);
+            wallet.Cash = 250;
+            wallet.Gems = 12;
+            wallet.Energy = 4;
+            WalletPanel panel = TestGame.Make<WalletPanel>();
+            DressupScreen screen = TestGame.Make<DressupScreen>(active: false);
+            screen.transform.Find("m_Grid").gameObject.SetActive(false);
+            screen.SpiritBanner.AddComponent<Text>();
+            screen.SocialBanner.AddComponent<Text>();
+            screen.m_Tabs = new DressupTab[0];
+            screen.gameObject.SetActive(true);
+            TestGame.Frames(1);
+            Assert.Equal(new[] { "250", "12", "4", "1" }, new[] { panel.cashText.text, panel.gemText.text, panel.energyText.text, panel.levelText.text });
+            Assert.True(panel.energyTimeText.gameObject.activeSelf);
+            Assert.Matches("^[0-4]:[0-5][0-9]$", panel.energyTimeText.text);
+
+            Assert.True(wallet.TrySpendCurrency(100, 0, 0));
+            TestGame.Frames(2);
+            Assert.InRange(int.Parse(screen.CoinsCurrencyBox.GetComponent<Text>().text), 151, 249);
+            TestGame.Frames(60);
+            Assert.Equal("150", screen.CoinsCurrencyBox.GetComponent<Text>().text);
         }
     }
 }
