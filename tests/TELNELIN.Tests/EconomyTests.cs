@@ -38,6 +38,29 @@ namespace TELNELIN.Tests
             typeof(global::Boot).GetMethod("CreatePopup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
+        // The boot scene on a copy of the shipped data, so the test can add its own input to that folder.
+        void BootOnCopy()
+        {
+            string data = TestGame.NewFolder("data");
+            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            server = TestGame.Boot(data: data);
+        }
+
+        // The main UI as its scene holds it: the panels its Awake joins, and the in-game store.
+        static MainUI StartMainUI()
+        {
+            GameObject root = new GameObject("MainUI");
+            root.SetActive(false);
+            MainUI ui = root.AddComponent<MainUI>();
+            ui.starterPackPanel = TestGame.Make<BundlePackPanel>(active: false, parent: root.transform);
+            ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(active: false, parent: root.transform);
+            ui.inGameStoreRoot = TestGame.Make<InGameShopPanel>(active: false, parent: root.transform).gameObject;
+            root.SetActive(true);
+            return ui;
+        }
+
+        static Button Click(string name) { return UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name); }
+
         [Fact]
         public void WalletBalancesComeBackAfterARestart()
         {
@@ -121,6 +144,25 @@ namespace TELNELIN.Tests
             Assert.InRange(int.Parse(screen.CoinsCurrencyBox.GetComponent<Text>().text), 151, 249);
             TestGame.Frames(60);
             Assert.Equal("150", screen.CoinsCurrencyBox.GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void ShortOfGemsThePromptOpensTheGemsTab()
+        {
+            BootOnCopy();
+            TestGame.Write("StringTable.csv", "Key,English\n$popup_buy_more_gems,You need more gems\n");
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            MainUI ui = StartMainUI();
+
+            Assert.False(Wallet.instance.TrySpendCurrency(0, 5, 0));
+            Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
+            Assert.Equal("You need more gems", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Click("Accept").onClick.Invoke();
+
+            InGameShopPanel shop = ui.inGameStoreRoot.GetComponent<InGameShopPanel>();
+            Assert.True(InGameShopPanel.isOpen);
+            Assert.False(TestGame.Get<Button>(shop, "m_diamondsButton").interactable);
+            Assert.True(TestGame.Get<Button>(shop, "m_coinsButton").interactable);
         }
     }
 }
