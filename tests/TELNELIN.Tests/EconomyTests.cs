@@ -59,6 +59,14 @@ namespace TELNELIN.Tests
             return ui;
         }
 
+        // Two gem packs in the store's item records, the larger listed first.
+        static void WriteGemPacks()
+        {
+            TestGame.Write("PurchasableItemAssetDB.json", "{\"entityList\":[\"GemsLarge\",\"GemsSmall\"]}");
+            TestGame.Write("GemsLarge.json", "{\"m_purchaseID\":\"gems_large\",\"m_purchaseCategory\":\"HardCurrency\",\"m_purchaseType\":\"InAppPurchase\",\"m_amountToAdd\":500}");
+            TestGame.Write("GemsSmall.json", "{\"m_purchaseID\":\"gems_small\",\"m_purchaseCategory\":\"HardCurrency\",\"m_purchaseType\":\"InAppPurchase\",\"m_amountToAdd\":100}");
+        }
+
         static Button Click(string name) { return UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name); }
 
         [Fact]
@@ -163,6 +171,57 @@ namespace TELNELIN.Tests
             Assert.True(InGameShopPanel.isOpen);
             Assert.False(TestGame.Get<Button>(shop, "m_diamondsButton").interactable);
             Assert.True(TestGame.Get<Button>(shop, "m_coinsButton").interactable);
+        }
+
+        [Fact]
+        public void StoreListsGemPacksSellsOneAndRestoresNothing()
+        {
+            BootOnCopy();
+            WriteGemPacks();
+            TestGame.Write("StringTable.csv", "Key,English\n$restore_no_purchases,Nothing to restore\n");
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            InGameShopPanel shop = TestGame.Make<InGameShopPanel>(active: false);
+            TestGame.Set(shop, "m_purchasableItemPrefab", TestGame.Make<PurchasableItemObject>(active: false).gameObject);
+            shop.gameObject.SetActive(true);
+            TestGame.RunUntil(() => !shop.loading);
+
+            PurchasableItemObject[] items = TestGame.Get<Transform>(shop, "m_scrollContents").Cast<Transform>().Select(t => t.GetComponent<PurchasableItemObject>()).ToArray();
+            Assert.Equal(new[] { "+100", "+500" }, items.Select(i => TestGame.Get<Text>(i, "m_itemAmount").text));
+            Assert.Equal(new[] { false, true }, items.Select(i => TestGame.Get<GameObject>(i, "m_bestValueBanner").activeSelf));
+
+            items[1].OnBuyPressed();
+            Assert.Equal("gems_large", IAPBilling.pendingPurchase);
+            Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
+            IAPListener.DeliverPurchase("gems_large", "order-1");
+            TestGame.RunUntil(() => Wallet.instance.Gems == 500);
+
+            shop.OnRestorePurchasesSelected();
+            TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
+            Assert.Equal("Nothing to restore", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.Equal(500, Wallet.instance.Gems);
+        }
+
+        [Fact]
+        public void ReceiptsAreGrantedOnlyWhenVerifiedAndOnce()
+        {
+            BootOnCopy();
+            WriteGemPacks();
+            TestGame.Write("StringTable.csv", "Key,English\n$purchase_purchase_confirmation_fail,The purchase could not be confirmed\n");
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+
+            IAPListener.DeliverPurchase("gems_small", "order-1");
+            TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
+            Assert.Equal("The purchase could not be confirmed", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.Equal(0, Wallet.instance.Gems);
+            Click("Accept").onClick.Invoke();
+
+            // A start over boots the gateway again before the next purchase.
+            World.instance.Reset();
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
+            IAPListener.DeliverPurchase("gems_small", "order-2");
+            TestGame.RunUntil(() => Wallet.instance.Gems != 0);
+            Assert.Equal(100, Wallet.instance.Gems);
         }
     }
 }
