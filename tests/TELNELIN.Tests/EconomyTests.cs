@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Linq;
@@ -46,17 +47,42 @@ namespace TELNELIN.Tests
             server = TestGame.Boot(data: data);
         }
 
-        // The main UI as its scene holds it: the panels its Awake joins, and the in-game store.
+        // The main UI as its scene holds it: the panels its Awake joins, the closet and level-up dialog, the in-game
+        // store; and the message panels whose state it reads.
         static MainUI StartMainUI()
         {
+            new GameObject("VALNEBEX", typeof(VALNEBEXManager));
+            TestGame.Make<NewsfeedWindow>();
             GameObject root = new GameObject("MainUI");
             root.SetActive(false);
             MainUI ui = root.AddComponent<MainUI>();
             ui.starterPackPanel = TestGame.Make<BundlePackPanel>(active: false, parent: root.transform);
             ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(active: false, parent: root.transform);
             ui.inGameStoreRoot = TestGame.Make<InGameShopPanel>(active: false, parent: root.transform).gameObject;
+            ui.dressUpRoot = TestGame.Make<DressupScreen>(active: false, parent: root.transform).gameObject;
+            ui.levelUpDialog = TestGame.Make<LevelUpDialog>(parent: root.transform);
+            TestGame.Set(TestGame.Get<GenericFlyin>(ui.levelUpDialog, "m_flyinController"), "m_animator", ui.levelUpDialog.gameObject.AddComponent<Animator>());
             root.SetActive(true);
             return ui;
+        }
+
+        // A room prefab with its playfield and dropped rewards, handed to the game as the asset World loads by that name,
+        // and the reward pickups the pool spawns for each size of cash, gems and energy.
+        static void RoomWithPickups(string name)
+        {
+            GameObject room = new GameObject(name, typeof(Room), typeof(Playfield), typeof(RewardTracker));
+            room.SetActive(false);
+            RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
+            asset.prefab = room;
+            ((IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))["RoomAsset:" + name] = asset;
+            World.instance.poolSpawner.pools = (from type in new[] { RewardType.Cash, RewardType.Gems, RewardType.Energy }
+                                                from size in new[] { "small", "medium", "large" }
+                                                select new PoolSpawner.Pool { key = size + type, prefab = new GameObject(size + type, typeof(Rigidbody2D)) }).ToArray();
+            foreach (PoolSpawner.Pool pool in World.instance.poolSpawner.pools)
+            {
+                pool.prefab.SetActive(false);
+                pool.prefab.AddComponent<Reward>().type = (RewardType)Enum.Parse(typeof(RewardType), pool.key.Substring(pool.key.IndexOfAny("CGE".ToCharArray())));
+            }
         }
 
         // Two gem packs in the store's item records, the larger listed first.
@@ -222,6 +248,30 @@ namespace TELNELIN.Tests
             IAPListener.DeliverPurchase("gems_small", "order-2");
             TestGame.RunUntil(() => Wallet.instance.Gems != 0);
             Assert.Equal(100, Wallet.instance.Gems);
+        }
+
+        [Fact]
+        public void LevelUpShowsTheDialogThatPaysItsRewardsOnce()
+        {
+            BootOnCopy();
+            TestGame.Write("LevelTable.json", "{\"levels\":[{\"experienceToLevel\":0},{\"experienceToLevel\":100,\"cashReward\":50,\"gemReward\":2},{\"experienceToLevel\":300}]}");
+            RoomWithPickups(World.instance.firstRoom);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady && World.instance.isReady);
+            MainUI ui = StartMainUI();
+            new GameObject("Main Camera", typeof(Camera));
+            int level = 0;
+            MessageCenter.AddListener("Player Level Changed", m => level = m.GetParameter<int>("Level"));
+            Wallet wallet = Wallet.instance;
+
+            wallet.Experience = 120;
+
+            Assert.Equal(new[] { 2, 2 }, new[] { wallet.Level, level });
+            Assert.True(ui.IsDialogShowingXUP);
+            Assert.Equal(new[] { "+50", "+2" }, new[] { ui.levelUpDialog.cashAmount.text, ui.levelUpDialog.gemAmount.text });
+            ui.levelUpDialog.CloseButtonPressed();
+            TestGame.RunUntil(() => wallet.Cash == 50 && wallet.Gems == 2);
+            Engine.SendToAll("OnApplicationQuit");
+            Assert.Equal(new[] { 50, 2, 16 }, new[] { wallet.Cash, wallet.Gems, wallet.Energy });
         }
     }
 }
