@@ -1,8 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Linq;
+using System.Reflection;
 using TELNELIN;
 using TELNELIN.Server;
 using UnityEngine;
@@ -14,6 +15,9 @@ namespace TELNELIN.Tests
     // The economy: the wallet's balances, energy over time, levels, spirit ranks, the HUD, the store and purchases.
     public class EconomyTests : IDisposable
     {
+        // Level 2 from 100 experience, paying 50 cash and 2 gems.
+        const string kLevelTable = "{\"levels\":[{\"experienceToLevel\":0},{\"experienceToLevel\":100,\"cashReward\":50,\"gemReward\":2},{\"experienceToLevel\":300}]}";
+
         ServerStandIn server;
 
         public void Dispose()
@@ -24,7 +28,7 @@ namespace TELNELIN.Tests
         // The wallet as World's mandatory load starts it, on the test's level table and the shipped spirit ranks.
         static Wallet StartWallet()
         {
-            TestGame.Write("LevelTable.json", "{\"levels\":[{\"experienceToLevel\":0},{\"experienceToLevel\":100,\"cashReward\":50,\"gemReward\":2},{\"experienceToLevel\":300}]}");
+            TestGame.Write("LevelTable.json", kLevelTable);
             TestGame.Write("SpiritRanks.json", File.ReadAllText(Path.Combine(TestGame.ShippedData, "SpiritRanks.json")));
             Wallet wallet = new GameObject("Wallet").AddComponent<Wallet>();
             wallet.InitializeWallet();
@@ -39,12 +43,18 @@ namespace TELNELIN.Tests
             typeof(global::Boot).GetMethod("CreatePopup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
-        // The boot scene on a copy of the shipped data, so the test can add its own input to that folder.
-        void BootOnCopy()
+        // The boot scene on a copy of the shipped data, to which the test adds its string table and, if asked, two gem
+        // packs in the store's item records (the larger listed first).
+        void BootOnCopy(string strings = "", bool gemPacks = false)
         {
             string data = TestGame.NewFolder("data");
             foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
             server = TestGame.Boot(data: data);
+            TestGame.Write("StringTable.csv", "Key,English\n" + strings);
+            if (!gemPacks) return;
+            TestGame.Write("PurchasableItemAssetDB.json", "{\"entityList\":[\"GemsLarge\",\"GemsSmall\"]}");
+            TestGame.Write("GemsLarge.json", "{\"m_purchaseID\":\"gems_large\",\"m_purchaseCategory\":\"HardCurrency\",\"m_purchaseType\":\"InAppPurchase\",\"m_amountToAdd\":500}");
+            TestGame.Write("GemsSmall.json", "{\"m_purchaseID\":\"gems_small\",\"m_purchaseCategory\":\"HardCurrency\",\"m_purchaseType\":\"InAppPurchase\",\"m_amountToAdd\":100}");
         }
 
         // The main UI as its scene holds it: the panels its Awake joins, the closet and level-up dialog, the in-game
@@ -75,25 +85,21 @@ namespace TELNELIN.Tests
             RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
             asset.prefab = room;
             ((IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))["RoomAsset:" + name] = asset;
-            World.instance.poolSpawner.pools = (from type in new[] { RewardType.Cash, RewardType.Gems, RewardType.Energy }
-                                                from size in new[] { "small", "medium", "large" }
-                                                select new PoolSpawner.Pool { key = size + type, prefab = new GameObject(size + type, typeof(Rigidbody2D)) }).ToArray();
-            foreach (PoolSpawner.Pool pool in World.instance.poolSpawner.pools)
-            {
-                pool.prefab.SetActive(false);
-                pool.prefab.AddComponent<Reward>().type = (RewardType)Enum.Parse(typeof(RewardType), pool.key.Substring(pool.key.IndexOfAny("CGE".ToCharArray())));
-            }
+            var pools = new List<PoolSpawner.Pool>();
+            foreach (RewardType type in new[] { RewardType.Cash, RewardType.Gems, RewardType.Energy })
+                foreach (string size in new[] { "small", "medium", "large" })
+                {
+                    GameObject pickup = new GameObject(size + type, typeof(Rigidbody2D));
+                    pickup.SetActive(false);
+                    pickup.AddComponent<Reward>().type = type;
+                    pools.Add(new PoolSpawner.Pool { key = pickup.name, prefab = pickup });
+                }
+            World.instance.poolSpawner.pools = pools.ToArray();
         }
 
-        // Two gem packs in the store's item records, the larger listed first.
-        static void WriteGemPacks()
-        {
-            TestGame.Write("PurchasableItemAssetDB.json", "{\"entityList\":[\"GemsLarge\",\"GemsSmall\"]}");
-            TestGame.Write("GemsLarge.json", "{\"m_purchaseID\":\"gems_large\",\"m_purchaseCategory\":\"HardCurrency\",\"m_purchaseType\":\"InAppPurchase\",\"m_amountToAdd\":500}");
-            TestGame.Write("GemsSmall.json", "{\"m_purchaseID\":\"gems_small\",\"m_purchaseCategory\":\"HardCurrency\",\"m_purchaseType\":\"InAppPurchase\",\"m_amountToAdd\":100}");
-        }
+        static void Click(string name) { UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name).onClick.Invoke(); }
 
-        static Button Click(string name) { return UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name); }
+        static string PopupText() { return UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text; }
 
         [Fact]
         public void WalletBalancesComeBackAfterARestart()
@@ -183,15 +189,14 @@ namespace TELNELIN.Tests
         [Fact]
         public void ShortOfGemsThePromptOpensTheGemsTab()
         {
-            BootOnCopy();
-            TestGame.Write("StringTable.csv", "Key,English\n$popup_buy_more_gems,You need more gems\n");
+            BootOnCopy("$popup_buy_more_gems,You need more gems\n");
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             MainUI ui = StartMainUI();
 
             Assert.False(Wallet.instance.TrySpendCurrency(0, 5, 0));
             Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Equal("You need more gems", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
-            Click("Accept").onClick.Invoke();
+            Assert.Equal("You need more gems", PopupText());
+            Click("Accept");
 
             InGameShopPanel shop = ui.inGameStoreRoot.GetComponent<InGameShopPanel>();
             Assert.True(InGameShopPanel.isOpen);
@@ -202,9 +207,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void StoreListsGemPacksSellsOneAndRestoresNothing()
         {
-            BootOnCopy();
-            WriteGemPacks();
-            TestGame.Write("StringTable.csv", "Key,English\n$restore_no_purchases,Nothing to restore\n");
+            BootOnCopy("$restore_no_purchases,Nothing to restore\n", gemPacks: true);
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             InGameShopPanel shop = TestGame.Make<InGameShopPanel>(active: false);
             TestGame.Set(shop, "m_purchasableItemPrefab", TestGame.Make<PurchasableItemObject>(active: false).gameObject);
@@ -223,23 +226,21 @@ namespace TELNELIN.Tests
 
             shop.OnRestorePurchasesSelected();
             TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Equal("Nothing to restore", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.Equal("Nothing to restore", PopupText());
             Assert.Equal(500, Wallet.instance.Gems);
         }
 
         [Fact]
         public void ReceiptsAreGrantedOnlyWhenVerifiedAndOnce()
         {
-            BootOnCopy();
-            WriteGemPacks();
-            TestGame.Write("StringTable.csv", "Key,English\n$purchase_purchase_confirmation_fail,The purchase could not be confirmed\n");
+            BootOnCopy("$purchase_purchase_confirmation_fail,The purchase could not be confirmed\n", gemPacks: true);
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
 
             IAPListener.DeliverPurchase("gems_small", "order-1");
             TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Equal("The purchase could not be confirmed", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.Equal("The purchase could not be confirmed", PopupText());
             Assert.Equal(0, Wallet.instance.Gems);
-            Click("Accept").onClick.Invoke();
+            Click("Accept");
 
             // A start over boots the gateway again before the next purchase.
             World.instance.Reset();
@@ -254,7 +255,7 @@ namespace TELNELIN.Tests
         public void LevelUpShowsTheDialogThatPaysItsRewardsOnce()
         {
             BootOnCopy();
-            TestGame.Write("LevelTable.json", "{\"levels\":[{\"experienceToLevel\":0},{\"experienceToLevel\":100,\"cashReward\":50,\"gemReward\":2},{\"experienceToLevel\":300}]}");
+            TestGame.Write("LevelTable.json", kLevelTable);
             RoomWithPickups(World.instance.firstRoom);
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady && World.instance.isReady);
             MainUI ui = StartMainUI();
