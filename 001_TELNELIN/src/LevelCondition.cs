@@ -4,12 +4,10 @@ public class LevelCondition : Conditional
 	[UnityEngine.SerializeField]
 	public int Requirement;
 
-	/// <summary>
-	/// The comparison argument is not stored; HowToCompare keeps whatever the base class holds.
-	/// </summary>
 	public LevelCondition(int _requirement = 0, Comparison _howToCompare = Comparison.Equal)
 	{
 		Requirement = _requirement;
+		HowToCompare = _howToCompare;
 	}
 
 	/// <summary>

@@ -166,11 +166,11 @@ public class LuckyChancePanel : MonoBehaviour {
     }
 
     private void CompleteUpdate() {
-        // The win-panel check runs the reward only once per draw, since the panel stays active
-        // until closed.
-        if(AllPrizeObjectTransitionsComplete() && !m_WinPanel.gameObject.activeSelf) {
+        // The won prize is let go once paid, so the reward runs only once per draw.
+        if(m_WonPrize != null && AllPrizeObjectTransitionsComplete() && !m_WinPanel.gameObject.activeSelf) {
             m_WonPrize.Prize.Reward();
             m_WinPanel.Display(m_WonPrize, WinPanelCloseCallback);
+            m_WonPrize = null;
         }
     }
 

@@ -7,6 +7,7 @@ public class SpiritCondition : Conditional
 	public SpiritCondition(int _requirement = 0, Comparison _howToCompare = Comparison.Equal)
 	{
 		Requirement = _requirement;
+		HowToCompare = _howToCompare;
 	}
 
 	/// <summary>

@@ -1,0 +1,151 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using TELNELIN;
+using TELNELIN.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace TELNELIN.Tests
+{
+    // The economy: store offers, purchases, the lucky chance, reward tables, triggers and time.
+    public class EconomyStoreTests : IDisposable
+    {
+        ServerStandIn server;
+
+        public void Dispose()
+        {
+            if (server != null) server.Stop();
+        }
+
+        // The boot scene on the shipped data with the test's own files written over it, run until the server handshake is done.
+        void Boot(params (string file, string text)[] files)
+        {
+            string data = TestGame.NewFolder("data");
+            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            foreach (var f in files) File.WriteAllText(Path.Combine(data, f.file), f.text);
+            server = TestGame.Boot(data: data);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+        }
+
+        // E12
+        [Fact]
+        public void LuckyChancePaysEachPickOnceAndPlayingAgainCostsGems()
+        {
+            TestGame.Reset();
+            TestGame.Write("LuckyChancePrizes.csv", "key,Type,Value,ShowChance,WinChance\nCoinsA,Soft,50,Always,Always\nCoinsB,Soft,50,Always,Always\n");
+            new GameObject("Wallet", typeof(Wallet));
+            Wallet.instance.Gems = 10;
+            GameObject root = new GameObject("LuckyChance");
+            root.SetActive(false);
+            LuckyChancePanel panel = root.AddComponent<LuckyChancePanel>();
+            panel.m_GemsToPlayagain = 4;
+            panel.Icons = new Texture2D[0];
+            panel.m_WinPanel = TestGame.Make<LuckyChanceWinPanel>(active: false, parent: root.transform);
+            panel.m_PlayAgainPanel = TestGame.Make<LuckyChancePlayAgainPanel>(active: false, parent: root.transform);
+            LuckyChancePrizeObject[] boxes = { Box(root, "Box1"), Box(root, "Box2") };
+            root.SetActive(true);
+            foreach (LuckyChancePrizeObject box in boxes) box.GetComponent<Animator>().Play("ClosedIdle");
+            LuckyChanceManager manager = new GameObject("Manager").AddComponent<LuckyChanceManager>();
+            manager.LuckyChancePanel = panel;
+
+            manager.ActivateLuckyChance();
+            TestGame.Frames(30);
+            panel.OnPrizeSelected(boxes[0]);
+            TestGame.Frames(90);
+            Assert.Equal(50, Wallet.instance.Cash);
+            Assert.Equal("50 Coins!", panel.m_WinPanel.DescriptionTextHandle.text);
+
+            panel.m_WinPanel.Close();
+            TestGame.Frames(30);
+            Assert.Equal(50, Wallet.instance.Cash);
+            Assert.False(panel.m_WinPanel.gameObject.activeSelf);
+
+            panel.m_PlayAgainPanel.Close(true);
+            TestGame.Frames(30);
+            panel.OnPrizeSelected(boxes[1]);
+            TestGame.Frames(90);
+            Assert.Equal((100, 6), (Wallet.instance.Cash, Wallet.instance.Gems));
+        }
+
+        // A prize box as the panel's prefab holds it: an icon and a value text under it.
+        static LuckyChancePrizeObject Box(GameObject panel, string name)
+        {
+            GameObject box = new GameObject(name);
+            box.transform.SetParent(panel.transform);
+            new GameObject("PrizeIcon", typeof(RawImage)).transform.SetParent(box.transform);
+            new GameObject("ValueText", typeof(Text)).transform.SetParent(box.transform);
+            return box.AddComponent<LuckyChancePrizeObject>();
+        }
+
+        // E13
+        [Fact]
+        public void SocialTierAndRewardsComeFromTheTables()
+        {
+            Boot(("SocialRewardDatabase.json", @"{""socialClothingRewards"":[], ""socialTiers"":[
+                {""tier"":0,""socialPointsRequired"":0,""hardCurrencyReward"":1,""chance1hr"":1},
+                {""tier"":1,""socialPointsRequired"":20,""hardCurrencyReward"":3,""energyReward"":5,""chance3hr"":1},
+                {""tier"":2,""socialPointsRequired"":50,""hardCurrencyReward"":6,""chance8hr"":1}],
+                ""socialRewards"":[{""questDuration"":1,""fixedSoftCurrencyReward"":10},{""questDuration"":3,""fixedSoftCurrencyReward"":40,""fixedXpReward"":15}]}"));
+            TestGame.RunUntil(() => SocialQuestManager.initialized);
+            SocialRewardDatabase database = SocialQuestManager.RewardDatabase;
+
+            int tier = RelationshipManager.GetTier(35);
+
+            Assert.Equal(1, tier);
+            Assert.Equal(5, database.GetSocialTier(tier).energyReward);
+            Assert.Equal(6, SocialQuestManager.GetRewardTier(tier + 2).hardCurrencyReward);
+            int length = database.GetMissionLength(tier);
+            Assert.Equal(3, length);
+            Assert.Equal((40, 15), (database.GetSocialQuestRewards(length).fixedSoftCurrencyReward, database.GetSocialQuestRewards(length).fixedXpReward));
+        }
+
+        // E14
+        [Fact]
+        public void TimedTriggerFiresOnceAndConditionsCompareAsAsked()
+        {
+            TestGame.Reset(TestGame.ShippedData);
+            SaveManager.Save("Experience", 100, "savefile");
+            new GameObject("Wallet", typeof(Wallet));
+            TriggerSystem triggers = new GameObject("TriggerSystem", typeof(TriggerSystem)).GetComponent<TriggerSystem>();
+            Wallet.instance.InitializeWallet();
+            TestGame.RunUntil(() => Wallet.instance.initialized);
+            int timed = 0, belowLevel = 0, aboveLevel = 0, spirit = 0;
+
+            triggers.RegisterTrigger("timed", () => timed++, new TimedCondition(1));
+            triggers.RegisterTrigger("level 1", () => belowLevel++, new LevelCondition(1, Comparison.Greater));
+            triggers.RegisterTrigger("level 3", () => aboveLevel++, new LevelCondition(3, Comparison.Greater));
+            triggers.RegisterTrigger("spirit", () => spirit++, new SpiritCondition(5, Comparison.Less));
+            TestGame.Frames(3);
+
+            Assert.Equal(2, Wallet.instance.Level);
+            Assert.Equal((0, 1, 0, 1), (timed, belowLevel, aboveLevel, spirit));
+            TestGame.RunUntil(() => timed > 0);
+            TestGame.Frames(3);
+            Assert.Equal(1, timed);
+            Assert.Null(triggers.FindTrigger("timed"));
+        }
+
+        // E15
+        [Fact]
+        public void TimeManagerKeepsServerTimeTimersAndPlayedDays()
+        {
+            Boot();
+            Assert.Contains("GET /api/serverinfo/self/", server.requests);
+            Assert.InRange((TimeManager.Now - DateTime.Now).Duration().TotalSeconds, 0, 5);
+            int fired = 0;
+
+            TimeManager.SetTimer(1f, () => fired++);
+            TestGame.Frames(3);
+
+            Assert.Equal(0, fired);
+            TestGame.RunUntil(() => fired > 0);
+            TestGame.Frames(3);
+            Assert.Equal(1, fired);
+            Assert.Equal(1, TimeManager.instance.NumberOfDaysPlayedInLastThirtyDays);
+            Assert.Contains(DateTime.Now.Date, SaveManager.Load<Queue>("DaysPlayed", "savefile").Cast<DateTime>());
+        }
+    }
+}
