@@ -121,6 +121,9 @@ public class BundlePackPanel : MonoBehaviour
 
   void OnDisable()
   {
+    if (Wallet.instance != null)
+      Wallet.instance.SuspendSave(false);
+
     m_IsDisplaying = false;
     MessageCenter.PushMessage("Update Window Layering");
     MessageCenter.PushMessage("Open Quest Task Bubbles");
@@ -295,7 +298,8 @@ public class BundlePackPanel : MonoBehaviour
 
   private void ReceiptValidationComplete(Message m)
   {
-    if (m_BuyBundleAction != null)
+    // The message also follows a failed validation: only a granted bundle, now owned, is bought.
+    if (m_BuyBundleAction != null && DurableItemTracker.IsOwned(m_ItemAsset.GetPlatformPurchaseID()))
     {
       m_BuyBundleAction();
     }

@@ -30,6 +30,69 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
         }
 
+        // E9
+        [Fact]
+        public void StarterPackIsGrantedOnlyAfterAVerifiedReceipt()
+        {
+            Boot(("PurchasableItemAssetDB.json", @"{""entityList"":[""StarterPack""]}"),
+                ("StarterPack.json", @"{""m_purchaseID"":""starterpack"",""m_purchaseCategory"":""Bundle"",""m_HardCurrencyReward"":20,
+                    ""m_SoftCurrencyReward"":300,""m_EnergyReward"":5,""m_femaleClothingIDs"":[""StarShirt""]}"),
+                ("ItemDataDB.json", @"{""entityList"":[""StarShirt""]}"), ("StarShirt.json", @"{""uniqueID"":7,""softCurrencyCost"":100}"));
+            Transform offer = new GameObject("Offer").transform;
+            GameObject buyButton = new GameObject("Buy_Now_Button");
+            buyButton.transform.SetParent(offer);
+            new GameObject("Text", typeof(Text)).transform.SetParent(buyButton.transform);
+            BundlePackPanel panel = TestGame.Make<BundlePackPanel>(active: false, parent: offer);
+            TestGame.Set(panel, "m_BundleImages", new Image[0]);
+            TestGame.Set(panel, "m_BundleBannerTexts", new Text[0]);
+            MainUI ui = Hub(panel);
+            ui.starterPackAssetName = "StarterPack";
+            int gems = Wallet.instance.Gems, cash = Wallet.instance.Cash, energy = Wallet.instance.Energy;
+
+            ui.UnlockStarterPack();
+            TestGame.Frames(1);
+            panel.OnBuyPressed();
+            IAPListener.DeliverPurchase("starterpack", "first");
+            TestGame.Frames(5);
+
+            Assert.False(SaveManager.Load<bool>(MainUI.kIsStarterPackPurchasedSaveKey, "savefile"));
+            Assert.True(ui.StarterPackButtonRoot.activeSelf);
+            Assert.Equal((gems, cash, energy), (Wallet.instance.Gems, Wallet.instance.Cash, Wallet.instance.Energy));
+            Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
+            ui.StarterPackPanelOpen();
+            TestGame.Frames(1);
+            Assert.True(panel.IsDisplaying);
+            panel.OnBuyPressed();
+            IAPListener.DeliverPurchase("starterpack", "second");
+            TestGame.Frames(5);
+
+            Assert.Equal((gems + 20, cash + 300, energy + 5), (Wallet.instance.Gems, Wallet.instance.Cash, Wallet.instance.Energy));
+            Assert.False(World.instance.clothingManager.IsLocked(7));
+            Assert.True(SaveManager.Load<bool>(MainUI.kIsStarterPackPurchasedSaveKey, "savefile"));
+            Assert.False(ui.StarterPackButtonRoot.activeSelf || panel.IsDisplaying);
+            Wallet.instance.AwardEnergyTimeCredit();
+            Engine.SendToAll("OnApplicationPause", true);
+            Assert.Equal(Wallet.instance.GetTimeOfNextEnergy().Ticks, SaveManager.Load<long>("NextEnergy", "savefile"));
+        }
+
+        // The hub's main UI with the offer panel, the chest button and the closet, and the hub windows the message popup checks
+        // (the main UI's Start, which wires the rest of the hub, is not run).
+        static MainUI Hub(BundlePackPanel offer)
+        {
+            GameObject go = new GameObject("MainUI");
+            go.SetActive(false);
+            MainUI ui = go.AddComponent<MainUI>();
+            ui.enabled = false;
+            ui.starterPackPanel = offer;
+            ui.StarterPackButtonRoot = new GameObject("Chest");
+            ui.dressUpRoot = new GameObject("Closet");
+            ui.socialQuestInfoPanel = new GameObject("SocialInfo").AddComponent<SocialQuestCharacterInfoPanel>();
+            go.SetActive(true);
+            new GameObject("NewsfeedWindow", typeof(NewsfeedWindow));
+            new GameObject("VALNEBEX", typeof(VALNEBEXManager)).GetComponent<VALNEBEXManager>().enabled = false;
+            return ui;
+        }
+
         // E12
         [Fact]
         public void LuckyChancePaysEachPickOnceAndPlayingAgainCostsGems()
