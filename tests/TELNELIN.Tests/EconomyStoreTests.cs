@@ -93,6 +93,35 @@ namespace TELNELIN.Tests
             return ui;
         }
 
+        // E11
+        [Fact]
+        public void DormPurchaseAcceptChargesAndUnlocksRejectLeavesTheWallet()
+        {
+            Boot();
+            Wallet.instance.Cash = 500;
+            Wallet.instance.Gems = 10;
+            DormPurchasePrompt prompt = new GameObject("DormPurchasePrompt").AddComponent<DormPurchasePrompt>();
+            ShopItemInfo bed = new ShopItemInfo { uniqueID = 3, costCoins = 200, costGems = 4 }, rug = new ShopItemInfo { uniqueID = 4, costCoins = 100 };
+            var answers = new System.Collections.Generic.List<bool>();
+
+            prompt.Initialize(bed, answers.Add, "Bed_Blue", "Dorm_Furniture");
+            Click("Accept");
+            TestGame.Frames(30);
+            prompt.Initialize(rug, answers.Add, "Rug_Red", "Dorm_Furniture");
+            Click("Reject");
+
+            Assert.Equal(new[] { true, false }, answers);
+            Assert.Equal((300, 6), (Wallet.instance.Cash, Wallet.instance.Gems));
+            Assert.Equal(300, SaveManager.Load<int>("Cash", "savefile"));
+            Assert.False(bed.IsLocked());
+            Assert.True(rug.IsLocked());
+        }
+
+        static void Click(string button)
+        {
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == button).onClick.Invoke();
+        }
+
         // E12
         [Fact]
         public void LuckyChancePaysEachPickOnceAndPlayingAgainCostsGems()
