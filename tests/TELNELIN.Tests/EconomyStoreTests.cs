@@ -86,6 +86,7 @@ namespace TELNELIN.Tests
             ui.starterPackPanel = offer;
             ui.StarterPackButtonRoot = new GameObject("Chest");
             ui.dressUpRoot = new GameObject("Closet");
+            ui.dressUpRoot.SetActive(false);
             ui.socialQuestInfoPanel = new GameObject("SocialInfo").AddComponent<SocialQuestCharacterInfoPanel>();
             go.SetActive(true);
             new GameObject("NewsfeedWindow", typeof(NewsfeedWindow));
@@ -120,6 +121,35 @@ namespace TELNELIN.Tests
         static void Click(string button)
         {
             UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == button).onClick.Invoke();
+        }
+
+        // E16
+        [Fact]
+        public void UpdatePanelShowsAndClosesWithTheCloset()
+        {
+            Boot(("UpdatePanelsAsset.json", "{}"));
+            SaveManager.Save(MainUI.kIsUpdateMotDUnlockedKey, true, "savefile");
+            SaveManager.Save(MainUI.kUpdateTimePassedKey, TimeManager.Now.AddDays(-2), "savefile");
+            MainUI ui = Hub(TestGame.Make<BundlePackPanel>(active: false));
+            GameObject prefab = new GameObject("UpdatePanel");
+            prefab.SetActive(false);
+            prefab.AddComponent<UpdateDialogMotdPanel>();
+            AssetManager.GetObjectAsync<UpdatePanelsAsset>(UpdatePanelsAsset.AssetName, asset => TestGame.Set(asset, "m_MainUpdatePanel", prefab));
+            int closed = 0;
+            MessageCenter.AddListener("MotD_Closed", m => closed++);
+
+            ui.CheckForUpdate();
+            TestGame.Frames(2);
+
+            UpdateDialogMotdPanel panel = TestGame.Get<UpdateDialogMotdPanel>(ui, "m_UpdateMotDPanel");
+            Assert.True(panel.IsDisplaying && panel.gameObject.activeInHierarchy && ui.IsAnUpdateOrMotDPanelActive);
+            panel.OnClosetButtonPress();
+            Assert.True(ui.dressUpRoot.activeSelf);
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.Equal(0, closed);
+            MessageCenter.PushMessage("Closet_Closed");
+            Assert.Equal(1, closed);
+            Assert.False(ui.IsAnUpdateOrMotDPanelActive);
         }
 
         // E12
