@@ -96,7 +96,7 @@ public class SkeletonDataAsset : ScriptableObject {
 			Reset();
 			return;
 		}
-		if (skeletonJSON == null && skeletonBinary == null) {
+		if (skeletonJSON == null && skeletonBinary == null && _binaryFile == null) {
 			Reset();
 			return;
 		}
@@ -117,7 +117,7 @@ public class SkeletonDataAsset : ScriptableObject {
 		// Set before the thread starts, so later calls queue instead of starting a second load.
 		loading = true;
 		onLoad = callback;
-		if (skeletonBinary != null) {
+		if (skeletonBinary != null || _binaryFile != null) {
 			var thread = new System.Threading.Thread(ThreadedConversion);
 			thread.Start();
 		} else {
@@ -142,7 +142,13 @@ public class SkeletonDataAsset : ScriptableObject {
 
 	void ThreadedConversion()
 	{
-		skeletonData = skeletonBinary.Convert(true);
+		// Same source priority as ForceGetSkeletonData; the secondary animations are added before
+		// anyone is handed the data.
+		skeletonData = _binaryFile != null ? _binaryFile.Convert() : skeletonBinary.Convert(true);
+		if (_binaryFile == null)
+		{
+			skeletonBinary.LoadSecondaryAnimations(ref skeletonData);
+		}
 		
 		stateData = new AnimationStateData(skeletonData);
 		stateData.DefaultMix = defaultMix;
@@ -158,9 +164,6 @@ public class SkeletonDataAsset : ScriptableObject {
 			onLoad = null;
 		}
 		loading = false;
-		
-		// load secondary skeletons
-		skeletonBinary.LoadSecondaryAnimations(ref skeletonData);
 	}
 	
 	void ThreadedInitialization(object obj)
