@@ -1464,7 +1464,7 @@ public class DressupScreen : UIPanel
                         ItemData shirtItem = m_ClothingManager.GetItem(oldSlotItem);
                         // A leg item that also takes other slots cannot be put back into just this
                         // slot, so the slot's default is used instead.
-                        if (shirtItem == null || m_ClothingManager.GetItem(oldSlotItem).itemSlots.Count > 0)
+                        if (shirtItem == null || m_ClothingManager.GetItem(oldSlotItem).itemSlots.Count > 1)
                         {
                             oldSlotItem = FirstUnlocked(slot).name;
                         }
@@ -1495,7 +1495,7 @@ public class DressupScreen : UIPanel
             if (oldPants.CompareTo("NONE") != 0)
             {
                 // A saved bottom that now spans slots is replaced by the default for that slot.
-                if (m_ClothingManager.GetItem(oldPants).itemSlots.Count > 0)
+                if (m_ClothingManager.GetItem(oldPants).itemSlots.Count > 1)
                 {
                     oldPants = FirstUnlocked(ItemData.CustomizationSlot.Pants).name;
                 }
@@ -1504,7 +1504,7 @@ public class DressupScreen : UIPanel
             }
             else if (oldSkirt.CompareTo("NONE") != 0)
             {
-                if (m_ClothingManager.GetItem(oldSkirt).itemSlots.Count > 0)
+                if (m_ClothingManager.GetItem(oldSkirt).itemSlots.Count > 1)
                 {
                     oldSkirt = FirstUnlocked(ItemData.CustomizationSlot.Skirt).name;
                 }

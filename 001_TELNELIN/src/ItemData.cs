@@ -40,7 +40,7 @@ public class ItemData : AssetData
 
 	public int uniqueID;
 	public CustomizationSlot itemSlot;
-	// Further slots a multi-slot piece (a dress, a jumpsuit) takes up besides itemSlot.
+	// Every slot the piece takes up, itemSlot included; a multi-slot piece (a dress, a jumpsuit) lists more than one.
 	public List<CustomizationSlot> itemSlots = new List<CustomizationSlot>();
 	public List<string> clothingTextures = new List<string>();
 	public string iconTexture;

@@ -83,7 +83,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in s_objects) { g.m_destroyed = true; foreach (var c in g.m_components) c.m_destroyed = true; }
-            s_objects.Clear(); s_routines.Clear(); s_timers.Clear(); s_destroys.Clear();
+            s_objects.Clear(); s_routines.Clear(); s_timers.Clear(); s_destroys.Clear(); Resources.prefabs.Clear();
             Time.Reset();
             quitRequested = false;
             s_context.Clear();

@@ -13,6 +13,8 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] s_textExtensions = { ".txt", ".csv", ".bytes", ".json", ".xml" };
+        // Prefabs by name, as the start or a test built them (Engine.Reset clears them).
+        public static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
@@ -35,6 +37,10 @@ namespace UnityEngine
                 so.name = Path.GetFileName(path);
                 Engine.FindMethod(type, "OnEnable", 0)?.Invoke(so, null); // as the engine does once an asset is loaded
                 return so;
+            }
+            else if (type == typeof(GameObject))
+            {
+                return prefabs.TryGetValue(path, out GameObject prefab) ? prefab : null;
             }
             else if (new[] { typeof(Sprite), typeof(Texture), typeof(AudioClip), typeof(Material), typeof(Font) }.Any(t => t.IsAssignableFrom(type)))
             {

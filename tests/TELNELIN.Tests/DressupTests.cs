@@ -5,13 +5,145 @@ using System.Threading;
 using Spine;
 using TELNELIN.Server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace TELNELIN.Tests
 {
     // The closet, the first-run gender choice, characters placed in rooms and the skeletons they are drawn with.
-    public class DressupTests
+    public class DressupTests : IDisposable
     {
+        ServerStandIn server;
+
+        public void Dispose() { server?.Stop(); }
+
+        static readonly int Slots = Enum.GetNames(typeof(ItemData.CustomizationSlot)).Length;
+
+        // The boot scene on the shipped data plus a wardrobe: items (name, slot, further slots, coins), the default
+        // outfits, one hair colour set and the players' character data; then the players' prefab, as the engine has it.
+        void StartGame(bool restart = false)
+        {
+            if (!restart)
+            {
+                TestGame.Reset(TestGame.NewFolder("data"));
+                foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
+                var items = new[] { ("Tee", "Shirt", "", 0), ("Blouse", "Shirt", "", 0), ("Jeans", "Pants", "", 0), ("Cargo", "Pants", "", 0), ("Overalls", "Pants", ",\"Shirt\"", 100) };
+                TestGame.Write("ItemDataDB.json", "{\"entityList\":[" + string.Join(",", items.Select(i => "\"" + i.Item1 + "\"")) + "]}");
+                for (int i = 0; i < items.Length; i++)
+                    TestGame.Write(items[i].Item1 + ".json", $"{{\"uniqueID\":{i + 1},\"itemSlot\":\"{items[i].Item2}\",\"itemSlots\":[\"{items[i].Item2}\"{items[i].Item3}],\"softCurrencyCost\":{items[i].Item4}}}");
+                TestGame.Write("ItemColorSetDB.json", "{\"entityList\":[\"HairColors\"]}");
+                TestGame.Write("HairColors.json", "{\"tintType\":\"Hair\",\"Colors\":[{\"PurchaseInfo\":{\"uniqueID\":1},\"Tint\":{\"r\":1,\"g\":0,\"b\":0,\"a\":1}}]}");
+                foreach (string gender in new[] { "Female", "Male" })
+                {
+                    string[] ids = Enumerable.Repeat("\"NONE\"", Slots).ToArray();
+                    ids[(int)ItemData.CustomizationSlot.Shirt] = "\"Tee\"";
+                    ids[(int)ItemData.CustomizationSlot.Pants] = "\"Jeans\"";
+                    TestGame.Write("Default_" + gender + ".json", $"{{\"isMale\":{(gender == "Male" ? "true" : "false")},\"clothingIDs\":[{string.Join(",", ids)}],\"clothingColors\":[{{}},{{}},{{}},{{}},{{}}]}}");
+                    TestGame.Write("Player_" + gender + ".json", $"{{\"genericCharacter\":true,\"outfit\":\"Default_{gender}\",\"prefab\":\"Player\"}}");
+                }
+            }
+            server = TestGame.Boot(data: Engine.resourcesPath, restart: restart);
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var player = new GameObject("Player");
+            player.transform.SetParent(prefabs.transform);
+            foreach (Type part in new[] { typeof(CharacterObject), typeof(CharacterComposite), typeof(CharacterAnimator) }) player.AddComponent(part);
+            player.GetComponent<CharacterComposite>().blitMat = new Material();
+            Resources.prefabs["Player"] = player;
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+        }
+
+        // The main UI holding the closet as the scene has them: the closet's paper doll spawns the player, its tabs,
+        // item tiles, colour selectors and buy panel are the prefabs' parts.
+        static DressupScreen Closet()
+        {
+            var uiObject = new GameObject("MainUI");
+            uiObject.SetActive(false);
+            MainUI ui = uiObject.AddComponent<MainUI>();
+            ui.enabled = false; // its Start wires the HUD and camera, which the closet does not use
+            ui.starterPackPanel = TestGame.Make<BundlePackPanel>(active: false, parent: ui.transform);
+            ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(active: false, parent: ui.transform);
+            ui.taskWindowRoot = TestGame.Make<VALNEBEX>(active: false, parent: ui.transform).gameObject;
+            ui.walletMenuRoot = new GameObject("Wallet Menu");
+            DressupScreen closet = TestGame.Make<DressupScreen>(active: false, parent: ui.transform);
+            ui.dressUpRoot = closet.gameObject;
+            uiObject.SetActive(true);
+            var prefabs = new GameObject("Closet Prefabs");
+            prefabs.SetActive(false);
+            CharacterSpawn spawn = TestGame.Make<CharacterSpawn>("Paperdoll Spawner", parent: closet.paperdoll.transform);
+            spawn.playerSpawn = true;
+            foreach (GameObject banner in new[] { closet.SpiritBanner, closet.SocialBanner }) banner.AddComponent<Text>();
+            foreach (TickingCurrencyBox box in new[] { closet.GemsCurrencyBox, closet.CoinsCurrencyBox }) { box.gameObject.AddComponent<Text>(); box.gameObject.AddComponent<AudioSource>(); }
+            closet.m_Tabs = Enumerable.Range(0, 6).Select(i => TestGame.Make<DressupTab>(parent: closet.transform)).ToArray();
+            ShopGridItem tile = TestGame.Make<ShopGridItem>(parent: prefabs.transform);
+            tile.gameObject.AddComponent<Button>();
+            TestGame.Set(closet.m_Grid, "m_GridItemPrefab", tile.gameObject);
+            ColorSelector selector = TestGame.Make<ColorSelector>(parent: prefabs.transform);
+            selector.SelectorButton.AddComponent<Toggle>().isOn = true; // its swatches shown
+            closet.colorSelectorPrefab = selector.gameObject;
+            ColorSelectorSwatch swatch = TestGame.Make<ColorSelectorSwatch>(parent: prefabs.transform);
+            swatch.gameObject.AddComponent<Toggle>();
+            swatch.gameObject.AddComponent<Image>();
+            closet.colorItemPrefab = swatch.gameObject;
+            closet.buyItemPrefab = TestGame.Make<BuyItemPanel>(parent: closet.transform).gameObject;
+            closet.CloseButton.AddComponent<Button>().onClick.AddListener(closet.OnClose);
+            new GameObject("Newsfeed", typeof(NewsfeedManager));
+            TestGame.Make<NewsfeedWindow>();
+            new GameObject("VALNEBEX", typeof(VALNEBEXManager));
+            return closet;
+        }
+
+        static CharacterComposite Open(DressupScreen closet)
+        {
+            MainUI.instance.ShowDressupScreen(null);
+            TestGame.RunUntil(() => TestGame.Get<bool>(closet, "m_IsReady"));
+            return TestGame.Get<CharacterComposite>(closet, "m_Character");
+        }
+
+        static void Click(DressupScreen closet, DressupTab.TabType tab, string item)
+        {
+            closet.SelectTabExternal((int)tab); // as the tab's toggle does
+            TestGame.Frames(1);
+            closet.m_Grid.GetComponentsInChildren<ShopGridItem>().First(t => t.itemData.name == item).GetComponent<Button>().onClick.Invoke();
+        }
+
+        [Fact]
+        public void WardrobeTriesOnColoursAndSavesTheOutfit()
+        {
+            StartGame();
+            var dressUp = new System.Collections.Generic.List<string>();
+            MessageCenter.AddListener(elveNex.QuestMessage.kMessageName, m => { if (m.GetParameter<string>("Key") == "Dress Up") dressUp.Add(m.GetParameter<string>("Value")); });
+            DressupScreen closet = Closet();
+            CharacterComposite player = Open(closet);
+
+            Click(closet, DressupTab.TabType.Shirts, "Blouse");
+            Click(closet, DressupTab.TabType.Bottoms, "Cargo");
+            Assert.Equal("Blouse", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Shirt));
+            Assert.Contains("Blouse", dressUp);
+            closet.SelectTabExternal((int)DressupTab.TabType.Hair);
+            closet.colorItemRoot.GetComponentsInChildren<Toggle>().First(t => t.GetComponent<ColorSelectorSwatch>()).isOn = true;
+            closet.CloseButton.GetComponent<Button>().onClick.Invoke();
+
+            Assert.False(closet.gameObject.activeSelf);
+            Assert.Equal("Blouse", SaveManager.Load<string>("Clothing_Player_Female_" + (int)ItemData.CustomizationSlot.Shirt, "savefile"));
+            Assert.Equal(0f, SaveManager.Load<float>("Clothing_Player_Female_" + (int)CustomizationTexture.TintType.Hair + "_TintColor_g", "savefile"));
+            Assert.True(SaveManager.HasData(ClothingManager.kSaveKey, "savefile"));
+
+            server.Stop();
+            StartGame(restart: true);
+            closet = Closet();
+            player = Open(closet);
+            Assert.Equal("Cargo", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants));
+            Assert.Equal(Color.red, player.outfitData.GetColorInSlot(CustomizationTexture.TintType.Hair).Tint);
+
+            Click(closet, DressupTab.TabType.Bottoms, "Overalls");
+            closet.CloseButton.GetComponent<Button>().onClick.Invoke();
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Reject").onClick.Invoke(); // the buy panel's "take off"
+
+            Assert.Equal("Cargo", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants));
+            Assert.False(closet.gameObject.activeSelf);
+        }
+
         [Fact]
         public void SkeletonDataComesFromTheBinaryFileOrWithItsSecondaryAnimations()
         {
