@@ -94,6 +94,85 @@ namespace TELNELIN.Tests
             return ui;
         }
 
+        // E10
+        [Fact]
+        public void ClosetBuysAnItemForCashAndAColourForGemsAndPromptsWhenShort()
+        {
+            string[] outfit = Enumerable.Repeat("\"NONE\"", Enum.GetNames(typeof(ItemData.CustomizationSlot)).Length).ToArray();
+            outfit[(int)ItemData.CustomizationSlot.Shirt] = "\"Tee\"";
+            outfit[(int)ItemData.CustomizationSlot.Pants] = "\"Jeans\"";
+            Boot(("StringTable.csv", "Key,English\n$purchase_coins,You need more coins\n"),
+                ("ItemDataDB.json", @"{""entityList"":[""Tee"",""Jeans"",""Star"",""Gold""]}"),
+                ("Jeans.json", @"{""uniqueID"":4,""itemSlot"":""Pants"",""itemSlots"":[""Pants""]}"),
+                ("Tee.json", @"{""uniqueID"":1,""itemSlot"":""Shirt"",""itemSlots"":[""Shirt""]}"),
+                ("Star.json", @"{""uniqueID"":2,""itemSlot"":""Shirt"",""itemSlots"":[""Shirt""],""softCurrencyCost"":100}"),
+                ("Gold.json", @"{""uniqueID"":3,""itemSlot"":""Shirt"",""itemSlots"":[""Shirt""],""softCurrencyCost"":200}"),
+                ("ItemColorSetDB.json", @"{""entityList"":[""HairColors""]}"),
+                ("HairColors.json", @"{""tintType"":""Hair"",""Colors"":[{""PurchaseInfo"":{""uniqueID"":2,""costGems"":5},""Tint"":{""b"":1,""a"":1}}]}"),
+                ("Default_Female.json", @"{""clothingIDs"":[" + string.Join(",", outfit) + @"],""clothingColors"":[{},{},{},{},{}]}"),
+                ("Player_Female.json", @"{""genericCharacter"":true,""outfit"":""Default_Female"",""prefab"":""Player""}"));
+            DressupScreen closet = Closet();
+            Wallet.instance.Cash = 150;
+            Wallet.instance.Gems = 8;
+
+            closet.SelectTabExternal((int)DressupTab.TabType.Shirts);
+            TestGame.Frames(1);
+            Tile(closet, "Star").onClick.Invoke();
+            TestGame.Frames(5);
+            Tile(closet, "Star").onClick.Invoke();
+            Click("Utility");
+            closet.SelectTabExternal((int)DressupTab.TabType.Hair);
+            closet.colorItemRoot.GetComponentsInChildren<Toggle>().First(t => t.GetComponent<ColorSelectorSwatch>()).isOn = true;
+            Click("Utility");
+
+            Assert.Equal((50, 3), (Wallet.instance.Cash, Wallet.instance.Gems));
+            Assert.False(World.instance.clothingManager.IsLocked(2));
+            Assert.False(World.instance.clothingManager.IsColorLocked(2));
+            closet.SelectTabExternal((int)DressupTab.TabType.Shirts);
+            TestGame.Frames(1);
+            Tile(closet, "Gold").onClick.Invoke();
+            TestGame.Frames(5);
+            Tile(closet, "Gold").onClick.Invoke();
+            Assert.Equal("You need more coins", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.True(World.instance.clothingManager.IsLocked(3));
+        }
+
+        // The closet as the scene holds it, opened: the paper doll spawns the player's prefab; its tabs, item tiles, colour
+        // selectors and buy panel are the prefabs' parts.
+        static DressupScreen Closet()
+        {
+            DressupScreen closet = TestGame.Make<DressupScreen>(active: false);
+            TestGame.Make<CharacterSpawn>(parent: closet.paperdoll.transform).playerSpawn = true;
+            foreach (GameObject banner in new[] { closet.SpiritBanner, closet.SocialBanner }) banner.AddComponent<Text>();
+            foreach (TickingCurrencyBox box in new[] { closet.GemsCurrencyBox, closet.CoinsCurrencyBox }) box.gameObject.AddComponent<Text>();
+            closet.m_Tabs = Enumerable.Range(0, 6).Select(i => TestGame.Make<DressupTab>(parent: closet.transform)).ToArray();
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            GameObject player = new GameObject("Player");
+            player.transform.SetParent(prefabs.transform);
+            foreach (Type part in new[] { typeof(CharacterObject), typeof(CharacterComposite), typeof(CharacterAnimator) }) player.AddComponent(part);
+            player.GetComponent<CharacterComposite>().blitMat = new Material();
+            Resources.prefabs["Player"] = player;
+            TestGame.Set(closet.m_Grid, "m_GridItemPrefab", TestGame.Make<ShopGridItem>(parent: prefabs.transform).gameObject);
+            TestGame.Get<GameObject>(closet.m_Grid, "m_GridItemPrefab").AddComponent<Button>();
+            ColorSelector selector = TestGame.Make<ColorSelector>(parent: prefabs.transform);
+            selector.SelectorButton.AddComponent<Toggle>().isOn = true;
+            closet.colorSelectorPrefab = selector.gameObject;
+            closet.colorItemPrefab = TestGame.Make<ColorSelectorSwatch>(parent: prefabs.transform).gameObject;
+            closet.colorItemPrefab.AddComponent<Toggle>();
+            closet.colorItemPrefab.AddComponent<Image>();
+            closet.buyItemPrefab = TestGame.Make<BuyItemPanel>(parent: closet.transform).gameObject;
+            new GameObject("Newsfeed", typeof(NewsfeedManager));
+            closet.gameObject.SetActive(true);
+            TestGame.RunUntil(() => TestGame.Get<bool>(closet, "m_IsReady"));
+            return closet;
+        }
+
+        static Button Tile(DressupScreen closet, string item)
+        {
+            return closet.m_Grid.GetComponentsInChildren<ShopGridItem>().First(t => t.itemData.name == item).GetComponent<Button>();
+        }
+
         // E11
         [Fact]
         public void DormPurchaseAcceptChargesAndUnlocksRejectLeavesTheWallet()
@@ -127,14 +206,14 @@ namespace TELNELIN.Tests
         [Fact]
         public void UpdatePanelShowsAndClosesWithTheCloset()
         {
-            Boot(("UpdatePanelsAsset.json", "{}"));
+            Boot(("UpdatePanelsAsset.json", @"{""m_MainUpdatePanel"":""UpdatePanel""}"));
             SaveManager.Save(MainUI.kIsUpdateMotDUnlockedKey, true, "savefile");
             SaveManager.Save(MainUI.kUpdateTimePassedKey, TimeManager.Now.AddDays(-2), "savefile");
             MainUI ui = Hub(TestGame.Make<BundlePackPanel>(active: false));
             GameObject prefab = new GameObject("UpdatePanel");
             prefab.SetActive(false);
             prefab.AddComponent<UpdateDialogMotdPanel>();
-            AssetManager.GetObjectAsync<UpdatePanelsAsset>(UpdatePanelsAsset.AssetName, asset => TestGame.Set(asset, "m_MainUpdatePanel", prefab));
+            Resources.prefabs["UpdatePanel"] = prefab;
             int closed = 0;
             MessageCenter.AddListener("MotD_Closed", m => closed++);
 
