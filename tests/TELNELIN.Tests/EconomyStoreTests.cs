@@ -329,24 +329,36 @@ namespace TELNELIN.Tests
             Assert.Null(triggers.FindTrigger("timed"));
         }
 
-        // E15
+        // E15, on a device clock far from UTC
         [Fact]
         public void TimeManagerKeepsServerTimeTimersAndPlayedDays()
         {
-            Boot();
-            Assert.Contains("GET /api/serverinfo/self/", server.requests);
-            Assert.InRange((TimeManager.Now - DateTime.Now).Duration().TotalSeconds, 0, 5);
-            int fired = 0;
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            SetZone("Pacific/Kiritimati");
+            try
+            {
+                Boot();
+                Assert.Contains("GET /api/serverinfo/self/", server.requests);
+                Assert.InRange((TimeManager.Now - DateTime.Now).Duration().TotalSeconds, 0, 5);
+                int fired = 0;
 
-            TimeManager.SetTimer(1f, () => fired++);
-            TestGame.Frames(3);
+                TimeManager.SetTimer(1f, () => fired++);
+                TestGame.Frames(3);
 
-            Assert.Equal(0, fired);
-            TestGame.RunUntil(() => fired > 0);
-            TestGame.Frames(3);
-            Assert.Equal(1, fired);
-            Assert.Equal(1, TimeManager.instance.NumberOfDaysPlayedInLastThirtyDays);
-            Assert.Contains(DateTime.Now.Date, SaveManager.Load<Queue>("DaysPlayed", "savefile").Cast<DateTime>());
+                Assert.Equal(0, fired);
+                TestGame.RunUntil(() => fired > 0);
+                TestGame.Frames(3);
+                Assert.Equal(1, fired);
+                Assert.Equal(1, TimeManager.instance.NumberOfDaysPlayedInLastThirtyDays);
+                Assert.Contains(DateTime.Now.Date, SaveManager.Load<Queue>("DaysPlayed", "savefile").Cast<DateTime>());
+            }
+            finally { SetZone(zone); }
+        }
+
+        static void SetZone(string zone)
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
         }
     }
 }
