@@ -1657,12 +1657,12 @@ public class DressupScreen : UIPanel
             return;
         }
 
-        // Compositing stays suppressed while one character is swapped for the other and is
-        // released again after the respawn requests below.
-        CharacterComposite.SuppressActualComposite = true;
 		TitleScreen.Gender genderToSet = (TitleScreen.Gender)newGender;
 		
 		if (genderToSet == m_Gender) return;
+        // Compositing stays suppressed while one character is swapped for the other and is
+        // released again after the respawn requests below.
+        CharacterComposite.SuppressActualComposite = true;
 		if (m_Gender != (TitleScreen.Gender)(-1))
 		{
 			m_Characters[(int)m_Gender].gameObject.SetActive(false);

@@ -27,16 +27,19 @@ namespace TELNELIN.Tests
             {
                 TestGame.Reset(TestGame.NewFolder("data"));
                 foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
-                var items = new[] { ("Tee", "Shirt", "", 0), ("Blouse", "Shirt", "", 0), ("Jeans", "Pants", "", 0), ("Cargo", "Pants", "", 0), ("Overalls", "Pants", ",\"Shirt\"", 100) };
+                string[] shirt = { "Shirt" }, pants = { "Pants" };
+                var items = new[] { ("Tee", shirt, ""), ("Blouse", shirt, ""), ("Jeans", pants, ""), ("Cargo", pants, ""),
+                    ("Overalls", new[] { "Pants", "Shirt" }, ",\"softCurrencyCost\":100"), ("Polo", shirt, ",\"maleItem\":true") };
                 TestGame.Write("ItemDataDB.json", "{\"entityList\":[" + string.Join(",", items.Select(i => "\"" + i.Item1 + "\"")) + "]}");
                 for (int i = 0; i < items.Length; i++)
-                    TestGame.Write(items[i].Item1 + ".json", $"{{\"uniqueID\":{i + 1},\"itemSlot\":\"{items[i].Item2}\",\"itemSlots\":[\"{items[i].Item2}\"{items[i].Item3}],\"softCurrencyCost\":{items[i].Item4}}}");
+                    TestGame.Write(items[i].Item1 + ".json", $"{{\"uniqueID\":{i + 1},\"itemSlot\":\"{items[i].Item2[0]}\",\"itemSlots\":[\"{string.Join("\",\"", items[i].Item2)}\"]{items[i].Item3}}}");
+                TestGame.Write("RoomManifest.json", "{\"roomData\":[{\"roomID\":\"TitleScreen\",\"spawnPoints\":[]},{\"roomID\":\"Quad\",\"spawnPoints\":[\"Quad_Bench\",\"Quad_Stage\"]}]}");
                 TestGame.Write("ItemColorSetDB.json", "{\"entityList\":[\"HairColors\"]}");
                 TestGame.Write("HairColors.json", "{\"tintType\":\"Hair\",\"Colors\":[{\"PurchaseInfo\":{\"uniqueID\":1},\"Tint\":{\"r\":1,\"g\":0,\"b\":0,\"a\":1}}]}");
                 foreach (string gender in new[] { "Female", "Male" })
                 {
                     string[] ids = Enumerable.Repeat("\"NONE\"", Slots).ToArray();
-                    ids[(int)ItemData.CustomizationSlot.Shirt] = "\"Tee\"";
+                    ids[(int)ItemData.CustomizationSlot.Shirt] = gender == "Male" ? "\"Polo\"" : "\"Tee\"";
                     ids[(int)ItemData.CustomizationSlot.Pants] = "\"Jeans\"";
                     TestGame.Write("Default_" + gender + ".json", $"{{\"isMale\":{(gender == "Male" ? "true" : "false")},\"clothingIDs\":[{string.Join(",", ids)}],\"clothingColors\":[{{}},{{}},{{}},{{}},{{}}]}}");
                     TestGame.Write("Player_" + gender + ".json", $"{{\"genericCharacter\":true,\"outfit\":\"Default_{gender}\",\"prefab\":\"Player\"}}");
@@ -51,6 +54,19 @@ namespace TELNELIN.Tests
             player.GetComponent<CharacterComposite>().blitMat = new Material();
             Resources.prefabs["Player"] = player;
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+        }
+
+        // A room the data names, as its prefab: the player's spawn point and the given quest spawn points.
+        static void Room(string name, params string[] spawnIDs)
+        {
+            TestGame.Write(name + ".json", "{\"prefab\":\"" + name + "\"}");
+            var prefabs = new GameObject("Room Prefabs");
+            prefabs.SetActive(false);
+            var room = new GameObject(name, typeof(Room));
+            room.transform.SetParent(prefabs.transform);
+            TestGame.Make<CharacterSpawn>("Player Spawn", parent: room.transform).playerSpawn = true;
+            foreach (string id in spawnIDs) TestGame.Make<CharacterSpawn>(id, parent: room.transform).m_spawnID = id;
+            Resources.prefabs[name] = room;
         }
 
         // The main UI holding the closet as the scene has them: the closet's paper doll spawns the player, its tabs,
@@ -100,6 +116,13 @@ namespace TELNELIN.Tests
             return TestGame.Get<CharacterComposite>(closet, "m_Character");
         }
 
+        // A tap delivered inside a frame, as the engine's event system does (what it destroys goes at that frame's end).
+        static void Tap(Action tap)
+        {
+            SynchronizationContext.Current.Post(_ => tap(), null);
+            TestGame.Frames(1);
+        }
+
         static void Click(DressupScreen closet, DressupTab.TabType tab, string item)
         {
             closet.SelectTabExternal((int)tab); // as the tab's toggle does
@@ -142,6 +165,44 @@ namespace TELNELIN.Tests
 
             Assert.Equal("Cargo", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants));
             Assert.False(closet.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FirstRunMaleChoiceSavesItsOutfitAndEntersTheFirstRoomCompositing()
+        {
+            StartGame();
+            Room("Quad");
+            DressupScreen closet = Closet();
+            MainUI.instance.gameObject.AddComponent<Canvas>();
+            new GameObject("Camera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().enabled = false; // only its lock is used here
+            var titleObject = new GameObject("Title");
+            titleObject.SetActive(false);
+            TitleScreen title = titleObject.AddComponent<TitleScreen>();
+            title.nextScene = "Quad";
+            NamingPanel naming = TestGame.Make<NamingPanel>(active: false);
+            naming.inputField.AddComponent<InputField>();
+            naming.gameObject.AddComponent<LanguageFilter>();
+            naming.confirmButton.AddComponent<Button>().onClick.AddListener(naming.Confirm);
+            foreach (var (field, part) in new[] { ("namingPanel", naming.gameObject), ("facebookButton", new GameObject("Facebook")), ("uiCanvas", new GameObject("Canvas")) })
+                TestGame.Set(title, field, part);
+            title.gameObject.SetActive(true);
+            TestGame.Frames(1);
+
+            title.OnTap();
+            TestGame.RunUntil(() => TestGame.Get<bool>(closet, "m_IsReady"));
+            Tap(() => closet.OnSetGender((int)TitleScreen.Gender.Male)); // the male button
+            TestGame.RunUntil(() => TestGame.Get<CharacterComposite>(closet, "m_Character") != null);
+            Tap(() => closet.OnSetGender((int)TitleScreen.Gender.Male)); // and again
+            closet.CloseButton.GetComponent<Button>().onClick.Invoke();
+            naming.confirmButton.GetComponent<Button>().onClick.Invoke();
+            TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Quad");
+
+            Assert.True(TELNELINGateway.instance.IsPlayerMale());
+            Assert.Equal("Polo", SaveManager.Load<string>("Clothing_Player_Male_" + (int)ItemData.CustomizationSlot.Shirt, "savefile"));
+            Assert.Equal("Polo", World.instance.clothingManager.GetDefaultItem(ItemData.CustomizationSlot.Shirt));
+            CharacterComposite player = World.instance.currentRoom.GetComponentInChildren<CharacterComposite>();
+            Assert.Equal("Player_Male", player.charID);
+            Assert.False(CharacterComposite.ActualCompositeInProgress);
         }
 
         [Fact]
