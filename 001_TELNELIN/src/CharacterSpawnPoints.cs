@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Which character stands at which spawn point, as quests place them. A character stands at one
 /// spot at a time. Delayed changes wait until PushCharacterQueues, which runs after quests load
-/// and whenever the player changes rooms, so nobody pops in or out in view.
+/// and whenever the player changes rooms, so nobody pops in or out in view. The placements are
+/// kept in the save: a resumed quest runs again only its current task, not the results before it.
 /// </summary>
 public static class CharacterSpawnPoints
 {
@@ -22,13 +23,44 @@ public static class CharacterSpawnPoints
         public bool enable;
     }
 
-    private static Dictionary<string, Placement> s_spawns = new Dictionary<string, Placement>(StringComparer.InvariantCultureIgnoreCase);
+    private const string kSaveKey = "Character Spawn Points";
+
+    private static Dictionary<string, Placement> s_spawns = null; // read from the save on first use
     private static List<Change> s_queue = new List<Change>();
+
+    private static Dictionary<string, Placement> Spawns
+    {
+        get
+        {
+            if (s_spawns == null)
+            {
+                s_spawns = new Dictionary<string, Placement>(StringComparer.InvariantCultureIgnoreCase);
+                foreach (KeyValuePair<string, string[]> saved in SaveManager.LoadOrGetDefault(kSaveKey, new Dictionary<string, string[]>(), elveNex.GameQuestManager.kQuestSaveFile))
+                {
+                    Placement placement = new Placement();
+                    placement.characterID = saved.Value[0];
+                    placement.questID = saved.Value[1];
+                    s_spawns[saved.Key] = placement;
+                }
+            }
+            return s_spawns;
+        }
+    }
+
+    private static void Save()
+    {
+        Dictionary<string, string[]> saved = new Dictionary<string, string[]>();
+        foreach (KeyValuePair<string, Placement> spawn in Spawns)
+        {
+            saved[spawn.Key] = new string[] { spawn.Value.characterID, spawn.Value.questID };
+        }
+        SaveManager.Save(kSaveKey, saved, elveNex.GameQuestManager.kQuestSaveFile);
+    }
 
     public static string GetCharacter(string spawnID)
     {
         Placement placement;
-        return s_spawns.TryGetValue(spawnID, out placement) ? placement.characterID : null;
+        return Spawns.TryGetValue(spawnID, out placement) ? placement.characterID : null;
     }
 
     /// <summary>
@@ -37,7 +69,7 @@ public static class CharacterSpawnPoints
     public static string[] GetQuests(string spawnID)
     {
         Placement placement;
-        if (s_spawns.TryGetValue(spawnID, out placement) && !string.IsNullOrEmpty(placement.questID))
+        if (Spawns.TryGetValue(spawnID, out placement) && !string.IsNullOrEmpty(placement.questID))
         {
             return new string[] { placement.questID };
         }
@@ -66,8 +98,9 @@ public static class CharacterSpawnPoints
 
     public static void Reset()
     {
-        s_spawns.Clear();
+        Spawns.Clear();
         s_queue.Clear();
+        Save();
     }
 
     private static void Apply(string characterID, string position, string questID, bool enable, bool delayed)
@@ -86,12 +119,12 @@ public static class CharacterSpawnPoints
         if (enable)
         {
             // Leave the spot the character stood at before.
-            foreach (KeyValuePair<string, Placement> spawn in new List<KeyValuePair<string, Placement>>(s_spawns))
+            foreach (KeyValuePair<string, Placement> spawn in new List<KeyValuePair<string, Placement>>(Spawns))
             {
                 if (string.Equals(spawn.Value.characterID, characterID, StringComparison.InvariantCultureIgnoreCase) &&
                     !string.Equals(spawn.Key, position, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    s_spawns.Remove(spawn.Key);
+                    Spawns.Remove(spawn.Key);
                     NotifyChanged(spawn.Key);
                 }
             }
@@ -99,12 +132,14 @@ public static class CharacterSpawnPoints
             Placement placement = new Placement();
             placement.characterID = characterID;
             placement.questID = questID;
-            s_spawns[position] = placement;
+            Spawns[position] = placement;
+            Save();
             NotifyChanged(position);
         }
         else if (string.Equals(GetCharacter(position), characterID, StringComparison.InvariantCultureIgnoreCase))
         {
-            s_spawns.Remove(position);
+            Spawns.Remove(position);
+            Save();
             NotifyChanged(position);
         }
     }

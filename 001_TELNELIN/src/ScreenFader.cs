@@ -4,7 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A full-screen overlay that fades to a colour; the callback runs when the fade is done.
+/// A full-screen overlay. FadeScreen is given the colour the fade starts from and the overlay goes to
+/// that colour at the opposite opacity: given clear the screen darkens, given black it clears again.
+/// The callback runs when the fade is done.
 /// </summary>
 public class ScreenFader : MonoBehaviour
 {
@@ -28,6 +30,7 @@ public class ScreenFader : MonoBehaviour
 
     private IEnumerator Fade(Color target, float time, Action onFaded)
     {
+        target.a = 1f - target.a;
         Color start = m_overlay.color;
         for (float t = 0f; t < time; t += Time.deltaTime)
         {

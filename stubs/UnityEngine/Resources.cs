@@ -1,4 +1,5 @@
-// Stand-in for the game engine's Resources: loads text assets and JSON-filled ScriptableObjects from Engine.resourcesPath.
+// Stand-in for the game engine's Resources: loads text assets and JSON-filled ScriptableObjects from Engine.resourcesPath,
+// and the prefabs the start or a test built, by name.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -21,7 +21,7 @@ namespace TELNELIN.Tests
 
         // The boot scene on the shipped data plus a wardrobe: items (name, slot, further slots, coins), the default
         // outfits, one hair colour set and the players' character data; then the players' prefab, as the engine has it.
-        void StartGame(bool restart = false)
+        void StartGame(bool restart = false, string firstRoom = null)
         {
             if (!restart)
             {
@@ -48,11 +48,19 @@ namespace TELNELIN.Tests
             server = TestGame.Boot(data: Engine.resourcesPath, restart: restart);
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            var player = new GameObject("Player");
-            player.transform.SetParent(prefabs.transform);
-            foreach (Type part in new[] { typeof(CharacterObject), typeof(CharacterComposite), typeof(CharacterAnimator) }) player.AddComponent(part);
-            player.GetComponent<CharacterComposite>().blitMat = new Material();
-            Resources.prefabs["Player"] = player;
+            foreach (string name in new[] { "Player", "NPC" })
+            {
+                var character = new GameObject(name);
+                character.transform.SetParent(prefabs.transform);
+                foreach (Type part in new[] { typeof(CharacterObject), typeof(CharacterComposite), typeof(CharacterAnimator), typeof(CharacterBase) }) character.AddComponent(part);
+                character.GetComponent<CharacterComposite>().blitMat = new Material();
+                CharacterBase behaviour = character.GetComponent<CharacterBase>();
+                behaviour.characterID = string.Empty; // as the engine keeps serialized fields: empty, not null
+                behaviour.m_prePackagedCharacterConversations = new ConversationElement[0];
+                Resources.prefabs[name] = character;
+            }
+            Room("Quad", "Quad_Bench", "Quad_Stage");
+            World.instance.firstRoom = firstRoom ?? World.instance.firstRoom;
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
         }
 
@@ -171,7 +179,6 @@ namespace TELNELIN.Tests
         public void FirstRunMaleChoiceSavesItsOutfitAndEntersTheFirstRoomCompositing()
         {
             StartGame();
-            Room("Quad");
             DressupScreen closet = Closet();
             MainUI.instance.gameObject.AddComponent<Canvas>();
             new GameObject("Camera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().enabled = false; // only its lock is used here
@@ -203,6 +210,39 @@ namespace TELNELIN.Tests
             CharacterComposite player = World.instance.currentRoom.GetComponentInChildren<CharacterComposite>();
             Assert.Equal("Player_Male", player.charID);
             Assert.False(CharacterComposite.ActualCompositeInProgress);
+        }
+
+        [Fact]
+        public void NpcPlacedByQuestsStandsAtItsSpotInItsOutfitAndMovesUnderAClearingFade()
+        {
+            StartGame();
+            TestGame.Write("MAL.json", "{\"genericCharacter\":true,\"outfit\":\"MAL_Outfit\",\"prefab\":\"NPC\"}");
+            TestGame.Write("MAL_Outfit.json", "{\"clothingIDs\":[" + string.Join(",", Enumerable.Range(0, Slots).Select(i => i == (int)ItemData.CustomizationSlot.Shirt ? "\"Blouse\"" : "\"NONE\"")) + "],\"clothingColors\":[{},{},{},{},{}]}");
+            Place("MAL", "Quad_Bench");
+            server.Stop();
+
+            StartGame(restart: true, firstRoom: "Quad");
+            TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom?.name == "Quad");
+            CharacterSpawn bench = World.instance.currentRoom.transform.Find("Quad_Bench").GetComponent<CharacterSpawn>();
+            CharacterSpawn stage = World.instance.currentRoom.transform.Find("Quad_Stage").GetComponent<CharacterSpawn>();
+            Assert.Equal("MAL", bench.spawnedNPC);
+            Assert.Equal("Blouse", bench.spawnedCharacter.GetComponent<CharacterComposite>().outfitData.GetItemInSlot(ItemData.CustomizationSlot.Shirt));
+
+            Place("MAL", "Quad_Stage");
+            TestGame.RunUntil(() => stage.spawnedNPC == "MAL");
+            TestGame.Frames(100);
+
+            Assert.Null(bench.spawnedCharacter);
+            Assert.Equal("Blouse", stage.spawnedCharacter.GetComponent<CharacterComposite>().outfitData.GetItemInSlot(ItemData.CustomizationSlot.Shirt));
+            Assert.Single(World.instance.currentRoom.GetComponentsInChildren<CharacterBase>(), c => c.characterID == "MAL");
+            Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<ScreenFader>().GetComponent<Image>().color.a);
+        }
+
+        // A quest task's results placing a character, as the quest fires them.
+        static void Place(string character, string spawnID)
+        {
+            new Result("Quest00010", "Enable Character", character).FireResult();
+            new Result("Quest00010", "Set NPC Position", spawnID).FireResult();
         }
 
         [Fact]
