@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Spine;
 using TELNELIN.Server;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,8 +18,8 @@ namespace TELNELIN.Tests
 
         static readonly int Slots = Enum.GetNames(typeof(ItemData.CustomizationSlot)).Length;
 
-        // The boot scene on the shipped data plus a wardrobe: items (name, slot, further slots, coins), the default
-        // outfits, one hair colour set and the players' character data; then the players' prefab, as the engine has it.
+        // The boot scene on the shipped data plus a wardrobe: items (name, slots, further fields), the default outfits, one
+        // hair colour set, the players' character data and a room; then the character and room prefabs, as the engine has them.
         void StartGame(bool restart = false, string firstRoom = null)
         {
             if (!restart)
@@ -94,8 +93,7 @@ namespace TELNELIN.Tests
             uiObject.SetActive(true);
             var prefabs = new GameObject("Closet Prefabs");
             prefabs.SetActive(false);
-            CharacterSpawn spawn = TestGame.Make<CharacterSpawn>("Paperdoll Spawner", parent: closet.paperdoll.transform);
-            spawn.playerSpawn = true;
+            TestGame.Make<CharacterSpawn>("Paperdoll Spawner", parent: closet.paperdoll.transform).playerSpawn = true;
             foreach (GameObject banner in new[] { closet.SpiritBanner, closet.SocialBanner }) banner.AddComponent<Text>();
             foreach (TickingCurrencyBox box in new[] { closet.GemsCurrencyBox, closet.CoinsCurrencyBox }) { box.gameObject.AddComponent<Text>(); box.gameObject.AddComponent<AudioSource>(); }
             closet.m_Tabs = Enumerable.Range(0, 6).Select(i => TestGame.Make<DressupTab>(parent: closet.transform)).ToArray();
