@@ -112,7 +112,7 @@ namespace TELNELIN {
 
         public DateTime LastSpinAt {
             get { return player.lastSpinAt; }
-            set { UpdateJSON( "LastSpinAt", value ); }
+            set { UpdateJSON( "lastSpinAt", value ); }
         }
 
         public DateTime LastActiveAt {
