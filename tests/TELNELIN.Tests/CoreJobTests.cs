@@ -60,5 +60,30 @@ namespace TELNELIN.Tests
             Assert.True(TELNELINGateway.instance.IsPlayerMale());
             Assert.Equal("Male", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
         }
+
+        [Fact]
+        public void RoomEventProgressSurvivesARestartAndIsGoneOnceCompleted()
+        {
+            Boot();
+            StartedEvent().AddCredit(4);
+            Boot(restart: true);
+            RoomEvent roomEvent = StartedEvent();
+
+            Assert.Equal(0.4f, roomEvent.progress);
+            Assert.Equal(4, TELNELINGateway.instance.GetEvent("eventProgressE1").accumulatedCredit);
+            roomEvent.AddCredit(6);
+            Assert.Null(TELNELINGateway.instance.GetEvent("eventProgressE1"));
+            Assert.Empty(SaveManager.Load<Dictionary<string, object>>(PlayerSaveData.kCurrentEventsKey, "des"));
+        }
+
+        // A timed credit event of 10 as the event manager starts it.
+        static RoomEvent StartedEvent()
+        {
+            RoomEvent roomEvent = new RoomEvent { m_eventID = "E1", m_requiredCredit = 10 };
+            TestGame.Set(roomEvent, "m_actionPoints", new ActionPoint[0]);
+            roomEvent.RegisterCurrentTimer(1f);
+            roomEvent.StartEvent("Quest1");
+            return roomEvent;
+        }
     }
 }
