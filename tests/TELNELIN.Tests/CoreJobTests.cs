@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using TELNELIN.Api;
+using TELNELIN.Model;
 using TELNELIN.Server;
 using UnityEngine;
 using UnityEngine.UI;
+using wfHttps;
 using Xunit;
 
 namespace TELNELIN.Tests
@@ -18,13 +21,29 @@ namespace TELNELIN.Tests
             foreach (ServerStandIn server in servers) server.Stop();
         }
 
-        // The boot scene against a new server stand-in, run until the gateway is Idle.
-        ServerStandIn Boot(string data = null, bool restart = false)
+        // The boot scene against a new server stand-in (or the given one), run until the gateway is Idle.
+        ServerStandIn Boot(string data = null, bool restart = false, ServerStandIn server = null)
         {
-            ServerStandIn server = TestGame.Boot(data: data, restart: restart);
+            if (server == null) server = TestGame.Boot(data: data, restart: restart);
+            else
+            {
+                TestGame.Reset(data ?? TestGame.ShippedData, restart);
+                global::Boot.CreateScene(Url(server));
+            }
             servers.Add(server);
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             return server;
+        }
+
+        static string Url(ServerStandIn server) { return "http://127.0.0.1:" + server.port + "/api"; }
+
+        // A server call's answer, delivered on the frame loop.
+        static T Answer<T>(Action<Action<T>, Action<wfHttpsException>> call) where T : class
+        {
+            T answer = null;
+            call(received => answer = received, error => Assert.Fail(error.Message));
+            TestGame.RunUntil(() => answer != null);
+            return answer;
         }
 
         // A copy of the shipped data with the test's own files added (name, text, name, text...).
@@ -84,6 +103,28 @@ namespace TELNELIN.Tests
             roomEvent.RegisterCurrentTimer(1f);
             roomEvent.StartEvent("Quest1");
             return roomEvent;
+        }
+
+        [Fact]
+        public void ServerSaveIsMigratedToTheLocalSaveAtBoot()
+        {
+            var server = new ServerStandIn(ServerStandIn.FreePort());
+            server.Start();
+            TestGame.Reset(Data("Default_Male.json", "{\"clothingIDs\":[\"MaleBase\"]}"));
+            var players = new PlayersApi(Url(server));
+            Player player = Answer<Player>((ok, fail) => players.createPlayer((Player)new Dictionary<string, object> {
+                { "name", "Sam" }, { "gender", "Female" }, { "age", 15 } }, ok, fail));
+            Answer<CurrentEvent>((ok, fail) => players.createPlayerCurrentEvent(player.uuid, (CurrentEvent)new Dictionary<string, object> {
+                { "eventId", "eventProgressE2" }, { "accumulatedCredit", 3 }, { "progress", 0.3f }, { "actionPoints", "" }, { "active", true } }, ok, fail));
+            SaveManager.Save(PlayerInfo.kPlayerUUIDKey, player.uuid, "des");
+
+            Boot(restart: true, server: server);
+
+            Assert.Equal("MaleBase", World.instance.clothingManager.GetDefaultItem(ItemData.CustomizationSlot.Base));
+            Assert.True(SaveManager.Load<bool>(TELNELINGateway.kUseLocalSaveKey, "des"));
+            Assert.Equal("Sam", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
+            Assert.Equal("Female", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+            Assert.Equal(3, TELNELINGateway.instance.GetEvent("eventProgressE2").accumulatedCredit);
         }
     }
 }

@@ -85,10 +85,10 @@ namespace TELNELIN
         {
             m_currentOutfit = outfit;
 
-            Message m = new Message("Descendants_Networking_ItemInitialized");
+            Message m = new Message("Descendants_SaveOutfitUUID");
             MessageCenter.QueueMessage(m);
 
-            m = new Message("Descendants_SaveOutfitUUID");
+            m = new Message("Descendants_Networking_ItemInitialized");
             MessageCenter.QueueMessage(m);
         }
 

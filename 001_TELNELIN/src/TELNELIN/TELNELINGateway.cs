@@ -797,7 +797,7 @@ namespace TELNELIN
             }
             else
             {
-                if (playerInfo != null)
+                if (playerInfo != null && playerInfo.player != null)
                 {
                     return playerInfo.isMale;
                 }
@@ -886,7 +886,7 @@ namespace TELNELIN
                 {
                     if (playerInfo != null)
                     {
-                        playerInfo.PlayerName = value;
+                        playerInfo.SetPlayerName(value);
                     }             
                 }
             }

@@ -147,8 +147,8 @@ namespace  TELNELIN
 			isReady = true;
 
 
-			MessageCenter.QueueMessage (new Message("Descendants_Networking_ItemInitialized"));
 			MessageCenter.QueueMessage(new Message("Save_Wallet_UUID"));
+			MessageCenter.QueueMessage (new Message("Descendants_Networking_ItemInitialized"));
 		}
 
 		void WalletError(wfHttpsException ex)
