@@ -126,5 +126,32 @@ namespace TELNELIN.Tests
             Assert.Equal("Female", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
             Assert.Equal(3, TELNELINGateway.instance.GetEvent("eventProgressE2").accumulatedCredit);
         }
+
+        [Fact]
+        public void PurchaseValidationFlagIsReadFromTheServer()
+        {
+            var server = new ServerStandIn(ServerStandIn.FreePort(), purchaseValidation: true);
+            server.Start();
+            Boot(server: server);
+
+            Assert.True(PurchaseValidationFlag.UsePurchaseValidation);
+            Assert.Equal("none", PurchaseValidationFlag.GetValidationError());
+        }
+
+        [Fact]
+        public void PauseAndQuitSaveTheLastActiveTimeForTheNextBoot()
+        {
+            Boot();
+            Engine.SendToAll("OnApplicationPause", true);
+            Engine.SendToAll("OnApplicationQuit");
+            DateTime lastActive = SaveManager.Load<DateTime>("kLastActiveAt", "des");
+            long sessionEnd = SaveManager.Load<long>("Time", "savefile");
+            Boot(restart: true);
+
+            Assert.NotEqual(default(DateTime), lastActive);
+            Assert.Equal(lastActive, TELNELINGateway.instance.LastActiveAt);
+            Assert.Equal(lastActive, SaveManager.Load<DateTime>(PlayerSaveData.kLastActiveAtKey, "des"));
+            Assert.Equal(new TimeSpan(sessionEnd - SaveManager.Load<long>("StartTime", "savefile")), TimeManager.LastTime);
+        }
     }
 }
