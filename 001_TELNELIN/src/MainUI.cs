@@ -1624,7 +1624,7 @@ public class MainUI : MonoBehaviour
 
     /// <summary>
     /// Listeners are found with includeInactive, so hidden panels reset too. The world reset comes
-    /// last.
+    /// after them, then the hub's own flags are read back from the wiped save.
     /// </summary>
     private void OnResetClick()
     {   
@@ -1635,6 +1635,8 @@ public class MainUI : MonoBehaviour
             ((IUIResetListener)listener).OnResetToStart();
         }
         World.instance.Reset();
+        m_IsUpdateMotDUnlocked = m_IsStarterPackAvailable = m_IsStarterPackPurchased = false;
+        Load();
     }
     #endregion
 

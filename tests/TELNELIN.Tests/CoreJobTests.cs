@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using TELNELIN.Api;
 using TELNELIN.Model;
 using TELNELIN.Server;
@@ -152,6 +154,35 @@ namespace TELNELIN.Tests
             Assert.Equal(lastActive, TELNELINGateway.instance.LastActiveAt);
             Assert.Equal(lastActive, SaveManager.Load<DateTime>(PlayerSaveData.kLastActiveAtKey, "des"));
             Assert.Equal(new TimeSpan(sessionEnd - SaveManager.Load<long>("StartTime", "savefile")), TimeManager.LastTime);
+        }
+
+        [Fact]
+        public void StartingOverEmptiesTheSavesAndAPurchaseIsThenGrantedOnce()
+        {
+            Boot(Data("PurchasableItemAssetDB.json", "{\"entityList\":[\"Gems10\"]}",
+                "Gems10.json", "{\"m_purchaseID\":\"gems_10\",\"m_purchaseCategory\":\"HardCurrency\",\"m_amountToAdd\":10}"));
+            int startCash = Wallet.instance.Cash, startGems = Wallet.instance.Gems;
+            MainUI hub = TestGame.Make<MainUI>();
+            OptionsPanel options = TestGame.Make<OptionsPanel>();
+            TestGame.Set(options, "m_flyinController", TestGame.Make<GenericFlyin>());
+            TestGame.Set(hub, "mainMenuRoot", options.gameObject);
+            TestGame.Frames(1);
+            TELNELINGateway.instance.PlayerName = "Robin";
+            Wallet.instance.Cash += 500;
+            hub.UnlockHUD();
+
+            // The reset confirmation's accept, as the popup calls it.
+            typeof(MainUI).GetMethod("OnResetClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hub, null);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
+            IAPListener.DeliverPurchase("gems_10", "order-1");
+            TestGame.Frames(5);
+
+            Assert.False(SaveManager.HasData(PlayerSaveData.kPlayerNameKey, "des"));
+            Assert.Equal(string.Empty, TELNELINGateway.instance.PlayerName);
+            Assert.Equal(startCash, Wallet.instance.Cash);
+            Assert.Equal(startGems + 10, Wallet.instance.Gems);
+            Assert.False(hub.HUDUnlocked);
         }
     }
 }

@@ -25,18 +25,9 @@ namespace TELNELIN
         {
             // NOTE: back-populating these fields because the app data is recreated more often for API calls
 
-            if (SaveManager.HasData(kPlayerNameKey, TELNELINGateway.instance.kSaveGameKey))
-            {
-                m_name = SaveManager.Load<string>(kPlayerNameKey, TELNELINGateway.instance.kSaveGameKey);
-            }
-            if (SaveManager.HasData(kPlayerGenderKey, TELNELINGateway.instance.kSaveGameKey))
-            {
-                m_gender = SaveManager.Load<string>(kPlayerGenderKey, TELNELINGateway.instance.kSaveGameKey);
-            }
-            if (SaveManager.HasData(kPlayerAgeKey, TELNELINGateway.instance.kSaveGameKey))
-            {
-                m_age = SaveManager.Load<int>(kPlayerAgeKey, TELNELINGateway.instance.kSaveGameKey);
-            }
+            m_name = SaveManager.LoadOrGetDefault<string>(kPlayerNameKey, string.Empty, TELNELINGateway.instance.kSaveGameKey);
+            m_gender = SaveManager.LoadOrGetDefault<string>(kPlayerGenderKey, string.Empty, TELNELINGateway.instance.kSaveGameKey);
+            m_age = SaveManager.LoadOrGetDefault<int>(kPlayerAgeKey, 0, TELNELINGateway.instance.kSaveGameKey);
 
             m_currentEvents = SaveManager.LoadOrGetDefault<Dictionary<string, object>>(kCurrentEventsKey, new Dictionary<string, object>(), TELNELINGateway.instance.kSaveGameKey);
 

@@ -1406,6 +1406,7 @@ namespace TELNELIN
                 InitBilling();
             }
 
+            MessageCenter.RemoveListener("Purchase Successful", DoDIRecieptValidation);
             MessageCenter.AddListener("Purchase Successful", DoDIRecieptValidation);
         }
 
