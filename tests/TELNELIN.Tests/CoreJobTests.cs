@@ -184,5 +184,17 @@ namespace TELNELIN.Tests
             Assert.Equal(startGems + 10, Wallet.instance.Gems);
             Assert.False(hub.HUDUnlocked);
         }
+
+        [Fact]
+        public void RunningOutOfEnergyReachesBothAnalyticsSinks()
+        {
+            Boot();
+
+            Assert.True(Wallet.instance.TrySpendCurrency(0, 0, Wallet.instance.Energy));
+
+            Assert.Contains(Disney.DMOAnalytics.DMOAnalytics.logged, e => e.StartsWith("game_action") && e.Contains("action=out_of_energy"));
+            var queue = (List<string>)typeof(wfAnalyticsLogger).GetField("m_analyticObjects", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.Contains(queue, e => e.Contains("\"out_of_energy\"") && e.Contains("\"game_action\""));
+        }
     }
 }
