@@ -272,8 +272,7 @@ public class LocalNotificationManager : MonoBehaviour {
     }
 
     protected void LoadNotifications(CSV _notificationCSV) {
-        // Starts at 1 to skip the header row.
-        int notifictionIndex = 1;   // We don't wanna load the header
+        int notifictionIndex = 0;
 
         List<string> rows = new List<string>(_notificationCSV.GetRowKeys());
         while(notifictionIndex != rows.Count) {

@@ -196,5 +196,20 @@ namespace TELNELIN.Tests
             var queue = (List<string>)typeof(wfAnalyticsLogger).GetField("m_analyticObjects", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             Assert.Contains(queue, e => e.Contains("\"out_of_energy\"") && e.Contains("\"game_action\""));
         }
+
+        [Fact]
+        public void LosingFocusSchedulesTheSheetsEnergyFullNotification()
+        {
+            Boot(Data("LocalNotifications.csv", "ID,Notes,Type,Notification,Image,Sound,Description,Trigger,ValueX,ValueY,ValueZ\n" +
+                "notify_energy,,energy_full,,,,,,,,\n"));
+            TestGame.Make<LocalNotificationManager>();
+            TestGame.Frames(1);
+            Wallet.instance.TrySpendCurrency(0, 0, 5);
+
+            Engine.SendToAll("OnApplicationFocus", false);
+
+            wfLocalNotifications.Notification scheduled = Assert.Single(wfLocalNotifications.scheduled);
+            Assert.InRange(scheduled.fireDate, DateTime.Now, DateTime.Now.AddMinutes(25));
+        }
     }
 }
