@@ -211,5 +211,25 @@ namespace TELNELIN.Tests
             wfLocalNotifications.Notification scheduled = Assert.Single(wfLocalNotifications.scheduled);
             Assert.InRange(scheduled.fireDate, DateTime.Now, DateTime.Now.AddMinutes(25));
         }
+
+        [Fact]
+        public void WithoutAnAdTheFreeVideoItemShowsItsAmountAndItsOfferIsDeclined()
+        {
+            ServerStandIn server = Boot(Data("VideoGems.json", "{\"m_Category\":\"HardCurrency\",\"m_itemIcon\":\"GemIcon\",\"m_ItemAmount\":\"5\"}"));
+            VideoFreeItemObject item = TestGame.Make<VideoFreeItemObject>();
+            TestGame.Set(item, "m_AdCategory", PurchasableItemCategory.Ignore);
+            int gems = Wallet.instance.Gems;
+
+            AssetManager.GetObjectAsync<VideoFreeItemAsset>("VideoGems", asset => item.Initialize(asset));
+            TestGame.Frames(2);
+            item.OnClicked();
+            TestGame.Frames(2);
+
+            Assert.Contains(server.requests, r => r.StartsWith("GET /api/adcolony/" + SystemInfo.deviceUniqueIdentifier));
+            Assert.True(AdColonyHelper.IsAdColonyLocked());
+            Assert.Equal("+5", TestGame.Get<Text>(item, "m_itemAmount").text);
+            Assert.Contains(Disney.DMOAnalytics.DMOAnalytics.logged, e => e.Contains("type=offer_extended") && e.Contains("placement=Store"));
+            Assert.Equal(gems, Wallet.instance.Gems);
+        }
     }
 }
