@@ -6,7 +6,7 @@ public class WebLink : MonoBehaviour
 {
     public string linkURL;
 
-    void OnEnable()
+    void Awake()
     {
         Button btn = gameObject.GetComponent<Button>();
         if(btn != null)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using TELNELIN.Api;
 using TELNELIN.Model;
 using TELNELIN.Server;
@@ -230,6 +231,33 @@ namespace TELNELIN.Tests
             Assert.Equal("+5", TestGame.Get<Text>(item, "m_itemAmount").text);
             Assert.Contains(Disney.DMOAnalytics.DMOAnalytics.logged, e => e.Contains("type=offer_extended") && e.Contains("placement=Store"));
             Assert.Equal(gems, Wallet.instance.Gems);
+        }
+
+        [Fact]
+        public void WebLinkShownAgainOpensOnceAClickAndTheReferralStoreReachesThePlatform()
+        {
+            TestGame.Reset();
+            new GameObject("SoundPlayer", typeof(SoundPlayer));
+            GameObject button = new GameObject("Link", typeof(Button));
+            button.AddComponent<WebLink>().linkURL = "https://example.invalid/news";
+            TitleScreen title = TestGame.Make<TitleScreen>(active: false);
+            button.SetActive(false);
+            button.SetActive(true);
+
+            string output = Console(() => { button.GetComponent<Button>().onClick.Invoke(); title.ReferralStoreCallback(); });
+
+            Assert.Single(Regex.Matches(output, "OpenURL: https://example.invalid/news"));
+            Assert.Contains("[java] LaunchCyteraStore", output);
+        }
+
+        // What the game wrote to the console while doing something.
+        static string Console(Action action)
+        {
+            TextWriter console = System.Console.Out;
+            var output = new StringWriter();
+            System.Console.SetOut(output);
+            try { action(); } finally { System.Console.SetOut(console); }
+            return output.ToString();
         }
     }
 }
