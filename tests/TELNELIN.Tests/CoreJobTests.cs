@@ -244,14 +244,14 @@ namespace TELNELIN.Tests
             button.SetActive(false);
             button.SetActive(true);
 
-            string output = Console(() => { button.GetComponent<Button>().onClick.Invoke(); title.ReferralStoreCallback(); });
+            string output = ConsoleOutput(() => { button.GetComponent<Button>().onClick.Invoke(); title.ReferralStoreCallback(); });
 
             Assert.Single(Regex.Matches(output, "OpenURL: https://example.invalid/news"));
             Assert.Contains("[java] LaunchCyteraStore", output);
         }
 
         // What the game wrote to the console while doing something.
-        static string Console(Action action)
+        static string ConsoleOutput(Action action)
         {
             TextWriter console = System.Console.Out;
             var output = new StringWriter();
