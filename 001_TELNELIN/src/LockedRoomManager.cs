@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Keeps the unlocked room names in memory, created empty on first access by any public method.
+/// Keeps the unlocked room names, saved in the save file and loaded on first access by any public method.
 /// </summary>
 public static class LockedRoomManager
 {
@@ -60,10 +60,11 @@ public static class LockedRoomManager
 
 	private static void LoadRooms()
 	{
-		unlockedRooms = new List<string>();
+		unlockedRooms = SaveManager.LoadOrGetDefault<List<string>>(saveKey, new List<string>(), World.kSaveFile);
 	}
 
 	private static void SaveRooms()
 	{
+		SaveManager.Save(saveKey, unlockedRooms, World.kSaveFile);
 	}
 }

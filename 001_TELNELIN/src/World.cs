@@ -365,6 +365,7 @@ public class World : MonoBehaviour
         SaveManager.Clear(kSaveFile);
         SaveManager.Clear(GameQuestManager.kQuestSaveFile);
         Wallet.instance.ResetToStart();
+        LockedRoomManager.SetUnlockedRooms(new List<string>());
 
         LoadFlags();
         m_activeSwipePopups.Clear();

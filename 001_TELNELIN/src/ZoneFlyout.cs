@@ -95,7 +95,7 @@ public class ZoneFlyout : MonoBehaviour {
 							eventManager.currentEvent.m_isCreditEvent,
 							eventManager.currentEvent.eventTimer,
 							eventManager.currentEvent.eventTimerTrigger);
-				EventProgress( eventManager.currentEvent.progress, eventManager.currentEvent.m_isCreditEvent, eventManager.currentEvent.started );
+				EventProgress( eventManager.currentEvent.progress, eventManager.currentEvent.started, eventManager.currentEvent.m_isCreditEvent );
 			}
 		}
 

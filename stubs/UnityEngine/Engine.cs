@@ -84,6 +84,7 @@ namespace UnityEngine
         {
             foreach (var g in s_objects) { g.m_destroyed = true; foreach (var c in g.m_components) c.m_destroyed = true; }
             s_objects.Clear(); s_routines.Clear(); s_timers.Clear(); s_destroys.Clear();
+            Resources.prefabs.Clear();
             Time.Reset();
             quitRequested = false;
             s_context.Clear();

@@ -1,4 +1,5 @@
-// Stand-in for the game engine's Resources: loads text assets and JSON-filled ScriptableObjects from Engine.resourcesPath.
+// Stand-in for the game engine's Resources: loads text assets and JSON-filled ScriptableObjects from Engine.resourcesPath,
+// and the prefabs put in its prefab table.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,12 +15,16 @@ namespace UnityEngine
     {
         static readonly string[] s_textExtensions = { ".txt", ".csv", ".bytes", ".json", ".xml" };
 
+        // Prefabs by path: scenes and prefabs are not files here, so whoever builds one (a test) puts it here.
+        public static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         // Missing files give null, except art (sprites, textures, audio, materials, fonts), which comes back blank.
         public static Object Load(string path, Type systemTypeInstance)
         {
             Type type = systemTypeInstance;
+            if (prefabs.TryGetValue(path, out Object prefab) && type.IsInstanceOfType(prefab)) return prefab;
             string file = Path.Combine(Engine.resourcesPath ?? "", path);
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
