@@ -245,6 +245,10 @@ public class World : MonoBehaviour
         if (room == currentRoom)
         {
             isReady = true;
+            if (GameCamera.instance != null)
+            {
+                GameCamera.instance.CalculateSpeed();
+            }
         }
     }
 

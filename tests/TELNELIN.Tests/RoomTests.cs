@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TELNELIN.Server;
@@ -44,7 +45,7 @@ namespace TELNELIN.Tests
         }
 
         // A room asset naming its prefab, the prefab holding a door to each of the given rooms.
-        static void Room(string name, params string[] doorsTo)
+        static Room Room(string name, params string[] doorsTo)
         {
             TestGame.Write(name + ".json", "{\"prefab\": \"" + name + "\"}");
             Room room = Prefab<Room>(name);
@@ -56,6 +57,12 @@ namespace TELNELIN.Tests
                 door.DoorType = ExitNodeTypes.roomExit;
                 door.playTravelAnimation = true;
             }
+            return room;
+        }
+
+        static void Manifest(params string[] rooms)
+        {
+            TestGame.Write("RoomManifest.json", "{\"roomData\":[" + string.Join(",", rooms.Select(r => "{\"roomID\":\"" + r + "\"}")) + "]}");
         }
 
         static ExitNode Door(string to)
@@ -81,7 +88,7 @@ namespace TELNELIN.Tests
         {
             string data = CopyOfShippedData();
             BootInto(data, "Hall");
-            TestGame.Write("RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hall\"},{\"roomID\":\"Garden\"},{\"roomID\":\"Attic\"}]}");
+            Manifest("Hall", "Garden", "Attic");
             TestGame.Write("ExitNodeIconsAsset.json", "{\"m_icon_roomExit\":\"icon_exit\",\"m_icon_locked\":\"icon_world_lockicon_\",\"m_icon_blueBG\":\"bg_blue\"}");
             RoomsAndDoors();
             TestGame.RunUntil(() => World.instance.isReady);
@@ -103,6 +110,34 @@ namespace TELNELIN.Tests
             Assert.Equal("Garden", World.instance.currentRoom.name);
             Assert.True(World.instance.RoomIsValid("Garden"));
             Assert.False(World.instance.RoomIsValid("Attic"));
+        }
+
+        [Fact]
+        public void DragScrollsTheRoomInItsDirection()
+        {
+            BootInto(CopyOfShippedData(), "Lounge");
+            Manifest("Lounge");
+            Room lounge = Room("Lounge");
+            ParallaxManager parallax = lounge.gameObject.AddComponent<ParallaxManager>();
+            parallax.m_BackgroundSet = TestGame.Make<ParallaxSet>("Background", parent: lounge.transform);
+            parallax.m_BackgroundSet.m_ParallaxOffset = 0.5f;
+            parallax.m_parallaxMembers = new List<ParallaxManager.ParallaxMember> { new ParallaxManager.ParallaxMember { m_parallaxSet = parallax.m_BackgroundSet } };
+            foreach (float x in new[] { -30f, 30f }) TestGame.Make<SpriteRenderer>(parent: parallax.m_BackgroundSet.transform).transform.position = new Vector3(x, 0, 0);
+            UIDisplayInfo display = TestGame.Make<UIDisplayInfo>(active: false);
+            TestGame.Set(display, "m_DataCSV", new TextAsset(System.Text.Encoding.UTF8.GetBytes("Name,DPI,Scale\nmdpi,160,1\n")));
+            display.gameObject.SetActive(true);
+            GameObject camera = new GameObject("Camera", typeof(Camera));
+            camera.SetActive(false);
+            GameCamera gameCamera = camera.AddComponent<GameCamera>();
+            gameCamera.rampDownCurve = gameCamera.zoomCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            camera.SetActive(true);
+            TestGame.RunUntil(() => World.instance.isReady);
+
+            Input.touches.Add(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(40, 0) });
+            TestGame.Frames(1);
+            Input.touches.Clear();
+
+            Assert.True(ParallaxManager.Instance.Offset > 0);
         }
     }
 }
