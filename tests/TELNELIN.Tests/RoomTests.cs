@@ -139,5 +139,46 @@ namespace TELNELIN.Tests
 
             Assert.True(ParallaxManager.Instance.Offset > 0);
         }
+
+        [Fact]
+        public void StitchingRoundOfMatchesEndsInTheWinScreenAndContinueClosesIt()
+        {
+            TestGame.Reset();
+            GameObject world = new GameObject("World");
+            world.SetActive(false);
+            world.AddComponent<World>();
+            MiniGameManager minigames = TestGame.Make<MiniGameManager>(parent: world.transform);
+            world.SetActive(true);
+            new GameObject("Camera", typeof(Camera), typeof(GameCamera));
+            MatchingStiching game = TestGame.Make<MatchingStiching>(active: false);
+            minigames.MatchingStichingGame = game.gameObject;
+            game.PossibleColors = new[] { Color.red, Color.green, Color.blue, Color.yellow, Color.cyan };
+            game.LineRenderer = TestGame.Make<SpriteLine>(parent: game.transform);
+            game.ResultScreen = TestGame.Make<MatchingResultScreen>(active: false, parent: game.transform);
+            MatchingSpool spool = Prefab<MatchingSpool>("Spool");
+            MatchingSwatch swatch = Prefab<MatchingSwatch>("Swatch");
+            spool.GameRoot.gameObject.SetActive(false); // the game sets its own
+            swatch.GameRoot.gameObject.SetActive(false);
+            (game.SpoolPrefab = spool.gameObject).AddComponent<Image>();
+            swatch.ImageHandle = (game.SwatchPrefab = swatch.gameObject).AddComponent<Image>();
+
+            minigames.ActivateMatchingStiching();
+            for (int match = 0; match < 15; match++)
+            {
+                MatchingSwatch front = game.SwatchRoot.GetComponentsInChildren<MatchingSwatch>().OrderBy(s => s.SwatchIndex).First();
+                Input.touches.Add(new Touch());
+                game.SpoolRoot.GetComponentsInChildren<MatchingSpool>().First(s => s.GetComponent<Image>().color == front.ImageHandle.color).OnSpoolDown();
+                TestGame.Frames(1);
+                front.OnSwatchUp();
+                Input.touches.Clear();
+                TestGame.Frames(20);
+            }
+
+            Assert.True(game.ResultScreen.gameObject.activeSelf);
+            Assert.Equal("YOU WIN!", game.ResultScreen.TitleText.text);
+            game.ResultScreen.ContinueButtonPressed();
+            Assert.False(game.gameObject.activeSelf);
+            Assert.True(GameCamera.instance.enabled);
+        }
     }
 }
