@@ -70,6 +70,17 @@ namespace TELNELIN.Tests
             return UnityEngine.Object.FindObjectsOfType<ExitNode>().Single(n => n.transform.parent.name == "Door to " + to);
         }
 
+        // The scene's camera, its curves set as the scene sets them.
+        static GameCamera SceneCamera()
+        {
+            GameObject camera = new GameObject("Camera", typeof(Camera));
+            camera.SetActive(false);
+            GameCamera gameCamera = camera.AddComponent<GameCamera>();
+            gameCamera.rampDownCurve = gameCamera.zoomCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            camera.SetActive(true);
+            return gameCamera;
+        }
+
         static void Fire(string result, string value) { new Result("Quest", result, value).FireResult(); }
 
         // The rooms, the door prefab and the camera the hall and garden scenes hold.
@@ -126,11 +137,7 @@ namespace TELNELIN.Tests
             UIDisplayInfo display = TestGame.Make<UIDisplayInfo>(active: false);
             TestGame.Set(display, "m_DataCSV", new TextAsset(System.Text.Encoding.UTF8.GetBytes("Name,DPI,Scale\nmdpi,160,1\n")));
             display.gameObject.SetActive(true);
-            GameObject camera = new GameObject("Camera", typeof(Camera));
-            camera.SetActive(false);
-            GameCamera gameCamera = camera.AddComponent<GameCamera>();
-            gameCamera.rampDownCurve = gameCamera.zoomCurve = AnimationCurve.Linear(0, 0, 1, 1);
-            camera.SetActive(true);
+            SceneCamera();
             TestGame.RunUntil(() => World.instance.isReady);
 
             Input.touches.Add(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(40, 0) });
@@ -149,7 +156,7 @@ namespace TELNELIN.Tests
             world.AddComponent<World>();
             MiniGameManager minigames = TestGame.Make<MiniGameManager>(parent: world.transform);
             world.SetActive(true);
-            new GameObject("Camera", typeof(Camera), typeof(GameCamera));
+            SceneCamera();
             MatchingStiching game = TestGame.Make<MatchingStiching>(active: false);
             minigames.MatchingStichingGame = game.gameObject;
             game.PossibleColors = new[] { Color.red, Color.green, Color.blue, Color.yellow, Color.cyan };
@@ -179,6 +186,77 @@ namespace TELNELIN.Tests
             game.ResultScreen.ContinueButtonPressed();
             Assert.False(game.gameObject.activeSelf);
             Assert.True(GameCamera.instance.enabled);
+        }
+
+        // The dorm room (a slot for each furniture type, a default piece for each, two beds to buy) and the menu of the hub.
+        static Dorm DormScene()
+        {
+            Room room = Room("Player_Dorm", "Hall");
+            room.gameObject.AddComponent<ParallaxManager>().m_parallaxMembers = new List<ParallaxManager.ParallaxMember>();
+            Dorm dorm = room.gameObject.AddComponent<Dorm>();
+            TestGame.Set(dorm, "m_ExitPoint", room.transform.Find("Door to Hall").GetComponent<ExitPoint>());
+            var pieces = new List<string>();
+            for (int type = 1; type < Enum.GetNames(typeof(FurnitureAsset.Type)).Length; type++)
+            {
+                TestGame.Set(TestGame.Make<FurnitureObject>(parent: room.transform), "m_Type", (FurnitureAsset.Type)type);
+                pieces.Add("Default" + type);
+                TestGame.Write(pieces.Last() + ".json", "{\"FurnitureType\":" + type + ",\"IsDefault\":true,\"prefab\":\"Piece\",\"PurchaseInfo\":{\"uniqueID\":" + type + "}}");
+            }
+            foreach (string bed in new[] { "FancyBed", "BunkBed" })
+            {
+                pieces.Add(bed);
+                TestGame.Write(bed + ".json", "{\"FurnitureType\":\"Bed\",\"prefab\":\"Piece\",\"PurchaseInfo\":{\"uniqueID\":" + (10 + pieces.Count) + ",\"costCoins\":5}}");
+            }
+            TestGame.Write("FurnitureAssetDB.json", "{\"entityList\":[\"" + string.Join("\",\"", pieces) + "\"]}");
+            Prefab<SpriteRenderer>("Piece");
+            SceneCamera();
+            GameObject hub = new GameObject("MainUI");
+            hub.SetActive(false);
+            MainUI ui = hub.AddComponent<MainUI>();
+            ui.starterPackPanel = TestGame.Make<BundlePackPanel>(parent: hub.transform);
+            ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(parent: hub.transform);
+            ui.dormMenuRoot = TestGame.Make<DormMenu>(active: false, parent: hub.transform);
+            hub.AddComponent<NewsfeedWindow>();
+            hub.AddComponent<VALNEBEXManager>();
+            DormGridItem item = Prefab<DormGridItem>("Grid Item");
+            item.gameObject.AddComponent<Button>();
+            TestGame.Set(ui.dormMenuRoot, "m_LayoutItemPrefab", item.gameObject);
+            hub.SetActive(true);
+            TestGame.RunUntil(() => World.instance.isReady && UnityEngine.Object.FindObjectsOfType<DormGridItem>().Length == pieces.Count);
+            return UnityEngine.Object.FindObjectOfType<Dorm>();
+        }
+
+        // The menu lists the pieces in the order of the furniture list: the defaults, then the two beds.
+        static void Pick(int piece)
+        {
+            UnityEngine.Object.FindObjectsOfType<DormGridItem>()[piece].GetComponent<Button>().onClick.Invoke();
+        }
+
+        static void Answer(string button)
+        {
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == button).onClick.Invoke();
+        }
+
+        [Fact]
+        public void DormPieceBoughtIsPlacedAndSavedAndARejectedOneLeavesIt()
+        {
+            string data = CopyOfShippedData();
+            BootInto(data, "Player_Dorm");
+            Manifest("Player_Dorm", "Hall");
+            Dorm dorm = DormScene();
+            Wallet.instance.Cash = 20;
+
+            Pick(7);
+            Answer("Accept");
+            Pick(8);
+            Answer("Reject");
+
+            Assert.Equal("FancyBed", dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset.name);
+            Assert.Equal(15, Wallet.instance.Cash);
+            BootInto(data, "Player_Dorm", restart: true);
+            dorm = DormScene();
+            Assert.Equal("FancyBed", dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset.name);
+            Assert.False(dorm.IsFurnitureLocked(dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset));
         }
     }
 }
