@@ -66,6 +66,10 @@ public class EventManager : MonoBehaviour
         }
         currentEvent = roomEvent;
         roomEvent.rootQuestObject = sequence.quest;
+        int.TryParse(sequence.quest[QuestDataHeaders.kHeaderQuestCurrencyRequired], out roomEvent.m_requiredCredit);
+        int.TryParse(sequence.quest[QuestDataHeaders.kHeaderQuestCurrencyBonusThreshold], out roomEvent.m_bonusThreshold);
+        roomEvent.m_isCreditEvent = roomEvent.m_requiredCredit > 0;
+        roomEvent.m_isSocialEvent = sequence.quest[QuestDataHeaders.kHeaderCategory] == "Social";
         roomEvent.Init();
         roomEvent.RegisterForEventCredit(OnEventCredit);
         roomEvent.RegisterForEventComplete(OnEventComplete);

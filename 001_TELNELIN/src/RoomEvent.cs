@@ -432,7 +432,7 @@ public class RoomEvent {
 		count -= apTotal;
 		for (int i = 0; i < count; i++) {
 			if (m_StartSpawnIndices.Count > 0) {
-				int rnd = UnityEngine.Random.Range(0, (m_StartSpawnIndices.Count - 1));
+				int rnd = UnityEngine.Random.Range(0, m_StartSpawnIndices.Count);
 				int dro = m_StartSpawnIndices[rnd];
 				bool end = !EnableSpecificActionPoint(m_StartSpawnIndices[rnd]);
 				m_StartSpawnIndices.RemoveAt(rnd);
@@ -554,7 +554,7 @@ public class RoomEvent {
 		// The started flag is cleared inside this block, so completion runs only once. This holds
 		// even when the timer trigger and the credit checks both reach this method.
 		if (started) {
-			TriggerSystem.instance.Remove("EventTimer");
+			TriggerSystem.instance.Remove(kEventTimerTriggerID + m_eventID);
 			for (int i = 0; i < m_actionPoints.Length; i++) {
 				m_actionPoints[i].HideNode();
 			}

@@ -60,9 +60,10 @@ namespace TELNELIN.Tests
             return room;
         }
 
+        // The rooms, each holding the event named after it ("<room>Event").
         static void Manifest(params string[] rooms)
         {
-            TestGame.Write("RoomManifest.json", "{\"roomData\":[" + string.Join(",", rooms.Select(r => "{\"roomID\":\"" + r + "\"}")) + "]}");
+            TestGame.Write("RoomManifest.json", "{\"roomData\":[" + string.Join(",", rooms.Select(r => "{\"roomID\":\"" + r + "\",\"spawnPoints\":[],\"actionPointSets\":[\"" + r + "Event\"]}")) + "]}");
         }
 
         static ExitNode Door(string to)
@@ -79,6 +80,17 @@ namespace TELNELIN.Tests
             gameCamera.rampDownCurve = gameCamera.zoomCurve = AnimationCurve.Linear(0, 0, 1, 1);
             camera.SetActive(true);
             return gameCamera;
+        }
+
+        // The hub's main UI, with the panels its Awake wires; activated by the caller.
+        static MainUI Hub()
+        {
+            GameObject hub = new GameObject("MainUI");
+            hub.SetActive(false);
+            MainUI ui = hub.AddComponent<MainUI>();
+            ui.starterPackPanel = TestGame.Make<BundlePackPanel>(parent: hub.transform);
+            ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(parent: hub.transform);
+            return ui;
         }
 
         static void Fire(string result, string value) { new Result("Quest", result, value).FireResult(); }
@@ -210,11 +222,8 @@ namespace TELNELIN.Tests
             TestGame.Write("FurnitureAssetDB.json", "{\"entityList\":[\"" + string.Join("\",\"", pieces) + "\"]}");
             Prefab<SpriteRenderer>("Piece");
             SceneCamera();
-            GameObject hub = new GameObject("MainUI");
-            hub.SetActive(false);
-            MainUI ui = hub.AddComponent<MainUI>();
-            ui.starterPackPanel = TestGame.Make<BundlePackPanel>(parent: hub.transform);
-            ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(parent: hub.transform);
+            MainUI ui = Hub();
+            GameObject hub = ui.gameObject;
             ui.dormMenuRoot = TestGame.Make<DormMenu>(active: false, parent: hub.transform);
             hub.AddComponent<NewsfeedWindow>();
             hub.AddComponent<VALNEBEXManager>();
@@ -257,6 +266,53 @@ namespace TELNELIN.Tests
             dorm = DormScene();
             Assert.Equal("FancyBed", dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset.name);
             Assert.False(dorm.IsFurnitureLocked(dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset));
+        }
+
+        [Fact]
+        public void ActionSequenceNeedingThreeCreditsCompletesOnTheThirdTap()
+        {
+            string data = CopyOfShippedData();
+            BootInto(data, "Library");
+            string row = "Quest00010,Story,Main,Intro,Welcome,Tidy the library,,,,Library,,0,0,0,0,1,0,0,3,0,0,0,0,0,0,0";
+            TestGame.Write("QuestData.csv", File.ReadAllLines(Path.Combine(data, "QuestData.csv"))[0] + "\n" + row + "\n");
+            TestGame.Write("QuestScripts.csv", "Quest ID,Tasks,Results\nQuest00010,Start Action Sequence: LibraryEvent,\n,Complete Action Sequence: LibraryEvent,\n");
+            TestGame.Write("ActionPointData.json", "{\"m_actions\":[{\"m_actionID\":\"Dust\",\"m_energyCost\":1,\"m_tokenReward\":1}]}");
+            Manifest("Library");
+            Room library = Room("Library");
+            var points = Enumerable.Range(0, 3).Select(i => TestGame.Make<ActionPoint>(parent: library.transform)).ToArray();
+            foreach (ActionPoint point in points)
+            {
+                TestGame.Set(point, "m_actionPointID", "Dust");
+                TestGame.Set(point, "m_decals", new ActionPointDecal[0]);
+            }
+            TestGame.Set(library.eventManager, "m_events", new[] { new RoomEvent { m_eventID = "LibraryEvent" } });
+            TestGame.Set(TestGame.Get<RoomEvent[]>(library.eventManager, "m_events")[0], "m_actionPoints", points);
+            UIActionPoint bubble = Prefab<UIActionPoint>("Action Point/Action Point");
+            bubble.gameObject.AddComponent<Animator>();
+            bubble.energyIcon.AddComponent<Image>();
+            bubble.tapButtons = new[] { new GameObject("Up"), new GameObject("Down") };
+            GameObject credit = new GameObject("Credit", typeof(Reward), typeof(Rigidbody2D));
+            credit.SetActive(false);
+            credit.GetComponent<Reward>().type = RewardType.EventCredit;
+            SceneCamera();
+            Hub().gameObject.SetActive(true);
+            World.instance.poolSpawner.pools = new[] { new PoolSpawner.Pool { key = "EventCredit", prefab = credit } };
+            TestGame.RunUntil(() => World.instance.isReady && TriggerSystem.instance.FindTrigger("EventTimerTriggerLibraryEvent") != null);
+            RoomEvent cleanup = World.instance.currentRoom.eventManager.currentEvent;
+
+            for (int tap = 1; tap <= 3; tap++)
+            {
+                Assert.True(cleanup.started);
+                UIActionPoint node = UnityEngine.Object.FindObjectsOfType<UIActionPoint>().First();
+                node.NodeClick();
+                node.NodeClick();
+                Assert.Equal(15 - tap, Wallet.instance.Energy);
+                TestGame.Frames(80);
+                Assert.Equal(tap, SaveManager.Load<int>("eventProgressLibraryEvent", World.kSaveFile));
+            }
+
+            Assert.False(cleanup.started);
+            Assert.Null(TriggerSystem.instance.FindTrigger("EventTimerTriggerLibraryEvent"));
         }
     }
 }
