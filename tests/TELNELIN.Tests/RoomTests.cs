@@ -82,7 +82,7 @@ namespace TELNELIN.Tests
             return gameCamera;
         }
 
-        // The hub's main UI, with the panels its Awake wires; activated by the caller.
+        // The hub's main UI (with the panels its Awake wires), news window and message manager; activated by the caller.
         static MainUI Hub()
         {
             GameObject hub = new GameObject("MainUI");
@@ -90,6 +90,8 @@ namespace TELNELIN.Tests
             MainUI ui = hub.AddComponent<MainUI>();
             ui.starterPackPanel = TestGame.Make<BundlePackPanel>(parent: hub.transform);
             ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(parent: hub.transform);
+            hub.AddComponent<NewsfeedWindow>();
+            hub.AddComponent<VALNEBEXManager>();
             return ui;
         }
 
@@ -136,7 +138,7 @@ namespace TELNELIN.Tests
         }
 
         [Fact]
-        public void DragScrollsTheRoomInItsDirection()
+        public void DragScrollsTheRoomAndATalkZoomsAlongTheCurve()
         {
             BootInto(CopyOfShippedData(), "Lounge");
             Manifest("Lounge");
@@ -149,14 +151,30 @@ namespace TELNELIN.Tests
             UIDisplayInfo display = TestGame.Make<UIDisplayInfo>(active: false);
             TestGame.Set(display, "m_DataCSV", new TextAsset(System.Text.Encoding.UTF8.GetBytes("Name,DPI,Scale\nmdpi,160,1\n")));
             display.gameObject.SetActive(true);
-            SceneCamera();
+            CharacterBase friend = TestGame.Make<CharacterBase>("Friend", parent: lounge.transform);
+            friend.characterID = "FRIEND";
+            friend.dialogBubblePrefab = Prefab<DialogBubble>("Bubble").gameObject;
+            friend.m_prePackagedCharacterConversations = new ConversationElement[] { "Chat" };
+            TestGame.Write("ConversationList.json", "{\"m_conversations\":\"Chats\"}");
+            TestGame.Write("Chats.csv", "Conv,Line,Speaker,Dialog\nChat,1,FRIEND,Hello\n");
+            Hub().gameObject.SetActive(true);
+            GameCamera camera = SceneCamera();
+            camera.zoomCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 0.9f), new Keyframe(1, 1));
+            camera.camera.orthographicSize = 7.68f;
             TestGame.RunUntil(() => World.instance.isReady);
 
             Input.touches.Add(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(40, 0) });
             TestGame.Frames(1);
             Input.touches.Clear();
-
             Assert.True(ParallaxManager.Instance.Offset > 0);
+
+            TestGame.Frames(60); // the character offers its talk once its bubble is back
+            UnityEngine.Object.FindObjectOfType<CharacterBase>().Interact();
+            TestGame.RunUntil(() => camera.state == GameCamera.State.ZoomingIn);
+            TestGame.Frames(3);
+            Assert.Equal(Mathf.Lerp(7.68f, 5f, camera.zoomCurve.Evaluate(TestGame.Get<float>(camera, "zoomTime"))), camera.camera.orthographicSize, 3);
+            TestGame.RunUntil(() => camera.state == GameCamera.State.ZoomedIn);
+            Assert.Equal(5f, camera.camera.orthographicSize, 3);
         }
 
         [Fact]
@@ -225,8 +243,6 @@ namespace TELNELIN.Tests
             MainUI ui = Hub();
             GameObject hub = ui.gameObject;
             ui.dormMenuRoot = TestGame.Make<DormMenu>(active: false, parent: hub.transform);
-            hub.AddComponent<NewsfeedWindow>();
-            hub.AddComponent<VALNEBEXManager>();
             DormGridItem item = Prefab<DormGridItem>("Grid Item");
             item.gameObject.AddComponent<Button>();
             TestGame.Set(ui.dormMenuRoot, "m_LayoutItemPrefab", item.gameObject);
@@ -304,9 +320,10 @@ namespace TELNELIN.Tests
             {
                 Assert.True(cleanup.started);
                 UIActionPoint node = UnityEngine.Object.FindObjectsOfType<UIActionPoint>().First();
+                int energy = Wallet.instance.Energy;
                 node.NodeClick();
                 node.NodeClick();
-                Assert.Equal(15 - tap, Wallet.instance.Energy);
+                Assert.Equal(energy - 1, Wallet.instance.Energy);
                 TestGame.Frames(80);
                 Assert.Equal(tap, SaveManager.Load<int>("eventProgressLibraryEvent", World.kSaveFile));
             }
