@@ -1,5 +1,5 @@
 // Stand-in for the game engine's Resources: loads text assets and JSON-filled ScriptableObjects from Engine.resourcesPath,
-// and the prefabs the start or a test built, by name.
+// and the prefabs put in its prefab table.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,8 +14,9 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] s_textExtensions = { ".txt", ".csv", ".bytes", ".json", ".xml" };
-        // Prefabs by name, as the start or a test built them (Engine.Reset clears them).
-        public static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+        // Prefabs by path: scenes and prefabs are not files here, so whoever builds one (a test) puts it here.
+        public static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
@@ -23,6 +24,7 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             Type type = systemTypeInstance;
+            if (prefabs.TryGetValue(path, out Object prefab) && type.IsInstanceOfType(prefab)) return prefab;
             string file = Path.Combine(Engine.resourcesPath ?? "", path);
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
@@ -38,10 +40,6 @@ namespace UnityEngine
                 so.name = Path.GetFileName(path);
                 Engine.FindMethod(type, "OnEnable", 0)?.Invoke(so, null); // as the engine does once an asset is loaded
                 return so;
-            }
-            else if (type == typeof(GameObject))
-            {
-                return prefabs.TryGetValue(path, out GameObject prefab) ? prefab : null;
             }
             else if (new[] { typeof(Sprite), typeof(Texture), typeof(AudioClip), typeof(Material), typeof(Font) }.Any(t => t.IsAssignableFrom(type)))
             {
