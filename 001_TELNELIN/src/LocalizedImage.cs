@@ -77,6 +77,7 @@ public class LocalizedImage : MonoBehaviour
         // Releases the previous sprite before asking for a new one so each load is matched by one
         // release.
         UnloadImage();
+        loadedImage = image;
         AssetManager.GetObjectAsync<SpriteAsset>(image, OnImageLoaded);
     }
 

@@ -380,6 +380,7 @@ public class MainUI : MonoBehaviour
 
         MessageCenter.AddListener("Disable_Scroll_Panel", DisableScrollPanel);
         MessageCenter.AddListener("PurchaseRestoreComplete", CheckStarterPackRestored);
+        MessageCenter.AddListener("Descendants_MainMenuClose", OnActivateUIDialog);
 
         mainMenuRoot.GetComponent<GenericFlyin>().RegisterForOnPlayCloseFinished(EnableOptionsMenuButton);
 
@@ -410,6 +411,7 @@ public class MainUI : MonoBehaviour
             MessageCenter.RemoveListener("Update Window Layering", OnCallPrioritizedActions);
             MessageCenter.RemoveListener("Disable_Scroll_Panel", DisableScrollPanel);
             MessageCenter.RemoveListener("PurchaseRestoreComplete", CheckStarterPackRestored);
+            MessageCenter.RemoveListener("Descendants_MainMenuClose", OnActivateUIDialog);
             m_PrioritizedActions.Clear();
 
             instance = null;
@@ -502,17 +504,22 @@ public class MainUI : MonoBehaviour
     }
 
     /// <summary>
-    /// First-tap flags are not written here. They are saved only by the click handlers, which also
-    /// call this method.
+    /// The click handlers set a first-tap flag and then call this method, which writes it with the
+    /// unlock flags.
     /// </summary>
     private void Save()
     {
         SaveManager.Save(kHUDUnlockedSaveKey, HUDUnlocked, "savefile");
         SaveManager.Save(kNewsFeedAvailableSaveKey, newsFeedAvailable, "savefile");
+        SaveManager.Save(kNewsFeedFirstTap, newsFeedFirstTap, "savefile");
         SaveManager.Save(kClosetRoomAvailableSaveKey, closetRoomAvailable, "savefile");
+        SaveManager.Save(kClosetRoomFirstTap, closetRoomFirstTap, "savefile");
         SaveManager.Save(kContactsAvailableSaveKey, contactsAvailable, "savefile");
+        SaveManager.Save(kContactsFirstTap, contactsFirstTap, "savefile");
         SaveManager.Save(kPlannerAvailableSaveKey, plannerAvailable, "savefile");
+        SaveManager.Save(kPlannerFirstTap, plannerFirstTap, "savefile");
         SaveManager.Save(kDormRoomAvailableSaveKey, dormRoomAvailable, "savefile");
+        SaveManager.Save(kDormRoomFirstTap, dormRoomFirstTap, "savefile");
     }
     #endregion
 
@@ -1774,7 +1781,7 @@ public class MainUI : MonoBehaviour
                 {
                     dormRoomFirstTap = true;
                     Save();
-                    dormRoomAttentionIcon.SetActive(!newsFeedFirstTap);
+                    dormRoomAttentionIcon.SetActive(!dormRoomFirstTap);
                 }
                 
                 if (dormRoomAttentionIcon != null)

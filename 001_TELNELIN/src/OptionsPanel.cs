@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The options menu, on the title screen and in game. While it is open the scroll panel is
-/// disabled and isOpen tells other panels (the shop, the back button) that it is up.
+/// disabled, the swipe hint is hidden, and isOpen tells other panels (the shop, the back button)
+/// that it is up.
 /// </summary>
 public class OptionsPanel : MonoBehaviour
 {
@@ -18,6 +19,7 @@ public class OptionsPanel : MonoBehaviour
 		isOpen = true;
 		m_flyinController.PlayOpen();
 		SendDisableScroll(true);
+		MessageCenter.PushMessage("Hide Swipe OPTIONS");
 	}
 
 	public void HideOptions()
@@ -25,6 +27,7 @@ public class OptionsPanel : MonoBehaviour
 		isOpen = false;
 		m_flyinController.PlayClose();
 		SendDisableScroll(false);
+		MessageCenter.PushMessage("Show Swipe OPTIONS");
 	}
 
 	public void OnCloseAboutScreenCallback()

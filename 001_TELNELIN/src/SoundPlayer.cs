@@ -239,7 +239,7 @@ public class SoundPlayer : MonoBehaviour
 				// false so a timer purge leaves this timer alone.
 				Timer.CreateTimer(src.clip.length, delegate 
 				{ 
-					ClipFinished(src.clip.name);
+					ClipFinished(sound.soundname);
 					src.gameObject.SetActive(false);
 					sourcePool.Enqueue(src);
 					playingSounds.Remove(sound.soundname);

@@ -60,6 +60,7 @@ public class TitleScreen : BasicScreen {
   }
 
   private void OnDestroy() {
+    MessageCenter.RemoveListener("Descendants_Start_Game", new Action<Message>(OnPlayerReady));
   }
 
   public void OnTap() {

@@ -263,6 +263,7 @@ public class WelcomeScreen : BasicScreen
  
     private void OnDestroy()
     {
+        MessageCenter.RemoveListener("Descendants_Start_Game", TransitionToGame);
         if (CreationParticles != null)
         {
 

@@ -245,6 +245,10 @@ public class World : MonoBehaviour
         if (room == currentRoom)
         {
             isReady = true;
+            if (MainUI.instance != null)
+            {
+                MainUI.instance.OnCallPrioritizedActionsWithQueuedDialogs();
+            }
         }
     }
 

@@ -1,0 +1,148 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace TELNELIN.Tests
+{
+    // Title, naming and hub screens, dialogs, popups, hints, text and sound, built as their scenes hold them.
+    public class ScreenTests
+    {
+        // The popup prefab as the boot scene builds it.
+        static void Popup() { typeof(global::Boot).GetMethod("CreatePopup", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null); }
+
+        static T Find<T>(string name) where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name); }
+
+        static void Click(string button) { Find<Button>(button).onClick.Invoke(); }
+
+        // What the engine stand-in logs while the action runs.
+        static string Logged(Action action)
+        {
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { action(); } finally { Console.SetOut(console); }
+            return log.ToString();
+        }
+
+        [Fact]
+        public void CreditsShowTheirText()
+        {
+            TestGame.Reset();
+            TestGame.Write("StringTable.csv", "key,English\n$credits_text,Made by the studio\n");
+
+            Text credits = TestGame.Make<Text>("Credits");
+            credits.gameObject.AddComponent<CreditsTextManager>();
+            TestGame.Frames(1);
+
+            Assert.Equal("Made by the studio", credits.text);
+        }
+
+        [Fact]
+        public void TextFollowsTheSystemLanguageAndImagesAreKept()
+        {
+            TestGame.Reset();
+            TestGame.Write("StringTable.csv", "key,English,German\n$hello,Hello,Hallo\n$bye,Goodbye,\n");
+            TestGame.Write("flag_de.json", "{\"icon\": \"flag_de_sprite\"}");
+            Application.systemLanguage = SystemLanguage.German;
+            try
+            {
+                LocalizedText hello = TestGame.Make<LocalizedText>("Hello", active: false);
+                hello.text = "$hello";
+                LocalizedText bye = TestGame.Make<LocalizedText>("Bye", active: false);
+                bye.text = "$bye";
+                var go = new GameObject("Flag");
+                go.SetActive(false);
+                go.AddComponent<Image>();
+                LocalizedImage flag = go.AddComponent<LocalizedImage>();
+                flag.GermanImage = "flag_de";
+                hello.gameObject.SetActive(true);
+                bye.gameObject.SetActive(true);
+                go.SetActive(true);
+                TestGame.Frames(1);
+
+                Assert.Equal("Hallo", hello.text);
+                Assert.Equal("Goodbye", bye.text);
+                Assert.Equal("flag_de_sprite", go.GetComponent<Image>().sprite.name);
+                Assert.Equal("flag_de", TestGame.Get<string>(flag, "loadedImage"));
+            }
+            finally { Application.systemLanguage = SystemLanguage.English; }
+        }
+
+        [Fact]
+        public void SoundsPlayOncePerFrameAndAreReleasedByName()
+        {
+            TestGame.Reset();
+            TestGame.Write("door_open.json", "{\"clip\": \"door_clip\", \"volume\": 0.5}");
+            string finished = null;
+            MessageCenter.AddListener("SoundFinished", m => finished = m.GetParameter<string>("ClipName"));
+            SoundPlayer player = new GameObject("SoundPlayer", typeof(SoundPlayer)).GetComponent<SoundPlayer>();
+
+            player.PlaySound("door_open");
+            player.PlayModalSound("door_open");
+            var loaded = (System.Collections.IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            TestGame.Frames(1);
+            Assert.True(loaded.Contains("AudioClipAsset:door_open"));
+            TestGame.Frames(1);
+
+            AudioSource source = Assert.Single(player.GetComponentsInChildren<AudioSource>(true));
+            Assert.Equal(0.5f, source.volume);
+            Assert.Equal("door_open", finished);
+            Assert.False(loaded.Contains("AudioClipAsset:door_open"));
+            Assert.False(player.IsSoundPlaying("door_open"));
+        }
+
+        [Fact]
+        public void FontsScaleWithTheDensitySheet()
+        {
+            TestGame.Reset();
+            TestGame.Write("dpi.csv", "name,dpi,scale\nmdpi,160,1\nxhdpi,320,2\n");
+            UIDisplayInfo info = TestGame.Make<UIDisplayInfo>(active: false);
+            TestGame.Set(info, "m_DataCSV", Resources.Load<TextAsset>("dpi"));
+            info.gameObject.SetActive(true);
+            Text label = TestGame.Make<Text>("Label");
+            label.fontSize = 20;
+            label.gameObject.AddComponent<UIFontScaler>();
+            TestGame.Frames(1);
+
+            Assert.Equal(20, label.fontSize);
+
+            info.Scale = 2f;
+
+            Assert.Equal(40, label.fontSize);
+        }
+
+        [Fact]
+        public void SplashLoadsTheNextSceneAndQueuedItemsShowInTurn()
+        {
+            TestGame.Reset();
+            LoadNextScene splash = TestGame.Make<LoadNextScene>();
+            splash.delay = 1f;
+
+            Assert.DoesNotContain("LoadLevel(1)", Logged(() => TestGame.Frames(20)));
+            Assert.Contains("LoadLevel(1)", Logged(() => TestGame.Frames(20)));
+
+            GameObject first = new GameObject("First"), second = new GameObject("Second");
+            first.SetActive(false);
+            second.SetActive(false);
+            UIQueuedDisplay queue = TestGame.Make<UIQueuedDisplay>(active: false);
+            TestGame.Set(queue, "m_Queue", new[] { first, second });
+            TestGame.Set(queue, "m_MinDisplayLength", 0.5f);
+            TestGame.Set(queue, "m_MaxDisplayLength", 0.5f);
+            queue.gameObject.SetActive(true);
+
+            Assert.True(first.activeSelf);
+            Assert.False(second.activeSelf);
+            TestGame.Frames(50);
+            Assert.False(first.activeSelf);
+            Assert.True(second.activeSelf);
+            Assert.False(queue.IsComplete);
+            TestGame.Frames(50);
+            Assert.False(second.activeSelf);
+            Assert.True(queue.IsComplete);
+        }
+    }
+}
