@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using TELNELIN.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,6 +18,16 @@ namespace TELNELIN.Tests
         static T Find<T>(string name) where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name); }
 
         static void Click(string button) { Find<Button>(button).onClick.Invoke(); }
+
+        // The boot scene on a copy of the shipped data, to which the test adds its own, run until the gateway is idle.
+        static ServerStandIn Boot()
+        {
+            string data = TestGame.NewFolder("data");
+            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            ServerStandIn server = TestGame.Boot(data: data);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            return server;
+        }
 
         // What the engine stand-in logs while the action runs.
         static string Logged(Action action)
@@ -143,6 +154,106 @@ namespace TELNELIN.Tests
             TestGame.Frames(50);
             Assert.False(second.activeSelf);
             Assert.True(queue.IsComplete);
+        }
+    
+        [Fact]
+        public void PopupShowsQueuedMessagesInTurnImmediateFirstWithImages()
+        {
+            TestGame.Reset();
+            TestGame.Write("StringTable.csv", "key,English\n$tip_coins,Coins buy clothes\n");
+            TestGame.Write("TutorialImageIconsAsset.json", "{\"m_icon_Coin\": \"coin_sprite\"}");
+            Popup();
+            GenericMessagePopup popup = GenericMessagePopup.instance;
+            bool accepted = false;
+
+            popup.DisplayMessage("First", "Yes", () => accepted = true);
+            popup.DisplayMessage("MESSAGE%$tip_coins%IMAGE%" + TutorialImageIconTypes.tutorialIconCoin);
+            popup.DisplayMessageImmediate(false, "Urgent");
+
+            Assert.Equal("First", Find<Text>("Message").text);
+            Click("Accept");
+            Assert.True(accepted);
+            Assert.Equal("Urgent", Find<Text>("Message").text);
+            Click("Accept");
+            TestGame.Frames(1);
+            Assert.Equal("Coins buy clothes", Find<Text>("Message").text);
+            Assert.Equal("coin_sprite", Find<Image>("Image").sprite.name);
+            Click("Accept");
+            Assert.False(popup.isDisplayingMessage);
+        }
+
+        [Fact]
+        public void NamesAreCheckedSavedAndConfirmed()
+        {
+            ServerStandIn server = Boot();
+            try
+            {
+                TestGame.Write("languageFilter.txt", "grumble\n");
+                TestGame.Write("StringTable.csv", "key,English\n$naming_invalid,Please pick another name\n");
+                NamingPanel panel = TestGame.Make<NamingPanel>();
+                panel.gameObject.AddComponent<LanguageFilter>();
+                InputField input = panel.inputField.AddComponent<InputField>();
+                bool confirmed = false;
+                panel.onNameConfirmed += () => confirmed = true;
+                panel.ShowNamingPanel();
+
+                input.text = "Grumble Bee";
+                panel.Confirm();
+
+                Assert.Equal("Please pick another name", Find<Text>("Message").text);
+                Assert.True(panel.gameObject.activeSelf);
+                Click("Accept");
+
+                input.text = "Mal";
+                panel.Confirm();
+                TestGame.RunUntil(() => confirmed);
+
+                Assert.Equal("Mal", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
+                Assert.False(panel.gameObject.activeSelf);
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionAndOpensLinksOnAccept()
+        {
+            TestGame.Reset();
+            TestGame.Write("versionInfo.txt", "2.3.4");
+            TestGame.Write("StringTable.csv", "key,English\n$options_version_number,Version {0}\n");
+            Popup();
+            AboutPanel about = TestGame.Make<AboutPanel>();
+            TestGame.Frames(1);
+
+            Assert.Equal("Version 2.3.4", TestGame.Get<Text>(about, "m_VersionNumber").text);
+
+            about.OnCustomerSupportPressed();
+
+            Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
+            Assert.Contains("OpenURL: http://help.studio.example/Games/Descendants", Logged(() => Click("Accept")));
+        }
+
+        [Fact]
+        public void ArrowFadesAfterItsDelayAndSwipeTurnsRight()
+        {
+            TestGame.Reset();
+            Animator arrowAnimator = TestGame.Make<Animator>("ClosetArrow");
+            arrowAnimator.gameObject.AddComponent<TutorialArrowPopup>();
+            Animator swipeAnimator = TestGame.Make<Animator>("Swipe");
+            swipeAnimator.gameObject.AddComponent<CanvasGroup>();
+            TutorialSwipePopup swipe = swipeAnimator.gameObject.AddComponent<TutorialSwipePopup>();
+
+            MessageCenter.PushMessageParams("Show Arrow FTUE", "Arrow_Name", "closetarrow", "Delay_Time", 0.5f);
+            Assert.True(arrowAnimator.GetTrigger("Fade_In"));
+            TestGame.Frames(10);
+            Assert.False(arrowAnimator.GetTrigger("Fade_Out"));
+            TestGame.Frames(10);
+            Assert.True(arrowAnimator.GetTrigger("Fade_Out"));
+            Assert.False(arrowAnimator.GetTrigger("Fade_In"));
+
+            MessageCenter.PushMessageParams("Show Swipe FTUE", "Swipe_Direction", "right");
+
+            Assert.Equal(-1f, swipe.GetComponent<RectTransform>().localScale.x);
+            Assert.True(swipeAnimator.GetTrigger("Fade_In"));
         }
     }
 }
