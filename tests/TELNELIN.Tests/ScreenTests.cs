@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,14 +20,83 @@ namespace TELNELIN.Tests
 
         static void Click(string button) { Find<Button>(button).onClick.Invoke(); }
 
-        // The boot scene on a copy of the shipped data, to which the test adds its own, run until the gateway is idle.
-        static ServerStandIn Boot()
+        // The boot scene on a copy of the shipped data, to which the test adds its own (or, on a restart, on the same data
+        // and saves), run until the gateway is idle and, given a room, the player is in it.
+        static ServerStandIn Boot(string room = null, bool restart = false)
         {
-            string data = TestGame.NewFolder("data");
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-            ServerStandIn server = TestGame.Boot(data: data);
-            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
+            if (!restart)
+                foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            ServerStandIn server = TestGame.Boot(data: data, restart: restart);
+            if (room != null)
+            {
+                Room(room);
+                SaveManager.Save(World.kRoomSaveKey, room, World.kSaveFile);
+            }
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady && (room == null || World.instance.isReady));
             return server;
+        }
+
+        static IDictionary Loaded() { return (IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
+
+        // A room prefab (with a playfield and its dropped rewards) handed to the game as the asset World loads by that name.
+        static void Room(string name)
+        {
+            GameObject prefab = new GameObject(name);
+            prefab.SetActive(false);
+            prefab.AddComponent<Room>();
+            prefab.AddComponent<Playfield>();
+            prefab.AddComponent<RewardTracker>();
+            RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
+            asset.prefab = prefab;
+            Loaded()["RoomAsset:" + name] = asset;
+        }
+
+        // The reward pickups the pool spawns, for each size of cash, gems and energy.
+        static void RewardPickups()
+        {
+            World.instance.poolSpawner.pools = (from type in new[] { RewardType.Cash, RewardType.Gems, RewardType.Energy }
+                                                from size in new[] { "small", "medium", "large" }
+                                                select new PoolSpawner.Pool { key = size + type, prefab = Pickup(type) }).ToArray();
+        }
+
+        static GameObject Pickup(RewardType type)
+        {
+            GameObject pickup = new GameObject(type + " pickup", typeof(Rigidbody2D));
+            pickup.SetActive(false);
+            pickup.AddComponent<Reward>().type = type;
+            return pickup;
+        }
+
+        // The hub as the game scene holds it, with the camera, the message panels and the newsfeed it reads.
+        static MainUI Hub()
+        {
+            new GameObject("Main Camera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().rampDownCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            TestGame.Make<VALNEBEXManager>();
+            TestGame.Make<NewsfeedWindow>();
+            new GameObject("NewsfeedManager", typeof(NewsfeedManager));
+            MainUI ui = TestGame.Make<MainUI>(active: false);
+            ui.gameObject.AddComponent<Canvas>();
+            GenericFlyin menu = Flyin(TestGame.Make<GenericFlyin>("Options", true, ui.transform));
+            TestGame.Set(menu.gameObject.AddComponent<OptionsPanel>(), "m_flyinController", menu);
+            ui.mainMenuRoot = menu.gameObject;
+            ui.taskWindowRoot = TestGame.Make<VALNEBEX>("Tasks", true, ui.transform).gameObject;
+            ui.dressUpRoot = TestGame.Make<DressupScreen>("Closet", false, ui.transform).gameObject;
+            ui.levelUpDialog = TestGame.Make<LevelUpDialog>("LevelUp", true, ui.transform);
+            Flyin(TestGame.Get<GenericFlyin>(ui.levelUpDialog, "m_flyinController"));
+            ui.spiritUpDialog = TestGame.Make<SpiritUpDialog>("SpiritUp", true, ui.transform);
+            Flyin(TestGame.Get<GenericFlyin>(ui.spiritUpDialog, "m_flyinController"));
+            // Panels the hub's jobs here don't open stay as the scene leaves them until used: hidden.
+            foreach (Component panel in new Component[] { ui.m_questBubblePanel, ui.dormMenuRoot, ui.eventBonusDialog }) panel.gameObject.SetActive(false);
+            ui.gameObject.SetActive(true);
+            TestGame.Frames(1);
+            return ui;
+        }
+
+        static GenericFlyin Flyin(GenericFlyin flyin)
+        {
+            TestGame.Set(flyin, "m_animator", flyin.gameObject.AddComponent<Animator>());
+            return flyin;
         }
 
         // What the engine stand-in logs while the action runs.
@@ -254,6 +324,107 @@ namespace TELNELIN.Tests
 
             Assert.Equal(-1f, swipe.GetComponent<RectTransform>().localScale.x);
             Assert.True(swipeAnimator.GetTrigger("Fade_In"));
+        }
+    
+        [Fact]
+        public void UnlockedFeaturesKeepTheirFirstTapAcrossARestart()
+        {
+            ServerStandIn server = Boot("Hub");
+            try
+            {
+                MainUI ui = Hub();
+                new Result("quest", "Enable Feature", "Planner").FireResult();
+
+                Assert.True(ui.plannerButton.interactable);
+                Assert.True(ui.plannerAttentionIcon.activeSelf);
+
+                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
+
+                Assert.False(ui.plannerAttentionIcon.activeSelf);
+                server.Stop();
+                server = Boot("Hub", restart: true);
+                ui = Hub();
+
+                Assert.True(ui.plannerButton.interactable);
+                Assert.False(ui.plannerAttentionIcon.activeSelf);
+                Assert.True(SaveManager.Load<bool>(MainUI.kPlannerFirstTap, World.kSaveFile));
+                Assert.True(TestGame.Get<bool>(ui, "plannerFirstTap"));
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void OptionsHideTheSwipeHintAndResetStartsOver()
+        {
+            ServerStandIn server = Boot("Hub");
+            try
+            {
+                MainUI ui = Hub();
+                CanvasGroup swipe = TestGame.Make<Animator>("Swipe").gameObject.AddComponent<CanvasGroup>();
+                swipe.gameObject.AddComponent<TutorialSwipePopup>();
+                MessageCenter.PushMessageParams("Show Swipe FTUE", "Swipe_Direction", "left");
+                bool opened = false, closed = false;
+                MessageCenter.AddListener("Options_Opened", m => opened = true);
+                MessageCenter.AddListener("Descendants_MainMenuClose", m => closed = true);
+
+                ui.MainMenuButtonClick();
+
+                Assert.True(opened && OptionsPanel.isOpen);
+                Assert.Equal(0f, swipe.alpha);
+                Assert.False(ui.optionsButtonRoot.activeSelf);
+
+                ui.CloseMainMenuButtonClick();
+                ui.mainMenuRoot.GetComponent<GenericFlyin>().OnPlayCloseFinished();
+                TestGame.RunUntil(() => closed);
+
+                Assert.False(OptionsPanel.isOpen);
+                Assert.Equal(1f, swipe.alpha);
+                Assert.True(ui.optionsButtonRoot.activeSelf);
+
+                Wallet.instance.Cash += 500;
+                new Result("quest", "Enable Feature", "Planner").FireResult();
+                ui.ResetButtonClicked();
+                Click("Accept");
+                TestGame.Frames(2);
+
+                Assert.False(SaveManager.HasData(World.kRoomSaveKey, World.kSaveFile));
+                Assert.False(SaveManager.HasData(MainUI.kPlannerAvailableSaveKey, World.kSaveFile));
+                Assert.Equal(0, Wallet.instance.Cash);
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void LevelAndSpiritDialogsWaitForTheWindowsBeforeThem()
+        {
+            ServerStandIn server = Boot("Hub");
+            try
+            {
+                MainUI ui = Hub();
+                RewardPickups();
+                GenericMessagePopup.instance.DisplayMessage("Welcome back");
+                TestGame.Frames(1);
+                int cash = Wallet.instance.Cash;
+
+                Wallet.instance.Experience = 100;
+
+                Assert.True(ui.IsDialogQueuedXUP);
+                Click("Accept");
+                Assert.True(ui.IsDialogShowingXUP);
+                Assert.Equal("+50", ui.levelUpDialog.cashAmount.text);
+
+                ui.levelUpDialog.CloseButtonPressed();
+                TestGame.RunUntil(() => Wallet.instance.Cash == cash + 50);
+
+                ui.MainMenuButtonClick();
+                Wallet.instance.Spirit = 10;
+                Assert.True(ui.IsDialogQueuedXUP);
+                ui.CloseMainMenuButtonClick();
+                ui.mainMenuRoot.GetComponent<GenericFlyin>().OnPlayCloseFinished();
+                TestGame.RunUntil(() => ui.IsDialogShowingXUP);
+                Assert.Equal("+50", ui.spiritUpDialog.cashAmount.text);
+            }
+            finally { server.Stop(); }
         }
     }
 }
