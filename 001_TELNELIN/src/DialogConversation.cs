@@ -5,7 +5,8 @@ using elveNex;
 /// <summary>
 /// The lines of one conversation, read from its script rows. The world's instance
 /// (World.conversation) also starts the conversation a character starts: one at a time, announcing
-/// its begin to its listeners and "Start Dialog" to the quests.
+/// its begin to its listeners and "Start Dialog" to the quests, and ends it when its text ends
+/// ("VALNEBEX Text Ended"), announcing "Complete Dialog" and the end to its listeners.
 /// </summary>
 public class DialogConversation
 {
@@ -60,6 +61,8 @@ public class DialogConversation
         {
             UnityEngine.Debug.LogError("[DialogConversation] Unknown conversation " + conversation.dialogConversationId);
             m_currentConversation = null;
+            if (onConversationCancelled != null)
+                onConversationCancelled();
             return;
         }
 
@@ -68,9 +71,27 @@ public class DialogConversation
         string durationKey = m_conversationId + GameQuestManager.kQuestDurationSave;
         string questDuration = SaveManager.LoadOrGetDefault(durationKey, string.Empty, "savefile");
 
+        MessageCenter.AddListener("VALNEBEX Text Ended", OnTextEnded);
         QuestMessage.SendBasicQuestMessage("Start Dialog", m_conversationId);
         if (onConversationBegin != null)
             onConversationBegin(this, conversation.speaker, GetQuestName(m_conversationId), questDuration);
+    }
+
+    // The running conversation's text has ended: a restarted one is offered again rather than completed.
+    private void OnTextEnded(Message m)
+    {
+        if (!string.Equals(m.GetParameter<string>("Conversation ID"), m_conversationId, StringComparison.InvariantCultureIgnoreCase))
+            return;
+
+        MessageCenter.RemoveListener("VALNEBEX Text Ended", OnTextEnded);
+        CharacterConversation conversation = m_currentConversation;
+        bool restart = m.GetParameter<bool>("Should Restart");
+        m_currentConversation = null;
+
+        if (!restart)
+            QuestMessage.SendBasicQuestMessage("Complete Dialog", m_conversationId);
+        if (onConversationEnd != null)
+            onConversationEnd(conversation, restart);
     }
 
     public void RegisterForConversationBegin(Action<DialogConversation, CharacterBase, string, string> callback) { onConversationBegin += callback; }
