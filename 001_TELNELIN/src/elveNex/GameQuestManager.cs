@@ -730,8 +730,8 @@ public static class GameQuestManager
         // SetPopupCurrencyCallback clears the category.
         if (m_CurrencyCategory == PurchasableItemCategory.None)
         {
-            m_CurrencyToReward = 2; // default to 2 gems
-            int.TryParse(resultValue, out m_CurrencyToReward);
+            if (!int.TryParse(resultValue, out m_CurrencyToReward))
+                m_CurrencyToReward = 2; // default to 2 gems
             m_CurrencyCategory = PurchasableItemCategory.HardCurrency;
             GenericMessagePopup.instance.SetCurrencyImageAndValue(m_CurrencyCategory, m_CurrencyToReward);
         }
