@@ -47,6 +47,20 @@ namespace TELNELIN.Tests
         static string Slots() { return string.Join(",", GameQuestManager.activeQuests.Select(q => q == null ? "-" : q.questKey + "@" + q.currentTask)); }
 
         [Fact]
+        public void QuestWaitingOnATaskIsResumedAfterARestart()
+        {
+            Boot("Q1,Story,Intro,First,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,UI Open: Contacts,\nQ1,UI Open: Planner,");
+            EnterHub();
+            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+            Assert.Equal("Q1@1,-,-,-,-", Slots());
+
+            Boot(null, null, restart: true);
+            Assert.Equal("Q1@1,-,-,-,-", Slots());
+            QuestMessage.SendBasicQuestMessage("UI Open", "Contacts");
+            Assert.Equal("Q1@2,-,-,-,-", Slots());
+        }
+
+        [Fact]
         public void DialogUiAndResultRowsRunTheQuestToItsEnd()
         {
             Boot("Q1,Story,Intro,First,,,", "Q1,Complete Dialog: C1 [AnyTask],Enable Feature: Hotspots\n,UI Open: Newsfeed,Add Multi UI Alert Text: Well done\n,,Add UI Gems:\n,,Show Multi UI Alert",
