@@ -321,6 +321,12 @@ public class QuestArcManager
 
         metaQuestGroup.Load();
 
+        // A second load (the migration to a local save) starts again from empty sets.
+        completeArcs.Clear();
+        remainingArcs.Clear();
+        questTriggers.Clear();
+        activeArcs.Clear();
+
         // Order matters: complete arcs exclude active ones, and remaining arcs exclude both.
         ProcessActiveQuests();
         ProcessCompleteQuests();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using elveNex;
@@ -58,6 +59,21 @@ namespace TELNELIN.Tests
             Assert.Equal("Q1@1,-,-,-,-", Slots());
             QuestMessage.SendBasicQuestMessage("UI Open", "Contacts");
             Assert.Equal("Q1@2,-,-,-,-", Slots());
+        }
+
+        [Fact]
+        public void QuestInProgressIsSavedWithItsKeyProgressAndStatus()
+        {
+            Boot("Q1,Story,Intro,First,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,UI Open: Contacts,");
+            EnterHub();
+            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+
+            string uuid = GameQuestManager.GetQuest("Q1").uuid;
+            var saved = (TELNELIN.Model.Quest)SaveManager.Load<Dictionary<string, object>>("quest_" + uuid, GameQuestManager.kQuestSaveFile);
+            Assert.Equal(("Q1", 1, "active"), (saved.questKey, saved.taskProgress, saved.questStatus));
+            Assert.Equal(new[] { uuid }, SaveManager.Load<List<string>>("questUUIDs", GameQuestManager.kQuestSaveFile));
+            var slots = (TELNELIN.Model.QuestList)SaveManager.Load<Dictionary<string, object>>("activeQuests", GameQuestManager.kQuestSaveFile);
+            Assert.Equal(uuid, slots.questOne);
         }
 
         [Fact]
