@@ -321,7 +321,7 @@ public class QuestArcManager
 
         metaQuestGroup.Load();
 
-        // A second load (the migration to a local save) starts again from empty sets.
+        // A second load (the migration to a local save, a start over) starts again from empty sets.
         completeArcs.Clear();
         remainingArcs.Clear();
         questTriggers.Clear();
@@ -356,6 +356,10 @@ public class QuestArcManager
             metaQuestGroup.proceduralQuests = GetProceduralsForMetaArc(new List<string>());
         }
 
+        // The listeners of an earlier load (before a start over) are replaced, not doubled.
+        MessageCenter.RemoveListener("Quest Began", OnQuestBegin);
+        MessageCenter.RemoveListener("Quest Complete And Results Fired", OnQuestEnd);
+        MessageCenter.RemoveListener("Descendants_OnRoomPreload", OnRoomEntrance);
         MessageCenter.AddListener("Quest Began", OnQuestBegin);
         MessageCenter.AddListener("Quest Complete And Results Fired", OnQuestEnd);
         MessageCenter.AddListener("Descendants_OnRoomPreload", OnRoomEntrance);
@@ -566,6 +570,11 @@ public class QuestArcManager
                 arcPersists = true;
                 break;
             }
+        }
+        // A quest of the arc still waiting for its slot (triggered by the quest just ended) keeps it open too.
+        foreach (Quest quest in GameQuestManager.waitingQuests)
+        {
+            arcPersists |= GetQuestArc(quest) == endArc;
         }
 
         if (!arcPersists)

@@ -77,6 +77,23 @@ namespace TELNELIN.Tests
         }
 
         [Fact]
+        public void ArcChainedByTriggerQuestStaysOpenAndIsServedAgainAfterAStartOver()
+        {
+            Boot("Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,",
+                "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,");
+            EnterHub();
+            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+            EnterHub();
+            Assert.Equal("Q2@0,-,-,-,-", Slots());
+            Assert.True(GameQuestManager.IsQuestArcActive("Intro"));
+
+            World.instance.Reset();
+            TestGame.Frames(3);
+            EnterHub();
+            Assert.Equal("Q1@0,-,-,-,-", Slots());
+        }
+
+        [Fact]
         public void DialogUiAndResultRowsRunTheQuestToItsEnd()
         {
             Boot("Q1,Story,Intro,First,,,", "Q1,Complete Dialog: C1 [AnyTask],Enable Feature: Hotspots\n,UI Open: Newsfeed,Add Multi UI Alert Text: Well done\n,,Add UI Gems:\n,,Show Multi UI Alert",

@@ -1445,6 +1445,9 @@ public static class GameQuestManager
         manager.Reset();
         timerController.Reset();
         environmentController.Reset();
+        proceduralGenerator = new ProceduralQuestGenerator();
+        proceduralGenerator.Init(manager);
+        arcManager.Initialize(manager);
 
         CharacterSpawnPoints.Reset();
         CharacterDialog.Reset();
