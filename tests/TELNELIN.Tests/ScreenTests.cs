@@ -21,12 +21,15 @@ namespace TELNELIN.Tests
         static void Click(string button) { Find<Button>(button).onClick.Invoke(); }
 
         // The boot scene on a copy of the shipped data, to which the test adds its own (or, on a restart, on the same data
-        // and saves), run until the gateway is idle and, given a room, the player is in it.
-        static ServerStandIn Boot(string room = null, bool restart = false)
+        // and saves), with the test's conversation rows, run until the gateway is idle and, given a room, the player is in it.
+        static ServerStandIn Boot(string room = null, bool restart = false, string conversations = "")
         {
             string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
             if (!restart)
+            {
                 foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+                File.WriteAllText(Path.Combine(data, "Conversations.csv"), "Type,Conv,Line,Speaker,Dialog,Location\n" + conversations);
+            }
             ServerStandIn server = TestGame.Boot(data: data, restart: restart);
             if (room != null)
             {
@@ -71,7 +74,7 @@ namespace TELNELIN.Tests
         // The hub as the game scene holds it, with the camera, the message panels and the newsfeed it reads.
         static MainUI Hub()
         {
-            new GameObject("Main Camera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().rampDownCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            new GameObject("Main Camera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().enabled = false; // held still
             TestGame.Make<VALNEBEXManager>();
             TestGame.Make<NewsfeedWindow>();
             new GameObject("NewsfeedManager", typeof(NewsfeedManager));
@@ -80,8 +83,14 @@ namespace TELNELIN.Tests
             GenericFlyin menu = Flyin(TestGame.Make<GenericFlyin>("Options", true, ui.transform));
             TestGame.Set(menu.gameObject.AddComponent<OptionsPanel>(), "m_flyinController", menu);
             ui.mainMenuRoot = menu.gameObject;
-            ui.taskWindowRoot = TestGame.Make<VALNEBEX>("Tasks", true, ui.transform).gameObject;
-            ui.dressUpRoot = TestGame.Make<DressupScreen>("Closet", false, ui.transform).gameObject;
+            VALNEBEX tasks = TestGame.Make<VALNEBEX>("Tasks", true, ui.transform);
+            foreach (GameObject root in new[] { tasks.questRoot, tasks.contactRoot, tasks.newsfeedRoot }) root.SetActive(false);
+            ui.taskWindowRoot = tasks.gameObject;
+            DressupScreen closet = TestGame.Make<DressupScreen>("Closet", false, ui.transform);
+            closet.SpiritBanner.AddComponent<Text>();
+            closet.SocialBanner.AddComponent<Text>();
+            closet.m_Tabs = new DressupTab[0];
+            ui.dressUpRoot = closet.gameObject;
             ui.levelUpDialog = TestGame.Make<LevelUpDialog>("LevelUp", true, ui.transform);
             Flyin(TestGame.Get<GenericFlyin>(ui.levelUpDialog, "m_flyinController"));
             ui.spiritUpDialog = TestGame.Make<SpiritUpDialog>("SpiritUp", true, ui.transform);
@@ -423,6 +432,47 @@ namespace TELNELIN.Tests
                 ui.mainMenuRoot.GetComponent<GenericFlyin>().OnPlayCloseFinished();
                 TestGame.RunUntil(() => ui.IsDialogShowingXUP);
                 Assert.Equal("+50", ui.spiritUpDialog.cashAmount.text);
+            }
+            finally { server.Stop(); }
+        }
+    
+        [Fact]
+        public void HubButtonsOpenTheirPanelsAndRoomsAlsoAfterAConversation()
+        {
+            ServerStandIn server = Boot("Hub", conversations: "Statement,C1,1,AUDREY,Hi,\n");
+            try
+            {
+                MainUI ui = Hub();
+                VALNEBEX tasks = ui.taskWindowRoot.GetComponent<VALNEBEX>();
+                Room("Player_Dorm");
+                Room("Character Selection");
+                ((GameObject)((RoomAsset)Loaded()["RoomAsset:Character Selection"]).prefab).AddComponent<BasicScreen>();
+
+                World.instance.conversation.StartConversation(new CharacterConversation("C1", null));
+                TestGame.Frames(1);
+                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
+                Assert.False(tasks.questRoot.activeSelf);
+                MessageCenter.PushMessageParams("VALNEBEX Text Ended", "Conversation ID", "C1", "Should Restart", false);
+
+                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
+                Assert.True(tasks.questRoot.activeSelf);
+                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Contacts);
+                Assert.True(tasks.contactRoot.activeSelf && !tasks.questRoot.activeSelf);
+                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kNewsfeed);
+                Assert.True(tasks.newsfeedRoot.activeSelf && !tasks.contactRoot.activeSelf);
+                ui.MainMenuButtonClick();
+                Assert.True(OptionsPanel.isOpen);
+                ui.CloseMainMenuButtonClick();
+
+                ui.DormButtonClicked();
+                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Player_Dorm");
+                ui.CharacterSelectButtonClicked();
+                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Character Selection");
+                Assert.Equal("$prev", World.instance.currentRoom.GetComponent<BasicScreen>().nextScene);
+
+                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kClothes);
+                Assert.True(ui.dressUpRoot.activeSelf);
+                Assert.False(World.instance.isReady);
             }
             finally { server.Stop(); }
         }
