@@ -55,6 +55,15 @@ namespace TELNELIN.Tests
             Loaded()["RoomAsset:" + name] = asset;
         }
 
+        // The name entry panel as the title and welcome screens hold it.
+        static NamingPanel Naming()
+        {
+            NamingPanel panel = TestGame.Make<NamingPanel>(active: false);
+            panel.gameObject.AddComponent<LanguageFilter>();
+            panel.inputField.AddComponent<InputField>();
+            return panel;
+        }
+
         // The reward pickups the pool spawns, for each size of cash, gems and energy.
         static void RewardPickups()
         {
@@ -269,9 +278,9 @@ namespace TELNELIN.Tests
             {
                 TestGame.Write("languageFilter.txt", "grumble\n");
                 TestGame.Write("StringTable.csv", "key,English\n$naming_invalid,Please pick another name\n");
-                NamingPanel panel = TestGame.Make<NamingPanel>();
-                panel.gameObject.AddComponent<LanguageFilter>();
-                InputField input = panel.inputField.AddComponent<InputField>();
+                NamingPanel panel = Naming();
+                panel.gameObject.SetActive(true);
+                InputField input = panel.inputField.GetComponent<InputField>();
                 bool confirmed = false;
                 panel.onNameConfirmed += () => confirmed = true;
                 panel.ShowNamingPanel();
@@ -473,6 +482,50 @@ namespace TELNELIN.Tests
                 ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kClothes);
                 Assert.True(ui.dressUpRoot.activeSelf);
                 Assert.False(World.instance.isReady);
+            }
+            finally { server.Stop(); }
+        }
+    
+        static TitleScreen Title(NamingPanel naming)
+        {
+            TitleScreen title = TestGame.Make<TitleScreen>(active: false);
+            title.nextScene = "Campus";
+            TestGame.Set(title, "namingPanel", naming.gameObject);
+            title.gameObject.SetActive(true);
+            TestGame.Frames(1);
+            return title;
+        }
+
+        [Fact]
+        public void TitleScreenStartsANewGameOnceNamed()
+        {
+            ServerStandIn server = Boot("Hub");
+            try
+            {
+                MainUI ui = Hub();
+                Room("Campus");
+                NamingPanel naming = Naming();
+                TitleScreen title = Title(naming);
+
+                title.OnTap();
+                Assert.True(ui.GetComponent<Canvas>().enabled && ui.dressUpRoot.activeSelf);
+                ui.dressUpRoot.GetComponent<DressupScreen>().OnClose();
+                Assert.True(naming.gameObject.activeSelf);
+                naming.inputField.GetComponent<InputField>().text = "Mal";
+                naming.Confirm();
+                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
+
+                Assert.Equal("Mal", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
+                Assert.Equal("Female", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+                Assert.False(TestGame.Get<GameObject>(title, "uiCanvas").activeSelf);
+                Assert.False(ui.GetComponent<Canvas>().enabled || ui.dressUpRoot.activeSelf);
+
+                UnityEngine.Object.Destroy(title.gameObject);
+                TestGame.Frames(1);
+                TitleScreen next = Title(naming);
+                MessageCenter.PushMessage("Descendants_Start_Game");
+
+                Assert.Same(next, Assert.Single(naming.onNameConfirmed.GetInvocationList()).Target);
             }
             finally { server.Stop(); }
         }
