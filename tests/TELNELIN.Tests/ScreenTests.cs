@@ -42,18 +42,21 @@ namespace TELNELIN.Tests
 
         static IDictionary Loaded() { return (IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
 
-        // A room prefab (with a playfield and its dropped rewards) handed to the game as the asset World loads by that name.
-        static void Room(string name)
+        // A prefab holding the given components, handed to the game as the asset it loads by that name: a room (with a
+        // playfield and its dropped rewards) or a character; kept under an inactive holder, out of play, as prefabs are.
+        static void Prefab<T>(string name, params Type[] components) where T : PrefabAsset
         {
-            GameObject prefab = new GameObject(name);
-            prefab.SetActive(false);
-            prefab.AddComponent<Room>();
-            prefab.AddComponent<Playfield>();
-            prefab.AddComponent<RewardTracker>();
-            RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
+            GameObject holder = new GameObject("Prefabs"), prefab = new GameObject(name);
+            holder.SetActive(false);
+            prefab.transform.SetParent(holder.transform);
+            foreach (Type component in components) prefab.AddComponent(component);
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
             asset.prefab = prefab;
-            Loaded()["RoomAsset:" + name] = asset;
+            Loaded()[typeof(T).Name + ":" + name] = asset;
         }
+
+        static void Room(string name) { Prefab<RoomAsset>(name, typeof(Room), typeof(Playfield), typeof(RewardTracker)); }
 
         // The name entry panel as the title and welcome screens hold it.
         static NamingPanel Naming()
@@ -526,6 +529,39 @@ namespace TELNELIN.Tests
                 MessageCenter.PushMessage("Descendants_Start_Game");
 
                 Assert.Same(next, Assert.Single(naming.onNameConfirmed.GetInvocationList()).Target);
+            }
+            finally { server.Stop(); }
+        }
+    
+        [Fact]
+        public void WelcomeScreenSavesTheChosenGenderAndEntersTheGame()
+        {
+            ServerStandIn server = Boot("Hub");
+            try
+            {
+                MainUI ui = Hub();
+                Room("Campus");
+                Prefab<NPCData>("Player_Female", typeof(CharacterComposite));
+                Prefab<NPCData>("Player_Male", typeof(CharacterComposite));
+                new GameObject("Paperdoll Spawner", typeof(CharacterSpawn));
+                WelcomeScreen welcome = TestGame.Make<WelcomeScreen>(active: false);
+                welcome.CreationParticlePrefab.AddComponent<ParticleSystem>();
+                welcome.m_SelectedColor = Color.green;
+                welcome.m_NotSelectedColor = Color.gray;
+                welcome.nextScene = "Campus";
+                welcome.gameObject.SetActive(true);
+                TestGame.Frames(2);
+
+                welcome.SelectMale();
+
+                Assert.Equal(Color.green, welcome.m_MaleButton.color);
+                Assert.Equal(Color.gray, welcome.m_FemaleButton.color);
+                Assert.Equal("Male", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+                Assert.True(welcome.MaleSpawner.GetComponentsInChildren<CharacterComposite>(true).Single().gameObject.activeSelf);
+
+                MessageCenter.PushMessage("Descendants_Start_Game");
+                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
+                Assert.True(TELNELINGateway.instance.IsPlayerMale());
             }
             finally { server.Stop(); }
         }
