@@ -541,8 +541,8 @@ namespace TELNELIN.Tests
             {
                 MainUI ui = Hub();
                 Room("Campus");
-                Prefab<NPCData>("Player_Female", typeof(CharacterComposite));
-                Prefab<NPCData>("Player_Male", typeof(CharacterComposite));
+                Prefab<NPCData>("Player_Female", typeof(CharacterAnimator), typeof(CharacterComposite));
+                Prefab<NPCData>("Player_Male", typeof(CharacterAnimator), typeof(CharacterComposite));
                 new GameObject("Paperdoll Spawner", typeof(CharacterSpawn));
                 WelcomeScreen welcome = TestGame.Make<WelcomeScreen>(active: false);
                 welcome.CreationParticlePrefab.AddComponent<ParticleSystem>();
