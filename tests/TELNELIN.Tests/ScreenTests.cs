@@ -11,8 +11,12 @@ using Xunit;
 namespace TELNELIN.Tests
 {
     // Title, naming and hub screens, dialogs, popups, hints, text and sound, built as their scenes hold them.
-    public class ScreenTests
+    public class ScreenTests : IDisposable
     {
+        ServerStandIn server;
+
+        public void Dispose() { server?.Stop(); }
+
         // The popup prefab as the boot scene builds it.
         static void Popup() { typeof(global::Boot).GetMethod("CreatePopup", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null); }
 
@@ -22,22 +26,22 @@ namespace TELNELIN.Tests
 
         // The boot scene on a copy of the shipped data, to which the test adds its own (or, on a restart, on the same data
         // and saves), with the test's conversation rows, run until the gateway is idle and, given a room, the player is in it.
-        static ServerStandIn Boot(string room = null, bool restart = false, string conversations = "")
+        void Boot(string room = null, bool restart = false, string conversations = "")
         {
+            server?.Stop();
             string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
             if (!restart)
             {
                 foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
                 File.WriteAllText(Path.Combine(data, "Conversations.csv"), "Type,Conv,Line,Speaker,Dialog,Location\n" + conversations);
             }
-            ServerStandIn server = TestGame.Boot(data: data, restart: restart);
+            server = TestGame.Boot(data: data, restart: restart);
             if (room != null)
             {
                 Room(room);
                 SaveManager.Save(World.kRoomSaveKey, room, World.kSaveFile);
             }
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady && (room == null || World.instance.isReady));
-            return server;
         }
 
         static IDictionary Loaded() { return (IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
@@ -112,6 +116,13 @@ namespace TELNELIN.Tests
             ui.gameObject.SetActive(true);
             TestGame.Frames(1);
             return ui;
+        }
+
+        // The options closed, to the end of their closing animation.
+        static void CloseOptions(MainUI ui)
+        {
+            ui.CloseMainMenuButtonClick();
+            ui.mainMenuRoot.GetComponent<GenericFlyin>().OnPlayCloseFinished();
         }
 
         static GenericFlyin Flyin(GenericFlyin flyin)
@@ -246,7 +257,7 @@ namespace TELNELIN.Tests
             Assert.False(second.activeSelf);
             Assert.True(queue.IsComplete);
         }
-    
+
         [Fact]
         public void PopupShowsQueuedMessagesInTurnImmediateFirstWithImages()
         {
@@ -276,33 +287,29 @@ namespace TELNELIN.Tests
         [Fact]
         public void NamesAreCheckedSavedAndConfirmed()
         {
-            ServerStandIn server = Boot();
-            try
-            {
-                TestGame.Write("languageFilter.txt", "grumble\n");
-                TestGame.Write("StringTable.csv", "key,English\n$naming_invalid,Please pick another name\n");
-                NamingPanel panel = Naming();
-                panel.gameObject.SetActive(true);
-                InputField input = panel.inputField.GetComponent<InputField>();
-                bool confirmed = false;
-                panel.onNameConfirmed += () => confirmed = true;
-                panel.ShowNamingPanel();
+            Boot();
+            TestGame.Write("languageFilter.txt", "grumble\n");
+            TestGame.Write("StringTable.csv", "key,English\n$naming_invalid,Please pick another name\n");
+            NamingPanel panel = Naming();
+            panel.gameObject.SetActive(true);
+            InputField input = panel.inputField.GetComponent<InputField>();
+            bool confirmed = false;
+            panel.onNameConfirmed += () => confirmed = true;
+            panel.ShowNamingPanel();
 
-                input.text = "Grumble Bee";
-                panel.Confirm();
+            input.text = "Grumble Bee";
+            panel.Confirm();
 
-                Assert.Equal("Please pick another name", Find<Text>("Message").text);
-                Assert.True(panel.gameObject.activeSelf);
-                Click("Accept");
+            Assert.Equal("Please pick another name", Find<Text>("Message").text);
+            Assert.True(panel.gameObject.activeSelf);
+            Click("Accept");
 
-                input.text = "Mal";
-                panel.Confirm();
-                TestGame.RunUntil(() => confirmed);
+            input.text = "Mal";
+            panel.Confirm();
+            TestGame.RunUntil(() => confirmed);
 
-                Assert.Equal("Mal", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
-                Assert.False(panel.gameObject.activeSelf);
-            }
-            finally { server.Stop(); }
+            Assert.Equal("Mal", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
+            Assert.False(panel.gameObject.activeSelf);
         }
 
         [Fact]
@@ -346,149 +353,130 @@ namespace TELNELIN.Tests
             Assert.Equal(-1f, swipe.GetComponent<RectTransform>().localScale.x);
             Assert.True(swipeAnimator.GetTrigger("Fade_In"));
         }
-    
+
         [Fact]
         public void UnlockedFeaturesKeepTheirFirstTapAcrossARestart()
         {
-            ServerStandIn server = Boot("Hub");
-            try
-            {
-                MainUI ui = Hub();
-                new Result("quest", "Enable Feature", "Planner").FireResult();
+            Boot("Hub");
+            MainUI ui = Hub();
+            new Result("quest", "Enable Feature", "Planner").FireResult();
 
-                Assert.True(ui.plannerButton.interactable);
-                Assert.True(ui.plannerAttentionIcon.activeSelf);
+            Assert.True(ui.plannerButton.interactable);
+            Assert.True(ui.plannerAttentionIcon.activeSelf);
 
-                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
+            ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
 
-                Assert.False(ui.plannerAttentionIcon.activeSelf);
-                server.Stop();
-                server = Boot("Hub", restart: true);
-                ui = Hub();
+            Assert.False(ui.plannerAttentionIcon.activeSelf);
+            Boot("Hub", restart: true);
+            ui = Hub();
 
-                Assert.True(ui.plannerButton.interactable);
-                Assert.False(ui.plannerAttentionIcon.activeSelf);
-                Assert.True(SaveManager.Load<bool>(MainUI.kPlannerFirstTap, World.kSaveFile));
-                Assert.True(TestGame.Get<bool>(ui, "plannerFirstTap"));
-            }
-            finally { server.Stop(); }
+            Assert.True(ui.plannerButton.interactable);
+            Assert.False(ui.plannerAttentionIcon.activeSelf);
+            Assert.True(SaveManager.Load<bool>(MainUI.kPlannerFirstTap, World.kSaveFile));
+            Assert.True(TestGame.Get<bool>(ui, "plannerFirstTap"));
         }
 
         [Fact]
         public void OptionsHideTheSwipeHintAndResetStartsOver()
         {
-            ServerStandIn server = Boot("Hub");
-            try
-            {
-                MainUI ui = Hub();
-                CanvasGroup swipe = TestGame.Make<Animator>("Swipe").gameObject.AddComponent<CanvasGroup>();
-                swipe.gameObject.AddComponent<TutorialSwipePopup>();
-                MessageCenter.PushMessageParams("Show Swipe FTUE", "Swipe_Direction", "left");
-                bool opened = false, closed = false;
-                MessageCenter.AddListener("Options_Opened", m => opened = true);
-                MessageCenter.AddListener("Descendants_MainMenuClose", m => closed = true);
+            Boot("Hub");
+            MainUI ui = Hub();
+            CanvasGroup swipe = TestGame.Make<Animator>("Swipe").gameObject.AddComponent<CanvasGroup>();
+            swipe.gameObject.AddComponent<TutorialSwipePopup>();
+            MessageCenter.PushMessageParams("Show Swipe FTUE", "Swipe_Direction", "left");
+            bool opened = false, closed = false;
+            MessageCenter.AddListener("Options_Opened", m => opened = true);
+            MessageCenter.AddListener("Descendants_MainMenuClose", m => closed = true);
 
-                ui.MainMenuButtonClick();
+            ui.MainMenuButtonClick();
 
-                Assert.True(opened && OptionsPanel.isOpen);
-                Assert.Equal(0f, swipe.alpha);
-                Assert.False(ui.optionsButtonRoot.activeSelf);
+            Assert.True(opened && OptionsPanel.isOpen);
+            Assert.Equal(0f, swipe.alpha);
+            Assert.False(ui.optionsButtonRoot.activeSelf);
 
-                ui.CloseMainMenuButtonClick();
-                ui.mainMenuRoot.GetComponent<GenericFlyin>().OnPlayCloseFinished();
-                TestGame.RunUntil(() => closed);
+            CloseOptions(ui);
+            TestGame.RunUntil(() => closed);
 
-                Assert.False(OptionsPanel.isOpen);
-                Assert.Equal(1f, swipe.alpha);
-                Assert.True(ui.optionsButtonRoot.activeSelf);
+            Assert.False(OptionsPanel.isOpen);
+            Assert.Equal(1f, swipe.alpha);
+            Assert.True(ui.optionsButtonRoot.activeSelf);
 
-                Wallet.instance.Cash += 500;
-                new Result("quest", "Enable Feature", "Planner").FireResult();
-                ui.ResetButtonClicked();
-                Click("Accept");
-                TestGame.Frames(2);
+            Wallet.instance.Cash += 500;
+            new Result("quest", "Enable Feature", "Planner").FireResult();
+            ui.ResetButtonClicked();
+            Click("Accept");
+            TestGame.Frames(2);
 
-                Assert.False(SaveManager.HasData(World.kRoomSaveKey, World.kSaveFile));
-                Assert.False(SaveManager.HasData(MainUI.kPlannerAvailableSaveKey, World.kSaveFile));
-                Assert.Equal(0, Wallet.instance.Cash);
-            }
-            finally { server.Stop(); }
+            Assert.False(SaveManager.HasData(World.kRoomSaveKey, World.kSaveFile));
+            Assert.False(SaveManager.HasData(MainUI.kPlannerAvailableSaveKey, World.kSaveFile));
+            Assert.Equal(0, Wallet.instance.Cash);
         }
 
         [Fact]
         public void LevelAndSpiritDialogsWaitForTheWindowsBeforeThem()
         {
-            ServerStandIn server = Boot("Hub");
-            try
-            {
-                MainUI ui = Hub();
-                RewardPickups();
-                GenericMessagePopup.instance.DisplayMessage("Welcome back");
-                TestGame.Frames(1);
-                int cash = Wallet.instance.Cash;
+            Boot("Hub");
+            MainUI ui = Hub();
+            RewardPickups();
+            GenericMessagePopup.instance.DisplayMessage("Welcome back");
+            TestGame.Frames(1);
+            int cash = Wallet.instance.Cash;
 
-                Wallet.instance.Experience = 100;
+            Wallet.instance.Experience = 100;
 
-                Assert.True(ui.IsDialogQueuedXUP);
-                Click("Accept");
-                Assert.True(ui.IsDialogShowingXUP);
-                Assert.Equal("+50", ui.levelUpDialog.cashAmount.text);
+            Assert.True(ui.IsDialogQueuedXUP);
+            Click("Accept");
+            Assert.True(ui.IsDialogShowingXUP);
+            Assert.Equal("+50", ui.levelUpDialog.cashAmount.text);
 
-                ui.levelUpDialog.CloseButtonPressed();
-                TestGame.RunUntil(() => Wallet.instance.Cash == cash + 50);
+            ui.levelUpDialog.CloseButtonPressed();
+            TestGame.RunUntil(() => Wallet.instance.Cash == cash + 50);
 
-                ui.MainMenuButtonClick();
-                Wallet.instance.Spirit = 10;
-                Assert.True(ui.IsDialogQueuedXUP);
-                ui.CloseMainMenuButtonClick();
-                ui.mainMenuRoot.GetComponent<GenericFlyin>().OnPlayCloseFinished();
-                TestGame.RunUntil(() => ui.IsDialogShowingXUP);
-                Assert.Equal("+50", ui.spiritUpDialog.cashAmount.text);
-            }
-            finally { server.Stop(); }
+            ui.MainMenuButtonClick();
+            Wallet.instance.Spirit = 10;
+            Assert.True(ui.IsDialogQueuedXUP);
+            CloseOptions(ui);
+            TestGame.RunUntil(() => ui.IsDialogShowingXUP);
+            Assert.Equal("+50", ui.spiritUpDialog.cashAmount.text);
         }
-    
+
         [Fact]
         public void HubButtonsOpenTheirPanelsAndRoomsAlsoAfterAConversation()
         {
-            ServerStandIn server = Boot("Hub", conversations: "Statement,C1,1,AUDREY,Hi,\n");
-            try
-            {
-                MainUI ui = Hub();
-                VALNEBEX tasks = ui.taskWindowRoot.GetComponent<VALNEBEX>();
-                Room("Player_Dorm");
-                Room("Character Selection");
-                ((GameObject)((RoomAsset)Loaded()["RoomAsset:Character Selection"]).prefab).AddComponent<BasicScreen>();
+            Boot("Hub", conversations: "Statement,C1,1,AUDREY,Hi,\n");
+            MainUI ui = Hub();
+            VALNEBEX tasks = ui.taskWindowRoot.GetComponent<VALNEBEX>();
+            Room("Player_Dorm");
+            Room("Character Selection");
+            ((GameObject)((RoomAsset)Loaded()["RoomAsset:Character Selection"]).prefab).AddComponent<BasicScreen>();
 
-                World.instance.conversation.StartConversation(new CharacterConversation("C1", null));
-                TestGame.Frames(1);
-                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
-                Assert.False(tasks.questRoot.activeSelf);
-                MessageCenter.PushMessageParams("VALNEBEX Text Ended", "Conversation ID", "C1", "Should Restart", false);
+            World.instance.conversation.StartConversation(new CharacterConversation("C1", null));
+            TestGame.Frames(1);
+            ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
+            Assert.False(tasks.questRoot.activeSelf);
+            MessageCenter.PushMessageParams("VALNEBEX Text Ended", "Conversation ID", "C1", "Should Restart", false);
 
-                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
-                Assert.True(tasks.questRoot.activeSelf);
-                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Contacts);
-                Assert.True(tasks.contactRoot.activeSelf && !tasks.questRoot.activeSelf);
-                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kNewsfeed);
-                Assert.True(tasks.newsfeedRoot.activeSelf && !tasks.contactRoot.activeSelf);
-                ui.MainMenuButtonClick();
-                Assert.True(OptionsPanel.isOpen);
-                ui.CloseMainMenuButtonClick();
+            ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Planner);
+            Assert.True(tasks.questRoot.activeSelf);
+            ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kVALNEBEX_Contacts);
+            Assert.True(tasks.contactRoot.activeSelf && !tasks.questRoot.activeSelf);
+            ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kNewsfeed);
+            Assert.True(tasks.newsfeedRoot.activeSelf && !tasks.contactRoot.activeSelf);
+            ui.MainMenuButtonClick();
+            Assert.True(OptionsPanel.isOpen);
+            ui.CloseMainMenuButtonClick();
 
-                ui.DormButtonClicked();
-                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Player_Dorm");
-                ui.CharacterSelectButtonClicked();
-                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Character Selection");
-                Assert.Equal("$prev", World.instance.currentRoom.GetComponent<BasicScreen>().nextScene);
+            ui.DormButtonClicked();
+            TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Player_Dorm");
+            ui.CharacterSelectButtonClicked();
+            TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Character Selection");
+            Assert.Equal("$prev", World.instance.currentRoom.GetComponent<BasicScreen>().nextScene);
 
-                ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kClothes);
-                Assert.True(ui.dressUpRoot.activeSelf);
-                Assert.False(World.instance.isReady);
-            }
-            finally { server.Stop(); }
+            ui.UtilityButtonClicked((int)MainUI.ButtonClicked.kClothes);
+            Assert.True(ui.dressUpRoot.activeSelf);
+            Assert.False(World.instance.isReady);
         }
-    
+
         static TitleScreen Title(NamingPanel naming)
         {
             TitleScreen title = TestGame.Make<TitleScreen>(active: false);
@@ -502,68 +490,60 @@ namespace TELNELIN.Tests
         [Fact]
         public void TitleScreenStartsANewGameOnceNamed()
         {
-            ServerStandIn server = Boot("Hub");
-            try
-            {
-                MainUI ui = Hub();
-                Room("Campus");
-                NamingPanel naming = Naming();
-                TitleScreen title = Title(naming);
+            Boot("Hub");
+            MainUI ui = Hub();
+            Room("Campus");
+            NamingPanel naming = Naming();
+            TitleScreen title = Title(naming);
 
-                title.OnTap();
-                Assert.True(ui.GetComponent<Canvas>().enabled && ui.dressUpRoot.activeSelf);
-                ui.dressUpRoot.GetComponent<DressupScreen>().OnClose();
-                Assert.True(naming.gameObject.activeSelf);
-                naming.inputField.GetComponent<InputField>().text = "Mal";
-                naming.Confirm();
-                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
+            title.OnTap();
+            Assert.True(ui.GetComponent<Canvas>().enabled && ui.dressUpRoot.activeSelf);
+            ui.dressUpRoot.GetComponent<DressupScreen>().OnClose();
+            Assert.True(naming.gameObject.activeSelf);
+            naming.inputField.GetComponent<InputField>().text = "Mal";
+            naming.Confirm();
+            TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
 
-                Assert.Equal("Mal", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
-                Assert.Equal("Female", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
-                Assert.False(TestGame.Get<GameObject>(title, "uiCanvas").activeSelf);
-                Assert.False(ui.GetComponent<Canvas>().enabled || ui.dressUpRoot.activeSelf);
+            Assert.Equal("Mal", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
+            Assert.Equal("Female", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+            Assert.False(TestGame.Get<GameObject>(title, "uiCanvas").activeSelf);
+            Assert.False(ui.GetComponent<Canvas>().enabled || ui.dressUpRoot.activeSelf);
 
-                UnityEngine.Object.Destroy(title.gameObject);
-                TestGame.Frames(1);
-                TitleScreen next = Title(naming);
-                MessageCenter.PushMessage("Descendants_Start_Game");
+            UnityEngine.Object.Destroy(title.gameObject);
+            TestGame.Frames(1);
+            TitleScreen next = Title(naming);
+            MessageCenter.PushMessage("Descendants_Start_Game");
 
-                Assert.Same(next, Assert.Single(naming.onNameConfirmed.GetInvocationList()).Target);
-            }
-            finally { server.Stop(); }
+            Assert.Same(next, Assert.Single(naming.onNameConfirmed.GetInvocationList()).Target);
         }
-    
+
         [Fact]
         public void WelcomeScreenSavesTheChosenGenderAndEntersTheGame()
         {
-            ServerStandIn server = Boot("Hub");
-            try
-            {
-                MainUI ui = Hub();
-                Room("Campus");
-                Prefab<NPCData>("Player_Female", typeof(CharacterAnimator), typeof(CharacterComposite));
-                Prefab<NPCData>("Player_Male", typeof(CharacterAnimator), typeof(CharacterComposite));
-                new GameObject("Paperdoll Spawner", typeof(CharacterSpawn));
-                WelcomeScreen welcome = TestGame.Make<WelcomeScreen>(active: false);
-                welcome.CreationParticlePrefab.AddComponent<ParticleSystem>();
-                welcome.m_SelectedColor = Color.green;
-                welcome.m_NotSelectedColor = Color.gray;
-                welcome.nextScene = "Campus";
-                welcome.gameObject.SetActive(true);
-                TestGame.Frames(2);
+            Boot("Hub");
+            MainUI ui = Hub();
+            Room("Campus");
+            Prefab<NPCData>("Player_Female", typeof(CharacterAnimator), typeof(CharacterComposite));
+            Prefab<NPCData>("Player_Male", typeof(CharacterAnimator), typeof(CharacterComposite));
+            new GameObject("Paperdoll Spawner", typeof(CharacterSpawn));
+            WelcomeScreen welcome = TestGame.Make<WelcomeScreen>(active: false);
+            welcome.CreationParticlePrefab.AddComponent<ParticleSystem>();
+            welcome.m_SelectedColor = Color.green;
+            welcome.m_NotSelectedColor = Color.gray;
+            welcome.nextScene = "Campus";
+            welcome.gameObject.SetActive(true);
+            TestGame.Frames(2);
 
-                welcome.SelectMale();
+            welcome.SelectMale();
 
-                Assert.Equal(Color.green, welcome.m_MaleButton.color);
-                Assert.Equal(Color.gray, welcome.m_FemaleButton.color);
-                Assert.Equal("Male", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
-                Assert.True(welcome.MaleSpawner.GetComponentsInChildren<CharacterComposite>(true).Single().gameObject.activeSelf);
+            Assert.Equal(Color.green, welcome.m_MaleButton.color);
+            Assert.Equal(Color.gray, welcome.m_FemaleButton.color);
+            Assert.Equal("Male", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+            Assert.True(welcome.MaleSpawner.GetComponentsInChildren<CharacterComposite>(true).Single().gameObject.activeSelf);
 
-                MessageCenter.PushMessage("Descendants_Start_Game");
-                TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
-                Assert.True(TELNELINGateway.instance.IsPlayerMale());
-            }
-            finally { server.Stop(); }
+            MessageCenter.PushMessage("Descendants_Start_Game");
+            TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
+            Assert.True(TELNELINGateway.instance.IsPlayerMale());
         }
     }
 }
