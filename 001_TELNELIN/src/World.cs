@@ -245,6 +245,10 @@ public class World : MonoBehaviour
         if (room == currentRoom)
         {
             isReady = true;
+            if (GameCamera.instance != null)
+            {
+                GameCamera.instance.CalculateSpeed();
+            }
             if (MainUI.instance != null)
             {
                 MainUI.instance.OnCallPrioritizedActionsWithQueuedDialogs();
@@ -369,6 +373,7 @@ public class World : MonoBehaviour
         SaveManager.Clear(kSaveFile);
         SaveManager.Clear(GameQuestManager.kQuestSaveFile);
         Wallet.instance.ResetToStart();
+        LockedRoomManager.SetUnlockedRooms(new List<string>());
 
         LoadFlags();
         m_activeSwipePopups.Clear();
