@@ -409,6 +409,7 @@ namespace TELNELIN.Tests
 
             Assert.False(SaveManager.HasData(World.kRoomSaveKey, World.kSaveFile));
             Assert.False(SaveManager.HasData(MainUI.kPlannerAvailableSaveKey, World.kSaveFile));
+            Assert.False(ui.plannerButton.interactable);
             Assert.Equal(0, Wallet.instance.Cash);
         }
 
