@@ -335,13 +335,19 @@ namespace TELNELIN.Tests
         {
             TestGame.Reset();
             Animator arrowAnimator = TestGame.Make<Animator>("ClosetArrow");
-            arrowAnimator.gameObject.AddComponent<TutorialArrowPopup>();
+            TutorialArrowPopup arrow = arrowAnimator.gameObject.AddComponent<TutorialArrowPopup>();
+            DressupScreen closet = TestGame.Make<DressupScreen>(active: false);
+            closet.tutorialArrows = new[] { arrow };
+            FTUEClothingArrowManager clothingArrows = new GameObject("ClothingArrows").AddComponent<FTUEClothingArrowManager>();
+            TestGame.Set(clothingArrows, "m_DressUpRoot", closet);
+            clothingArrows.arrowsToHandle = new[] { new FTUEClothingArrowManager.ArrowToHandle { tutorialArrowPopup = arrow, relatedClothing = new[] { "Shirt_Blue" } } };
             Animator swipeAnimator = TestGame.Make<Animator>("Swipe");
             swipeAnimator.gameObject.AddComponent<CanvasGroup>();
             TutorialSwipePopup swipe = swipeAnimator.gameObject.AddComponent<TutorialSwipePopup>();
 
-            MessageCenter.PushMessageParams("Show Arrow FTUE", "Arrow_Name", "closetarrow", "Delay_Time", 0.5f);
+            MessageCenter.PushMessageParams("Show Arrow FTUE", "Arrow_Name", "ClosetArrow", "Delay_Time", 0.5f);
             Assert.True(arrowAnimator.GetTrigger("Fade_In"));
+            Assert.Equal(new[] { "Shirt_Blue" }, TestGame.Get<System.Collections.Generic.List<string>>(closet, "m_ClothingItemStrings"));
             TestGame.Frames(10);
             Assert.False(arrowAnimator.GetTrigger("Fade_Out"));
             TestGame.Frames(10);
