@@ -445,6 +445,15 @@ namespace TELNELIN.Tests
             CloseOptions(ui);
             TestGame.RunUntil(() => ui.IsDialogShowingXUP);
             Assert.Equal("+50", ui.spiritUpDialog.cashAmount.text);
+
+            ui.spiritUpDialog.CloseButtonPressed();
+            Room("Campus");
+            World.instance.TransitionRooms("Campus");
+            Wallet.instance.Experience = 300;
+            Assert.True(ui.IsDialogQueuedXUP);
+            TestGame.RunUntil(() => ui.IsDialogShowingXUP);
+            Assert.Equal("Campus", World.instance.currentRoom.name);
+            Assert.Equal("+100", ui.levelUpDialog.cashAmount.text);
         }
 
         [Fact]
