@@ -560,6 +560,12 @@ namespace TELNELIN.Tests
             MessageCenter.PushMessage("Descendants_Start_Game");
             TestGame.RunUntil(() => World.instance.isReady && World.instance.currentRoom.name == "Campus");
             Assert.True(TELNELINGateway.instance.IsPlayerMale());
+
+            UnityEngine.Object.Destroy(welcome.gameObject);
+            TestGame.Frames(1);
+            GameCamera.instance.CameraLocked = true;
+            MessageCenter.PushMessage("Descendants_Start_Game");
+            Assert.True(GameCamera.instance.CameraLocked);
         }
     }
 }
