@@ -249,6 +249,10 @@ public class World : MonoBehaviour
             {
                 GameCamera.instance.CalculateSpeed();
             }
+            if (MainUI.instance != null)
+            {
+                MainUI.instance.OnCallPrioritizedActionsWithQueuedDialogs();
+            }
         }
     }
 
