@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using elveNex;
 using TELNELIN.Server;
 using UnityEngine;
@@ -29,6 +30,8 @@ namespace TELNELIN.Tests
                 TestGame.Write("QuestData.csv", "Quest ID,Category,Arc / Procedural Type,Name,Fixed Soft Currency Reward,Hard Currency Reward,Quest Delay (hours)\n" + quests);
                 TestGame.Write("QuestScripts.csv", "Quest ID,Tasks,Results\n" + scripts);
                 TestGame.Write("QuestArcData.json", kArcs);
+                TestGame.Write("RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}");
+                TestGame.Write("StringTable.csv", "Key,English\n$Q1_name,First Steps");
                 TestGame.Write("Conversations.csv", "Type,Conv,Line,Speaker,Dialog,Location\n" + conversations);
             }
             else server.Stop();
@@ -43,6 +46,47 @@ namespace TELNELIN.Tests
             preload.AddParameter("hub", true);
             MessageCenter.PushMessage(preload);
             TestGame.Frames(2);
+        }
+
+        // The hub room entered through World as the engine loads its prefab (a room with its reward tracker and
+        // playfield), with the pools of cash pickups, a camera and the hub's UI: MainUI (held, not running), the
+        // newsfeed window and the message manager with its completion flyout.
+        static CompletionFlyout EnterHubRoom()
+        {
+            GameObject room = new GameObject("HubPrefab", typeof(Room));
+            room.SetActive(false);
+            new GameObject("Rewards", typeof(RewardTracker)).transform.SetParent(room.transform);
+            new GameObject("Playfield", typeof(Playfield)).transform.SetParent(room.transform);
+            RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
+            asset.prefab = room;
+            ((Dictionary<string, object>)typeof(AssetManager).GetField("m_loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["RoomAsset:Hub"] = asset;
+            World.instance.poolSpawner.pools = new[] { "small", "medium", "large" }.Select(size =>
+            {
+                GameObject pickup = new GameObject(size + "Cash", typeof(Reward), typeof(Rigidbody2D));
+                pickup.SetActive(false);
+                return new PoolSpawner.Pool { key = size + "Cash", prefab = pickup };
+            }).ToArray();
+
+            new GameObject("Camera", typeof(Camera));
+            GameObject hub = new GameObject("MainUI");
+            hub.SetActive(false);
+            MainUI ui = hub.AddComponent<MainUI>();
+            ui.enabled = false;
+            ui.starterPackPanel = TestGame.Make<BundlePackPanel>(active: false);
+            ui.socialQuestInfoPanel = TestGame.Make<SocialQuestCharacterInfoPanel>(active: false);
+            ui.dressUpRoot = new GameObject("Dressup");
+            ui.dressUpRoot.SetActive(false);
+            hub.SetActive(true);
+            TestGame.Make<NewsfeedWindow>();
+            CompletionFlyout flyout = TestGame.Make<CompletionFlyout>(active: false);
+            TestGame.Set(flyout, "m_flyinController", TestGame.Make<GenericFlyin>());
+            GameObject messages = new GameObject("VALNEBEXManager");
+            messages.SetActive(false);
+            TestGame.Set(messages.AddComponent<VALNEBEXManager>(), "m_completionFlyout", flyout);
+            messages.SetActive(true);
+            World.instance.TransitionRooms("Hub");
+            TestGame.Frames(3);
+            return flyout;
         }
 
         static string Slots() { return string.Join(",", GameQuestManager.activeQuests.Select(q => q == null ? "-" : q.questKey + "@" + q.currentTask)); }
@@ -91,6 +135,24 @@ namespace TELNELIN.Tests
             TestGame.Frames(3);
             EnterHub();
             Assert.Equal("Q1@0,-,-,-,-", Slots());
+        }
+
+        [Fact]
+        public void CompletedQuestIsNamedByItsFlyoutAndCollectingPaysOnceAndServesTheNext()
+        {
+            Boot("Q1,Story,Intro,First,30,,\nQ3,Story,Next,Third,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,End Quest,\nQ3,UI Open: Planner,");
+            CompletionFlyout flyout = EnterHubRoom();
+            Assert.Equal("Q1@0,-,-,-,-", Slots());
+            int cash = Wallet.instance.Cash;
+
+            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+            Assert.Equal("First Steps", flyout.completionName.text);
+            flyout.CollectClicked();
+            flyout.CollectClicked();
+            TestGame.Frames(60);
+            Assert.Equal(cash + 30, Wallet.instance.Cash);
+            Assert.True(GameQuestManager.IsQuestComplete("Q1"));
+            Assert.Equal("Q3@0,-,-,-,-", Slots());
         }
 
         [Fact]
