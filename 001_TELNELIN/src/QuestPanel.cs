@@ -140,7 +140,44 @@ public class QuestPanel : UIPanel, IUIResetListener
     /// Update Quest Panel Entries
     /// </summary>
     private void UpdateQuestPanelEntries(bool initialSetUp = false, bool sortQuestEntries = false)
-    { }
+    {
+        if (initialSetUp)
+        {
+            LoadInQuests();
+        }
+
+        // An entry shows once its quest has begun: while it is active and after it is complete.
+        foreach (QuestFlyout flyout in flyouts)
+        {
+            flyout.gameObject.SetActive(GetQuestFlyoutState(flyout.questAssetID) != QuestFlyoutState.INACTIVE);
+        }
+
+        if (sortQuestEntries)
+        {
+            // Sorted in the order of the quest list and parented in that order, as the achievements are.
+            flyouts.Sort((a, b) => GetQuestIndex(a.questAssetID).CompareTo(GetQuestIndex(b.questAssetID)));
+            for (int i = 0; i < flyouts.Count; i++)
+            {
+                flyouts[i].transform.SetParent(null);
+                flyouts[i].transform.SetParent(questPanelRoot.transform);
+                flyouts[i].transform.localScale = Vector3.one;
+            }
+        }
+    }
+
+    private QuestFlyoutState GetQuestFlyoutState(string questID)
+    {
+        if (GameQuestManager.IsQuestComplete(questID))
+        {
+            return QuestFlyoutState.COMPLETE;
+        }
+        return System.Array.Exists(GameQuestManager.activeQuests, x => x != null && x.questKey == questID) ? QuestFlyoutState.ACTIVE : QuestFlyoutState.INACTIVE;
+    }
+
+    private int GetQuestIndex(string questID)
+    {
+        return m_AllQuestsReference.FindIndex(x => x.questKey == questID);
+    }
 
     /// <summary>
     /// Instantiate all Quest Panel Entries

@@ -89,6 +89,27 @@ namespace TELNELIN.Tests
             return flyout;
         }
 
+        // A prefab: an object kept under an inactive holder, so only its copies run.
+        static T Prefab<T>() where T : Component
+        {
+            GameObject holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            return TestGame.Make<T>(parent: holder.transform);
+        }
+
+        // The planner screen with its entry prefab.
+        static QuestPanel Planner()
+        {
+            QuestPanel planner = TestGame.Make<QuestPanel>(active: false);
+            planner.questPanelPrefab = Prefab<QuestFlyout>().gameObject;
+            return planner;
+        }
+
+        static string Shown(QuestPanel planner)
+        {
+            return string.Join(",", planner.questPanelRoot.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<QuestFlyout>().questAssetID));
+        }
+
         static string Slots() { return string.Join(",", GameQuestManager.activeQuests.Select(q => q == null ? "-" : q.questKey + "@" + q.currentTask)); }
 
         [Fact]
@@ -153,6 +174,26 @@ namespace TELNELIN.Tests
             Assert.Equal(cash + 30, Wallet.instance.Cash);
             Assert.True(GameQuestManager.IsQuestComplete("Q1"));
             Assert.Equal("Q3@0,-,-,-,-", Slots());
+        }
+
+        [Fact]
+        public void PlannerShowsBegunAndCompletedQuestsInOrder()
+        {
+            Boot("Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,",
+                "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,");
+            EnterHub();
+            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+            EnterHub();
+            VALNEBEX hub = TestGame.Make<VALNEBEX>(active: false);
+            QuestPanel planner = Planner();
+            hub.questRoot = planner.gameObject;
+            hub.gameObject.SetActive(true);
+            TestGame.Frames(1);
+
+            hub.QuestClick();
+            Assert.Equal("Q1,Q2", Shown(planner));
+            QuestMessage.SendBasicQuestMessage("UI Open", "Contacts");
+            Assert.Equal("Q1,Q2,Q3", Shown(planner));
         }
 
         [Fact]
