@@ -378,8 +378,7 @@ public class QuestSidebarPanel : MonoBehaviour
 		}
 
 		// Each free slot is filled with the next quest and then the one two ahead. Only two future
-		// quests exist, so with zero active quests the third pass logs a warning on every loop and
-		// qind never reaches the limit.
+		// quests exist, so with zero active quests the third pass logs a warning and stops.
 		if(qind < kMaxQuestBubbles)
 		{
 			while(qind < kMaxQuestBubbles)
@@ -399,6 +398,7 @@ public class QuestSidebarPanel : MonoBehaviour
 				else
 				{
 					Debug.LogWarning("[QuestSidebarPanel::CreateCurrentAndNextQuestBubbles] - Only 2 future quests bubbles are supported for 1 active quest as of now...");
+					break;
 				}
 			}
 		}

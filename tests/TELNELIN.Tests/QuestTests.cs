@@ -19,7 +19,7 @@ namespace TELNELIN.Tests
 
         public void Dispose() { server.Stop(); }
 
-        // The boot scene on the shipped data with the test's quest rows ("id,category,arc,name,cash,gems,delay") and
+        // The boot scene on the shipped data with the test's quest rows ("id,category,arc,name,cash,gems,delay,task 1") and
         // script rows ("id,task,result"), run until the quests are resumed.
         void Boot(string quests, string scripts, string conversations = "", bool restart = false)
         {
@@ -27,7 +27,7 @@ namespace TELNELIN.Tests
             {
                 TestGame.Reset(TestGame.NewFolder("data"));
                 foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
-                TestGame.Write("QuestData.csv", "Quest ID,Category,Arc / Procedural Type,Name,Fixed Soft Currency Reward,Hard Currency Reward,Quest Delay (hours)\n" + quests);
+                TestGame.Write("QuestData.csv", "Quest ID,Category,Arc / Procedural Type,Name,Fixed Soft Currency Reward,Hard Currency Reward,Quest Delay (hours),Task 1\n" + quests);
                 TestGame.Write("QuestScripts.csv", "Quest ID,Tasks,Results\n" + scripts);
                 TestGame.Write("QuestArcData.json", kArcs);
                 TestGame.Write("RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}");
@@ -194,6 +194,34 @@ namespace TELNELIN.Tests
             Assert.Equal("Q1,Q2", Shown(planner));
             QuestMessage.SendBasicQuestMessage("UI Open", "Contacts");
             Assert.Equal("Q1,Q2,Q3", Shown(planner));
+        }
+
+        [Fact]
+        public void StartNowPaysForADelayedTaskAndAbortingTheOnlySocialQuestReturns()
+        {
+            Boot("Q1,Social,Intro,Meet,,,2.5,Say hi", "Q1,UI Open: Newsfeed [AnyTask; Delay; Task1],\nQ1,UI Open: Contacts,");
+            TestGame.Write("portrait_generic.json", "{}");
+            QuestSidebarPanel sidebar = TestGame.Make<QuestSidebarPanel>(active: false);
+            QuestSidebarBubble prefab = Prefab<QuestSidebarBubble>();
+            TestGame.Set(prefab, "m_taskPanelPrefab", Prefab<QuestTaskPanel>().gameObject);
+            TestGame.Set(sidebar, "m_questBubblePrefab", prefab.gameObject);
+            TestGame.Get<QuestPanel>(sidebar, "m_PlannerQuestPanel").gameObject.SetActive(false);
+            TestGame.Set(sidebar, "m_PlannerQuestPanel", Planner());
+            TestGame.Set(sidebar, "m_maxBubblesOnScreen", 3);
+            TestGame.Set(sidebar, "m_questAddedSFX", "quest_added");
+            sidebar.gameObject.SetActive(true);
+            TestGame.Frames(1);
+            Wallet.instance.Gems = 10;
+            EnterHub();
+
+            TestGame.Get<List<QuestSidebarBubble>>(sidebar, "m_questSBubbles")[0].OnStartNow();
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+            Assert.Equal(4, Wallet.instance.Gems);
+            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+            Assert.Equal("Q1@1,-,-,-,-", Slots());
+
+            GameQuestManager.AbortSocialQuest();
+            Assert.Equal("-,-,-,-,-", Slots());
         }
 
         [Fact]
