@@ -15,6 +15,9 @@ namespace TELNELIN.Tests
     public class QuestTests : IDisposable
     {
         const string kArcs = "{\"allArcData\":[{\"arcID\":\"Intro\",\"startingQuest\":\"Q1\",\"storyArc\":true,\"order\":1},{\"arcID\":\"Next\",\"startingQuest\":\"Q3\",\"storyArc\":true,\"order\":2}]}";
+        // Two quests of the arc "Intro", the first triggering the second, and the first quest of the arc "Next".
+        const string kChainedQuests = "Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,";
+        const string kChainedScripts = "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,";
         ServerStandIn server;
 
         public void Dispose() { server.Stop(); }
@@ -110,6 +113,9 @@ namespace TELNELIN.Tests
             return string.Join(",", planner.questPanelRoot.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<QuestFlyout>().questAssetID));
         }
 
+        // The popup's accept button clicked.
+        static void ClickAccept() { UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke(); }
+
         static string Slots() { return string.Join(",", GameQuestManager.activeQuests.Select(q => q == null ? "-" : q.questKey + "@" + q.currentTask)); }
 
         [Fact]
@@ -144,8 +150,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void ArcChainedByTriggerQuestStaysOpenAndIsServedAgainAfterAStartOver()
         {
-            Boot("Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,",
-                "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,");
+            Boot(kChainedQuests, kChainedScripts);
             EnterHub();
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             EnterHub();
@@ -179,8 +184,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void PlannerShowsBegunAndCompletedQuestsInOrder()
         {
-            Boot("Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,",
-                "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,");
+            Boot(kChainedQuests, kChainedScripts);
             EnterHub();
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             EnterHub();
@@ -215,7 +219,7 @@ namespace TELNELIN.Tests
             EnterHub();
 
             TestGame.Get<List<QuestSidebarBubble>>(sidebar, "m_questSBubbles")[0].OnStartNow();
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+            ClickAccept();
             Assert.Equal(4, Wallet.instance.Gems);
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             Assert.Equal("Q1@1,-,-,-,-", Slots());
@@ -241,7 +245,7 @@ namespace TELNELIN.Tests
             NewsfeedPanel panel = TestGame.Make<NewsfeedPanel>(active: false);
             panel.m_panelName = "Newsfeed";
             panel.gameObject.SetActive(true);
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+            ClickAccept();
             Assert.Equal(2, Wallet.instance.Gems);
             Assert.True(GameQuestManager.IsQuestComplete("Q1"));
 
