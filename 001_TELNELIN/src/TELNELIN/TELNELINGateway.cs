@@ -797,7 +797,7 @@ namespace TELNELIN
             }
             else
             {
-                if (playerInfo != null)
+                if (playerInfo != null && playerInfo.player != null)
                 {
                     return playerInfo.isMale;
                 }
@@ -886,7 +886,7 @@ namespace TELNELIN
                 {
                     if (playerInfo != null)
                     {
-                        playerInfo.PlayerName = value;
+                        playerInfo.SetPlayerName(value);
                     }             
                 }
             }
@@ -1406,6 +1406,7 @@ namespace TELNELIN
                 InitBilling();
             }
 
+            MessageCenter.RemoveListener("Purchase Successful", DoDIRecieptValidation);
             MessageCenter.AddListener("Purchase Successful", DoDIRecieptValidation);
         }
 

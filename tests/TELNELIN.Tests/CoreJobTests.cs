@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TELNELIN.Api;
+using TELNELIN.Model;
+using TELNELIN.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using wfHttps;
+using Xunit;
+
+namespace TELNELIN.Tests
+{
+    // The jobs every other job rests on: the local profile, saves across restarts, start over, the boot's side services.
+    public class CoreJobTests : IDisposable
+    {
+        readonly List<ServerStandIn> servers = new List<ServerStandIn>();
+
+        public void Dispose()
+        {
+            foreach (ServerStandIn server in servers) server.Stop();
+        }
+
+        // The boot scene against a new server stand-in (or the given one), run until the gateway is Idle.
+        ServerStandIn Boot(string data = null, bool restart = false, ServerStandIn server = null)
+        {
+            if (server == null) server = TestGame.Boot(data: data, restart: restart);
+            else
+            {
+                TestGame.Reset(data ?? TestGame.ShippedData, restart);
+                global::Boot.CreateScene(Url(server));
+            }
+            servers.Add(server);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            return server;
+        }
+
+        static string Url(ServerStandIn server) { return "http://127.0.0.1:" + server.port + "/api"; }
+
+        // A server call's answer, delivered on the frame loop.
+        static T Answer<T>(Action<Action<T>, Action<wfHttpsException>> call) where T : class
+        {
+            T answer = null;
+            call(received => answer = received, error => Assert.Fail(error.Message));
+            TestGame.RunUntil(() => answer != null);
+            return answer;
+        }
+
+        // A copy of the shipped data with the test's own files added (name, text, name, text...).
+        static string Data(params string[] files)
+        {
+            string data = TestGame.NewFolder("data");
+            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            for (int i = 0; i < files.Length; i += 2) File.WriteAllText(Path.Combine(data, files[i]), files[i + 1]);
+            return data;
+        }
+
+        [Fact]
+        public void NameAndGenderChosenAtTheStartAreReadBackAfterARestart()
+        {
+            Boot();
+            new GameObject("Camera", typeof(Camera)).AddComponent<GameCamera>().rampDownCurve = new AnimationCurve();
+            NamingPanel naming = TestGame.Make<NamingPanel>(active: false);
+            naming.gameObject.AddComponent<LanguageFilter>();
+            InputField input = naming.inputField.AddComponent<InputField>();
+            DressupScreen dressup = TestGame.Make<DressupScreen>(active: false);
+            TestGame.Set(dressup, "m_Gender", TitleScreen.Gender.Male);
+            TitleScreen title = TestGame.Make<TitleScreen>(active: false);
+            TestGame.Set(title, "namingPanel", naming.gameObject);
+            TestGame.Set(title, "dressUpRoot", dressup.gameObject);
+
+            title.OnPlayerReady(new Message("Descendants_Start_Game"));
+            input.text = "Robin";
+            naming.Confirm();
+            TestGame.RunUntil(() => !naming.gameObject.activeSelf);
+            Boot(restart: true);
+
+            Assert.Equal("Robin", TELNELINGateway.instance.PlayerName);
+            Assert.True(TELNELINGateway.instance.IsPlayerMale());
+            Assert.Equal("Male", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+        }
+
+        [Fact]
+        public void RoomEventProgressSurvivesARestartAndIsGoneOnceCompleted()
+        {
+            Boot();
+            StartedEvent().AddCredit(4);
+            Boot(restart: true);
+            RoomEvent roomEvent = StartedEvent();
+
+            Assert.Equal(0.4f, roomEvent.progress);
+            Assert.Equal(4, TELNELINGateway.instance.GetEvent("eventProgressE1").accumulatedCredit);
+            roomEvent.AddCredit(6);
+            Assert.Null(TELNELINGateway.instance.GetEvent("eventProgressE1"));
+            Assert.Empty(SaveManager.Load<Dictionary<string, object>>(PlayerSaveData.kCurrentEventsKey, "des"));
+        }
+
+        // A timed credit event of 10 as the event manager starts it.
+        static RoomEvent StartedEvent()
+        {
+            RoomEvent roomEvent = new RoomEvent { m_eventID = "E1", m_requiredCredit = 10 };
+            TestGame.Set(roomEvent, "m_actionPoints", new ActionPoint[0]);
+            roomEvent.RegisterCurrentTimer(1f);
+            roomEvent.StartEvent("Quest1");
+            return roomEvent;
+        }
+
+        [Fact]
+        public void ServerSaveIsMigratedToTheLocalSaveAtBoot()
+        {
+            var server = new ServerStandIn(ServerStandIn.FreePort());
+            server.Start();
+            TestGame.Reset(Data("Default_Male.json", "{\"clothingIDs\":[\"MaleBase\"]}"));
+            var players = new PlayersApi(Url(server));
+            Player player = Answer<Player>((ok, fail) => players.createPlayer((Player)new Dictionary<string, object> {
+                { "name", "Sam" }, { "gender", "Female" }, { "age", 15 } }, ok, fail));
+            Answer<CurrentEvent>((ok, fail) => players.createPlayerCurrentEvent(player.uuid, (CurrentEvent)new Dictionary<string, object> {
+                { "eventId", "eventProgressE2" }, { "accumulatedCredit", 3 }, { "progress", 0.3f }, { "actionPoints", "" }, { "active", true } }, ok, fail));
+            SaveManager.Save(PlayerInfo.kPlayerUUIDKey, player.uuid, "des");
+
+            Boot(restart: true, server: server);
+
+            Assert.Equal("MaleBase", World.instance.clothingManager.GetDefaultItem(ItemData.CustomizationSlot.Base));
+            Assert.True(SaveManager.Load<bool>(TELNELINGateway.kUseLocalSaveKey, "des"));
+            Assert.Equal("Sam", SaveManager.Load<string>(PlayerSaveData.kPlayerNameKey, "des"));
+            Assert.Equal("Female", SaveManager.Load<string>(PlayerSaveData.kPlayerGenderKey, "des"));
+            Assert.Equal(3, TELNELINGateway.instance.GetEvent("eventProgressE2").accumulatedCredit);
+        }
+
+        [Fact]
+        public void PurchaseValidationFlagIsReadFromTheServer()
+        {
+            var server = new ServerStandIn(ServerStandIn.FreePort(), purchaseValidation: true);
+            server.Start();
+            Boot(server: server);
+
+            Assert.True(PurchaseValidationFlag.UsePurchaseValidation);
+            Assert.Equal("none", PurchaseValidationFlag.GetValidationError());
+        }
+
+        [Fact]
+        public void PauseAndQuitSaveTheLastActiveTimeForTheNextBoot()
+        {
+            Boot();
+            Engine.SendToAll("OnApplicationPause", true);
+            Engine.SendToAll("OnApplicationQuit");
+            DateTime lastActive = SaveManager.Load<DateTime>("kLastActiveAt", "des");
+            long sessionEnd = SaveManager.Load<long>("Time", "savefile");
+            Boot(restart: true);
+
+            Assert.NotEqual(default(DateTime), lastActive);
+            Assert.Equal(lastActive, TELNELINGateway.instance.LastActiveAt);
+            Assert.Equal(lastActive, SaveManager.Load<DateTime>(PlayerSaveData.kLastActiveAtKey, "des"));
+            Assert.Equal(new TimeSpan(sessionEnd - SaveManager.Load<long>("StartTime", "savefile")), TimeManager.LastTime);
+        }
+
+        [Fact]
+        public void StartingOverEmptiesTheSavesAndAPurchaseIsThenGrantedOnce()
+        {
+            Boot(Data("PurchasableItemAssetDB.json", "{\"entityList\":[\"Gems10\"]}",
+                "Gems10.json", "{\"m_purchaseID\":\"gems_10\",\"m_purchaseCategory\":\"HardCurrency\",\"m_amountToAdd\":10}"));
+            int startCash = Wallet.instance.Cash, startGems = Wallet.instance.Gems;
+            MainUI hub = TestGame.Make<MainUI>();
+            OptionsPanel options = TestGame.Make<OptionsPanel>();
+            TestGame.Set(options, "m_flyinController", TestGame.Make<GenericFlyin>());
+            TestGame.Set(hub, "mainMenuRoot", options.gameObject);
+            TestGame.Frames(1);
+            TELNELINGateway.instance.PlayerName = "Robin";
+            Wallet.instance.Cash += 500;
+            hub.UnlockHUD();
+
+            // The reset confirmation's accept, as the popup calls it.
+            typeof(MainUI).GetMethod("OnResetClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hub, null);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
+            IAPListener.DeliverPurchase("gems_10", "order-1");
+            TestGame.Frames(5);
+
+            Assert.False(SaveManager.HasData(PlayerSaveData.kPlayerNameKey, "des"));
+            Assert.Equal(string.Empty, TELNELINGateway.instance.PlayerName);
+            Assert.Equal(startCash, Wallet.instance.Cash);
+            Assert.Equal(startGems + 10, Wallet.instance.Gems);
+            Assert.False(hub.HUDUnlocked);
+        }
+
+        [Fact]
+        public void RunningOutOfEnergyReachesBothAnalyticsSinks()
+        {
+            Boot();
+
+            Assert.True(Wallet.instance.TrySpendCurrency(0, 0, Wallet.instance.Energy));
+
+            Assert.Contains(Disney.DMOAnalytics.DMOAnalytics.logged, e => e.StartsWith("game_action") && e.Contains("action=out_of_energy"));
+            var queue = (List<string>)typeof(wfAnalyticsLogger).GetField("m_analyticObjects", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.Contains(queue, e => e.Contains("\"out_of_energy\"") && e.Contains("\"game_action\""));
+        }
+    }
+}
