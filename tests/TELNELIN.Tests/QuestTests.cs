@@ -15,6 +15,9 @@ namespace TELNELIN.Tests
     public class QuestTests : IDisposable
     {
         const string kArcs = "{\"allArcData\":[{\"arcID\":\"Intro\",\"startingQuest\":\"Q1\",\"storyArc\":true,\"order\":1},{\"arcID\":\"Next\",\"startingQuest\":\"Q3\",\"storyArc\":true,\"order\":2}]}";
+        // A two-task quest of the arc "Intro" and the first quest of the arc "Next".
+        const string kQuests = "Q1,Story,Intro,First,,,\nQ3,Story,Next,Third,,,";
+        const string kScripts = "Q1,UI Open: Newsfeed [AnyTask],\nQ1,UI Open: Contacts,\nQ3,UI Open: Planner,";
         // Two quests of the arc "Intro", the first triggering the second, and the first quest of the arc "Next".
         const string kChainedQuests = "Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,";
         const string kChainedScripts = "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,";
@@ -22,24 +25,39 @@ namespace TELNELIN.Tests
 
         public void Dispose() { server.Stop(); }
 
-        // The boot scene on the shipped data with the test's quest rows ("id,category,arc,name,cash,gems,delay,task 1") and
-        // script rows ("id,task,result"), run until the quests are resumed.
-        void Boot(string quests, string scripts, string conversations = "", bool restart = false)
+        // The test's quest rows ("id,category,arc,name,cash,gems,delay,task 1"), script rows ("id,task,result") and
+        // conversation rows written over a copy of the shipped data, and the server stand-in started.
+        void Sheets(string quests, string scripts, string conversations = "")
         {
-            if (!restart)
-            {
-                TestGame.Reset(TestGame.NewFolder("data"));
-                foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
-                TestGame.Write("QuestData.csv", "Quest ID,Category,Arc / Procedural Type,Name,Fixed Soft Currency Reward,Hard Currency Reward,Quest Delay (hours),Task 1\n" + quests);
-                TestGame.Write("QuestScripts.csv", "Quest ID,Tasks,Results\n" + scripts);
-                TestGame.Write("QuestArcData.json", kArcs);
-                TestGame.Write("RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}");
-                TestGame.Write("StringTable.csv", "Key,English\n$Q1_name,First Steps");
-                TestGame.Write("Conversations.csv", "Type,Conv,Line,Speaker,Dialog,Location\n" + conversations);
-            }
-            else server.Stop();
-            server = TestGame.Boot(data: Engine.resourcesPath, restart: restart);
+            TestGame.Reset(TestGame.NewFolder("data"));
+            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
+            TestGame.Write("QuestData.csv", "Quest ID,Category,Arc / Procedural Type,Name,Fixed Soft Currency Reward,Hard Currency Reward,Quest Delay (hours),Task 1\n" + quests);
+            TestGame.Write("QuestScripts.csv", "Quest ID,Tasks,Results\n" + scripts);
+            TestGame.Write("QuestArcData.json", kArcs);
+            TestGame.Write("RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}");
+            TestGame.Write("StringTable.csv", "Key,English\n$Q1_name,First Steps");
+            TestGame.Write("Conversations.csv", "Type,Conv,Line,Speaker,Dialog,Location\n" + conversations);
+            server = new ServerStandIn(ServerStandIn.FreePort());
+            server.Start();
+        }
+
+        // The boot scene started (or started again) on the data and saves as they are, run until the quests are resumed.
+        void Boot()
+        {
+            TestGame.Reset(restart: true);
+            global::Boot.CreateScene(Url());
             TestGame.RunUntil(() => GameQuestManager.AllowAnalytics);
+        }
+
+        string Url() { return "http://127.0.0.1:" + server.port + "/api"; }
+
+        // A record created on the server stand-in through the game's API client.
+        static T Created<T>(Action<Action<T>, Action<wfHttps.wfHttpsException>> create) where T : class
+        {
+            T record = null;
+            create(made => record = made, error => Assert.Fail(error.Message));
+            TestGame.RunUntil(() => record != null);
+            return record;
         }
 
         // A hub room entered, as World's room entry raises it.
@@ -121,36 +139,45 @@ namespace TELNELIN.Tests
         [Fact]
         public void QuestWaitingOnATaskIsResumedAfterARestart()
         {
-            Boot("Q1,Story,Intro,First,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,UI Open: Contacts,\nQ1,UI Open: Planner,");
+            Sheets(kQuests, kScripts);
+            Boot();
             EnterHub();
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             Assert.Equal("Q1@1,-,-,-,-", Slots());
 
-            Boot(null, null, restart: true);
+            Boot();
             Assert.Equal("Q1@1,-,-,-,-", Slots());
             QuestMessage.SendBasicQuestMessage("UI Open", "Contacts");
-            Assert.Equal("Q1@2,-,-,-,-", Slots());
+            Assert.True(GameQuestManager.IsQuestComplete("Q1"));
         }
 
         [Fact]
-        public void QuestInProgressIsSavedWithItsKeyProgressAndStatus()
+        public void QuestInProgressOnTheServerIsMigratedToTheLocalSaveAndReadBack()
         {
-            Boot("Q1,Story,Intro,First,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,UI Open: Contacts,");
-            EnterHub();
-            QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
+            Sheets(kQuests, kScripts);
+            var players = new TELNELIN.Api.PlayersApi(Url());
+            var player = Created<TELNELIN.Model.Player>((ok, fail) => players.createPlayer((TELNELIN.Model.Player)new Dictionary<string, object> { { "name", "Sam" } }, ok, fail));
+            var quest = Created<TELNELIN.Model.Quest>((ok, fail) => players.createPlayerQuest(player.uuid, (TELNELIN.Model.Quest)new Dictionary<string, object> {
+                { "questKey", "Q1" }, { "questStatus", "active" }, { "taskProgress", 1 }, { "taskCompletion", "10" } }, ok, fail));
+            var list = Created<TELNELIN.Model.QuestList>((ok, fail) => players.createPlayerQuestList(player.uuid, (TELNELIN.Model.QuestList)new Dictionary<string, object> { { "questOne", quest.uuid } }, ok, fail));
+            SaveManager.Save(TELNELIN.PlayerInfo.kPlayerUUIDKey, player.uuid, "des");
+            SaveManager.Save(TELNELIN.QuestsInfo.kQuestListUUIDKey, list.uuid, "des");
+            Boot();
 
-            string uuid = GameQuestManager.GetQuest("Q1").uuid;
-            var saved = (TELNELIN.Model.Quest)SaveManager.Load<Dictionary<string, object>>("quest_" + uuid, GameQuestManager.kQuestSaveFile);
+            var saved = (TELNELIN.Model.Quest)SaveManager.Load<Dictionary<string, object>>("quest_" + quest.uuid, GameQuestManager.kQuestSaveFile);
             Assert.Equal(("Q1", 1, "active"), (saved.questKey, saved.taskProgress, saved.questStatus));
-            Assert.Equal(new[] { uuid }, SaveManager.Load<List<string>>("questUUIDs", GameQuestManager.kQuestSaveFile));
-            var slots = (TELNELIN.Model.QuestList)SaveManager.Load<Dictionary<string, object>>("activeQuests", GameQuestManager.kQuestSaveFile);
-            Assert.Equal(uuid, slots.questOne);
+            Assert.Contains(quest.uuid, SaveManager.Load<List<string>>("questUUIDs", GameQuestManager.kQuestSaveFile));
+            Assert.Equal(quest.uuid, ((TELNELIN.Model.QuestList)SaveManager.Load<Dictionary<string, object>>("activeQuests", GameQuestManager.kQuestSaveFile)).questOne);
+            Assert.Equal("Q1@1,-,-,-,-", Slots());
+            QuestMessage.SendBasicQuestMessage("UI Open", "Contacts");
+            Assert.Equal("Q3@0,-,-,-,-", Slots());
         }
 
         [Fact]
         public void ArcChainedByTriggerQuestStaysOpenAndIsServedAgainAfterAStartOver()
         {
-            Boot(kChainedQuests, kChainedScripts);
+            Sheets(kChainedQuests, kChainedScripts);
+            Boot();
             EnterHub();
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             EnterHub();
@@ -166,7 +193,8 @@ namespace TELNELIN.Tests
         [Fact]
         public void CompletedQuestIsNamedByItsFlyoutAndCollectingPaysOnceAndServesTheNext()
         {
-            Boot("Q1,Story,Intro,First,30,,\nQ3,Story,Next,Third,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,End Quest,\nQ3,UI Open: Planner,");
+            Sheets("Q1,Story,Intro,First,30,,\nQ3,Story,Next,Third,,,", "Q1,UI Open: Newsfeed [AnyTask],\nQ1,End Quest,\nQ3,UI Open: Planner,");
+            Boot();
             CompletionFlyout flyout = EnterHubRoom();
             Assert.Equal("Q1@0,-,-,-,-", Slots());
             int cash = Wallet.instance.Cash;
@@ -184,7 +212,8 @@ namespace TELNELIN.Tests
         [Fact]
         public void PlannerShowsBegunAndCompletedQuestsInOrder()
         {
-            Boot(kChainedQuests, kChainedScripts);
+            Sheets(kChainedQuests, kChainedScripts);
+            Boot();
             EnterHub();
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             EnterHub();
@@ -203,8 +232,9 @@ namespace TELNELIN.Tests
         [Fact]
         public void StartNowPaysForADelayedTaskAndAbortingTheOnlySocialQuestReturns()
         {
-            Boot("Q1,Social,Intro,Meet,,,2.5,Say hi", "Q1,UI Open: Newsfeed [AnyTask; Delay; Task1],\nQ1,UI Open: Contacts,");
+            Sheets("Q1,Social,Intro,Meet,,,2.5,Say hi", "Q1,UI Open: Newsfeed [AnyTask; Delay; Task1],\nQ1,UI Open: Contacts,");
             TestGame.Write("portrait_generic.json", "{}");
+            Boot();
             QuestSidebarPanel sidebar = TestGame.Make<QuestSidebarPanel>(active: false);
             QuestSidebarBubble prefab = Prefab<QuestSidebarBubble>();
             TestGame.Set(prefab, "m_taskPanelPrefab", Prefab<QuestTaskPanel>().gameObject);
@@ -231,8 +261,9 @@ namespace TELNELIN.Tests
         [Fact]
         public void DialogUiAndResultRowsRunTheQuestToItsEnd()
         {
-            Boot("Q1,Story,Intro,First,,,", "Q1,Complete Dialog: C1 [AnyTask],Enable Feature: Hotspots\n,UI Open: Newsfeed,Add Multi UI Alert Text: Well done\n,,Add UI Gems:\n,,Show Multi UI Alert",
+            Sheets("Q1,Story,Intro,First,,,", "Q1,Complete Dialog: C1 [AnyTask],Enable Feature: Hotspots\n,UI Open: Newsfeed,Add Multi UI Alert Text: Well done\n,,Add UI Gems:\n,,Show Multi UI Alert",
                 "Statement,C1,1,AUDREY,Hi,\nStatement,C2,1,AUDREY,Again,");
+            Boot();
             EnterHub();
             Assert.Equal("Q1@0,-,-,-,-", Slots());
 
