@@ -18,9 +18,10 @@ namespace TELNELIN.Tests
         // A two-task quest of the arc "Intro" and the first quest of the arc "Next".
         const string kQuests = "Q1,Story,Intro,First,,,\nQ3,Story,Next,Third,,,";
         const string kScripts = "Q1,UI Open: Newsfeed [AnyTask],\nQ1,UI Open: Contacts,\nQ3,UI Open: Planner,";
-        // Two quests of the arc "Intro", the first triggering the second, and the first quest of the arc "Next".
-        const string kChainedQuests = "Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,";
-        const string kChainedScripts = "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,";
+        // Two quests of the arc "Intro", the first triggering the second and opening the daily block, the first quest of
+        // the arc "Next" and a daily quest.
+        const string kChainedQuests = "Q1,Story,Intro,First,,,\nQ2,Story,Intro,Second,,,\nQ3,Story,Next,Third,,,\nD1,Procedural,Daily,Chores,,,";
+        const string kChainedScripts = "Q1,UI Open: Newsfeed [AnyTask],Trigger Quest: Q2\n,,Activate Procedural Block: Daily\nQ2,UI Open: Contacts,\nQ3,UI Open: Planner,\nD1,UI Open: Dorm,";
         ServerStandIn server;
 
         public void Dispose() { server.Stop(); }
@@ -186,6 +187,7 @@ namespace TELNELIN.Tests
 
             World.instance.Reset();
             TestGame.Frames(3);
+            Assert.Null(GameQuestManager.GetProceduralQuest(new List<string>()));
             EnterHub();
             Assert.Equal("Q1@0,-,-,-,-", Slots());
         }
