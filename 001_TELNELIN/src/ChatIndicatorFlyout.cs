@@ -22,4 +22,11 @@ public class ChatIndicatorFlyout : MonoBehaviour
     {
         m_flyinController.PlayClose();
     }
+
+    // The indicator's click: the text is accepted and opens in the text panel.
+    public void OnChatIndicatorClicked()
+    {
+        DismissChatIndicator();
+        VALNEBEXManager.instance.OnAcceptedText();
+    }
 }

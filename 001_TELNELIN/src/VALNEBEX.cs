@@ -50,8 +50,8 @@ public class VALNEBEX : MonoBehaviour
 
     void Start()
     {
-        // These registrations are never removed in the shown code; the MessageCenter listeners are
-        // removed only in the method named Destroy.
+        // The conversation and text registrations are never removed; the MessageCenter listeners are
+        // removed in OnDestroy.
         World.instance.conversation.RegisterForConversationBegin(OnConversationBegin);
         VALNEBEXText.instance.RegisterForOnTextDisplayBegin(OnTextDisplayBegin);
         MessageCenter.AddListener("Room Exit", OnRoomExit);
@@ -62,11 +62,7 @@ public class VALNEBEX : MonoBehaviour
         Initialize();
     }
 
-    /// <summary>
-    /// This is an ordinary method named Destroy, not Unity's OnDestroy, so Unity does not call it
-    /// by itself.
-    /// </summary>
-    void Destroy()
+    void OnDestroy()
     {
         MessageCenter.RemoveListener("Room Exit", OnRoomExit);
         MessageCenter.RemoveListener("Close VALNEBEX Panel", OnOpenUIElement);

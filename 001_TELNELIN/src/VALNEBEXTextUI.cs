@@ -402,7 +402,7 @@ public class VALNEBEXTextUI : MonoBehaviour {
 
     /// <summary>
     /// Closes the panel and clears the per-conversation currency tracking. An interrupted end only
-    /// clears the flag and returns, keeping the panel state for the restart.
+    /// closes the panel and returns, keeping the flag and the conversation for the restart.
     /// </summary>
     public void DialogEnd(bool shouldRestart = false)
 	{
@@ -410,7 +410,8 @@ public class VALNEBEXTextUI : MonoBehaviour {
         if (m_interupted)
         {
 			Debug.LogWarning ("VALNEBEXTextUI::DialogEnd - WARNING: VALNEBEXText Cancelled!  Aborting.");
-            m_interupted = !m_interupted;
+            open = false;
+            myAnimator.SetTrigger("Close");
             return;
         }
 

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using elveNex;
+using TELNELIN.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace TELNELIN.Tests
+{
+    // Quests, texts, contacts and the newsfeed on the hub screen, the game booted against the server stand-in.
+    public class StoryTests : IDisposable
+    {
+        const string kConversations = "Bubble Type,Type,Conv,Line,Opt,Gen,Speaker,TextID,Dialog,Next,Energy Cost,Coins Cost,Gems Cost,Energy Reward,Coins Reward,Gems Reward,XP Reward,Char Impact,Player Impact,Animation Duration,Animation,VO Audio,Location\n";
+        const string kQuestData = "Quest ID,Category,Type,Arc / Procedural Type,Name,Location,Characters,Quest Duration (hours),Variable Legend Reward\n";
+
+        ServerStandIn server;
+        MainUI ui;
+        VALNEBEXManager manager;
+        VALNEBEXTextUI panel;
+
+        public void Dispose() { server?.Stop(); }
+
+        // The shipped data with the test's own files over it, the game booted on it, its first room "Hub" handed to the
+        // game as the room asset, and the hub's screen: main UI, message queue with its flyouts, text panel, newsfeed.
+        World Boot(bool restart = false, params string[] files)
+        {
+            string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
+            foreach (string file in Directory.GetFiles(TestGame.ShippedData).Where(f => !restart))
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            for (int i = 0; i + 1 < files.Length; i += 2) File.WriteAllText(Path.Combine(data, files[i]), files[i + 1]);
+            server = TestGame.Boot(data: data, restart: restart);
+            World world = World.instance;
+            world.firstRoom = "Hub";
+            Room("Hub");
+            Room("Street");
+
+            new GameObject("NewsfeedManager", typeof(NewsfeedManager));
+            TestGame.Make<NewsfeedWindow>();
+            new GameObject("GameCamera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().enabled = false;
+            ui = TestGame.Make<MainUI>(active: false);
+            ui.gameObject.AddComponent<Canvas>();
+            ui.dressUpRoot.AddComponent<DressupScreen>();
+            ui.mainMenuRoot.AddComponent<GenericFlyin>();
+            foreach (Component unused in new Component[] { ui.m_questBubblePanel, ui.dormMenuRoot, ui.eventBonusDialog }) unused.gameObject.SetActive(false);
+            ui.dressUpRoot.SetActive(false);
+            ui.gameObject.SetActive(true);
+            manager = TestGame.Make<VALNEBEXManager>(active: false);
+            foreach (string flyout in new[] { "m_VALNEBEXButtons", "m_completionFlyout", "m_chatIndicatorFlyout", "m_progressFlyout", "m_newFriendFlyout", "m_newsfeedFlyout" })
+            {
+                object field = TestGame.Get<object>(manager, flyout);
+                GameObject go = field as GameObject ?? ((Component)field).gameObject;
+                go.AddComponent<Animator>();
+                if (go.name != "m_VALNEBEXButtons") TestGame.Set(field, "m_flyinController", Flyin(go));
+                foreach (string text in new[] { "m_text", "m_textTitle", "m_textBody", "completionName" })
+                    if (field.GetType().GetField(text, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) TestGame.Set(field, text, Child<Text>(go, text));
+            }
+            UnityEngine.Object.DestroyImmediate(TestGame.Get<VALNEBEXTextUI>(manager, "m_VALNEBEXTextUI").gameObject);
+            TestGame.Get<DormMenu>(manager, "m_DormMenuUI").gameObject.SetActive(false);
+            TestGame.Set(manager, "m_VALNEBEXTextUI", panel = TextPanel());
+            manager.gameObject.SetActive(true);
+            TestGame.RunUntil(() => world.isReady && world.currentRoom != null);
+            return world;
+        }
+
+        static GenericFlyin Flyin(GameObject go)
+        {
+            GenericFlyin flyin = go.AddComponent<GenericFlyin>();
+            TestGame.Set(flyin, "m_animator", go.GetComponent<Animator>() ?? go.AddComponent<Animator>());
+            return flyin;
+        }
+
+        static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(parent.transform);
+            return child.AddComponent<T>();
+        }
+
+        // The text panel prefab: its bubble and one answer button, each click answering through HandleDialogAnswer.
+        static VALNEBEXTextUI TextPanel()
+        {
+            VALNEBEXTextUI panel = TestGame.Make<VALNEBEXTextUI>(active: false);
+            panel.gameObject.AddComponent<Animator>();
+            GameObject answer = Child<Image>(panel.gameObject, "Answer").gameObject;
+            answer.AddComponent<Button>().onClick.AddListener(() => panel.HandleDialogAnswer(0));
+            TestGame.Set(panel, "responseObjs", new[] { answer });
+            foreach (string texts in new[] { "responseTexts", "responseEnergyCostTexts", "responseCoinsCostTexts", "responseGemsCostTexts", "questWaitTextTimes" })
+                TestGame.Set(panel, texts, new[] { Child<Text>(answer, texts) });
+            foreach (string images in new[] { "responseEnergyCostImages", "responseCoinsCostImages", "responseGemsCostImages", "questWaitClockImages" })
+                TestGame.Set(panel, images, new[] { Child<Image>(answer, images) });
+            TestGame.Get<Button>(panel, "m_MainBubbleButton").onClick.AddListener(() => panel.HandleDialogAnswer(0));
+            panel.gameObject.SetActive(true);
+            return panel;
+        }
+
+        // A room prefab the game loads by name: its RoomAsset answered from the asset cache (again after each release).
+        readonly Dictionary<string, RoomAsset> rooms = new Dictionary<string, RoomAsset>();
+        Room Room(string name)
+        {
+            if (!rooms.ContainsKey(name))
+            {
+                rooms[name] = ScriptableObject.CreateInstance<RoomAsset>();
+                rooms[name].prefab = new GameObject(name);
+                rooms[name].prefab.SetActive(false);
+                rooms[name].prefab.AddComponent<Room>();
+            }
+            var cache = (Dictionary<string, object>)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            cache["RoomAsset:" + name] = rooms[name];
+            return rooms[name].prefab.GetComponent<Room>();
+        }
+
+        void Go(World world, string room)
+        {
+            Room(room);
+            world.TransitionRooms(room);
+            TestGame.RunUntil(() => world.isReady && world.currentRoom.name == room);
+        }
+
+        static T Find<T>(string name) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
+        }
+
+        // A flyout's accept button as its prefab wires it.
+        static Button Accept(Component flyout, UnityEngine.Events.UnityAction onClick)
+        {
+            Button accept = Child<Button>(flyout.gameObject, "Accept");
+            accept.onClick.AddListener(onClick);
+            return accept;
+        }
+
+        [Fact]
+        public void TextConversationIsAcceptedAnsweredAndRestartedAfterLeavingTheRoom()
+        {
+            World world = Boot(false,
+                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true},{\"roomID\":\"Street\"}]}",
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Texting,Hub,,,\n",
+                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Complete Text: C1,,\n",
+                "Conversations.csv", kConversations + "Text,Statement,C1,L1,,,JAY,,,C1L2\nText,Answerable,C1,L2,,,JAY,,,\nText,Answer,C1,L2,1,,PLAYER,,,END\n",
+                "StringTable.csv", "Key,English\n$script_C1L1,Hey there\n$script_C1L2,Coming over?\n$script_C1L21,Sure\n$npc_JAY,Jay\n");
+            ChatIndicatorFlyout indicator = TestGame.Get<ChatIndicatorFlyout>(manager, "m_chatIndicatorFlyout");
+            Text line = TestGame.Get<Text>(panel, "dialog");
+            Assert.Equal("Jay", TestGame.Get<Text>(indicator, "m_text").text);
+
+            Accept(indicator, indicator.OnChatIndicatorClicked).onClick.Invoke();
+            Assert.Equal("Hey there", line.text);
+            TestGame.Get<Button>(panel, "m_MainBubbleButton").onClick.Invoke();
+            TestGame.RunUntil(() => line.text == "Coming over?");
+
+            Go(world, "Street");
+            Assert.False(panel.open);
+            Go(world, "Hub");
+            TestGame.RunUntil(() => panel.open);
+            Assert.Equal("Hey there", line.text);
+
+            TestGame.Get<Button>(panel, "m_MainBubbleButton").onClick.Invoke();
+            TestGame.RunUntil(() => line.text == "Coming over?");
+            Assert.Equal("Sure", TestGame.Get<Text[]>(panel, "responseTexts")[0].text);
+            Assert.False(GameQuestManager.IsQuestComplete("Q1"));
+            Find<Button>("Answer").onClick.Invoke();
+            TestGame.RunUntil(() => GameQuestManager.IsQuestComplete("Q1"));
+            Assert.False(panel.open);
+        }
+    }
+}
