@@ -41,4 +41,11 @@ public class ProgressFlyout : MonoBehaviour
     {
         m_flyinController.PlayClose();
     }
+
+    // The flyout's click: the progress is accepted, so the next message can show.
+    public void OnProgressIndicatorClicked()
+    {
+        HideFlyout();
+        VALNEBEXManager.instance.OnAcceptedProgress();
+    }
 }

@@ -166,5 +166,30 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => GameQuestManager.IsQuestComplete("Q1"));
             Assert.False(panel.open);
         }
+
+        [Fact]
+        public void QuestCompletionWaitsUntilTheRelationshipProgressIsAccepted()
+        {
+            Boot(false,
+                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Texting,Hub,,,\n",
+                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Complete Text: C1,,\n,End Quest,,\n",
+                "Conversations.csv", kConversations + "Text,Answerable,C1,L1,,,JAY,,,\nText,Answer,C1,L1,1,,PLAYER,,,END,,,,,,,,JAY:5\n",
+                "RelationshipDatabase.json", "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"}]}",
+                "StringTable.csv", "Key,English\n$valnebex_relationship_tier_progress,[CHARACTER] likes you\n$npc_JAY,Jay\n$Q1_name,Texting\n");
+            ChatIndicatorFlyout indicator = TestGame.Get<ChatIndicatorFlyout>(manager, "m_chatIndicatorFlyout");
+            ProgressFlyout progress = TestGame.Get<ProgressFlyout>(manager, "m_progressFlyout");
+            CompletionFlyout completion = TestGame.Get<CompletionFlyout>(manager, "m_completionFlyout");
+            Accept(indicator, indicator.OnChatIndicatorClicked).onClick.Invoke();
+            Find<Button>("Answer").onClick.Invoke();
+            TestGame.RunUntil(() => !panel.open);
+
+            Assert.Equal("Jay likes you", TestGame.Get<Text>(progress, "m_text").text);
+            Assert.False(completion.isDisplaying);
+            Accept(progress, progress.OnProgressIndicatorClicked).onClick.Invoke();
+            Assert.True(completion.isDisplaying);
+            Assert.Equal("Texting", completion.completionName.text);
+        }
     }
 }
