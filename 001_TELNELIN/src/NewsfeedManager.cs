@@ -105,15 +105,16 @@ public class NewsfeedManager : MonoBehaviour
 	//---------------------
 	private void AddListeners()
 	{
-		// This handler is never removed, because RemoveListeners is empty.
+		// The wallet handler is never removed; RemoveListeners only removes the message listener.
 		Wallet.instance.OnStatusIncrease	+= OnStatusIncrease;
+		MessageCenter.AddListener("Quest Complete", OnQuestComplete);
 	}
 
 	
 
 	private void RemoveListeners()
 	{
-
+		MessageCenter.RemoveListener("Quest Complete", OnQuestComplete);
 	}
 
 	//---------------------
@@ -242,6 +243,7 @@ public class NewsfeedManager : MonoBehaviour
 			{
 				m_OnNewsfeedReady(readyList[i]);
 			}
+			readyList[i].m_HasFired	= true;
 		}
 
 		//--
@@ -438,6 +440,16 @@ public class NewsfeedManager : MonoBehaviour
 
 		//--
 		return (queuedFeed);
+	}
+
+	// A completed quest queues its feeds with the quest's spirit reward.
+	private void OnQuestComplete(Message _message)
+	{
+		elveNex.Quest quest	= _message.GetParameter<elveNex.Quest>("Quest");
+		int spiritReward	= 0;
+
+		int.TryParse(quest[QuestDataHeaders.kHeaderVariableLegendReward], out spiritReward);
+		OnQuestComplete(quest, spiritReward);
 	}
 
 	private void OnStatusIncrease(Wallet.SpiritRank _rank)

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -88,7 +89,9 @@ namespace UnityEngine
                 foreach (JsonElement e in json.EnumerateArray()) list.Add(Read(type.GetGenericArguments()[0], e));
                 return list;
             }
-            object instance = Activator.CreateInstance(type, true);
+            // A serialized class without a parameterless constructor is created without a constructor call, as the engine does.
+            object instance = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             Fill(instance, json);
             return instance;
         }

@@ -29,6 +29,7 @@ namespace TELNELIN.Tests
         World Boot(bool restart = false, params string[] files)
         {
             string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
+            rooms.Clear();
             foreach (string file in Directory.GetFiles(TestGame.ShippedData).Where(f => !restart))
                 File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
             for (int i = 0; i + 1 < files.Length; i += 2) File.WriteAllText(Path.Combine(data, files[i]), files[i + 1]);
@@ -39,7 +40,7 @@ namespace TELNELIN.Tests
             Room("Street");
 
             new GameObject("NewsfeedManager", typeof(NewsfeedManager));
-            TestGame.Make<NewsfeedWindow>();
+            TestGame.Set(TestGame.Make<NewsfeedWindow>(), "m_flyinController", Flyin(new GameObject("NewsfeedWindowFlyin")));
             new GameObject("GameCamera", typeof(Camera), typeof(GameCamera)).GetComponent<GameCamera>().enabled = false;
             ui = TestGame.Make<MainUI>(active: false);
             ui.gameObject.AddComponent<Canvas>();
@@ -190,6 +191,37 @@ namespace TELNELIN.Tests
             Accept(progress, progress.OnProgressIndicatorClicked).onClick.Invoke();
             Assert.True(completion.isDisplaying);
             Assert.Equal("Texting", completion.completionName.text);
+        }
+
+        [Fact]
+        public void NewsfeedOfAResultShowsOnceAndACompletedQuestQueuesItsFeed()
+        {
+            string[] data = {
+                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Gossip,Hub,,,3\n",
+                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Autocomplete: News,Send Newsfeed: F1,\n",
+                "NewsfeedCollection.json", "{\"m_Data\":[{\"m_Type\":\"Quest\",\"m_NewsfeedID\":\"F1\",\"m_SourceID\":\"JAY\"},"
+                    + "{\"m_Type\":\"Quest\",\"m_NewsfeedID\":\"Q1_newsfeed_P\",\"m_SourceID\":\"JAY\",\"m_Delay\":60}]}",
+                "StringTable.csv", "Key,English\n$F1,Jay was seen downtown\n$npc_JAY,Jay\n" };
+            Boot(false, data);
+            NewsfeedFlyout flyout = TestGame.Get<NewsfeedFlyout>(manager, "m_newsfeedFlyout");
+            TestGame.RunUntil(() => flyout.isDisplaying);
+            Assert.Equal("Jay", TestGame.Get<Text>(flyout, "m_textTitle").text);
+            Assert.NotNull(NewsfeedManager.instance.FindNewsfeed("Q1_newsfeed_P"));
+
+            Accept(flyout, flyout.OnAcceptClicked).onClick.Invoke();
+            TestGame.Get<GenericFlyin>(flyout, "m_flyinController").OnPlayCloseFinished();
+            Assert.True(NewsfeedWindow.instance.IsVisible);
+            Assert.Equal("Jay was seen downtown", TestGame.Get<Text>(NewsfeedWindow.instance, "m_Body").text);
+            NewsfeedWindow.instance.OnClosePressed();
+
+            Boot(true, data);
+            TestGame.Frames(10);
+            flyout = TestGame.Get<NewsfeedFlyout>(manager, "m_newsfeedFlyout");
+            Assert.False(flyout.isDisplaying);
+            Assert.False(manager.hasCurrentMessage);
+            Assert.Single(SaveManager.Load<Newsfeed[]>("Newsfeed Active Items", "savefile"), f => f.m_ID == "F1");
         }
     }
 }
