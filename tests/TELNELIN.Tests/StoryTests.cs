@@ -223,5 +223,32 @@ namespace TELNELIN.Tests
             Assert.False(manager.hasCurrentMessage);
             Assert.Single(SaveManager.Load<Newsfeed[]>("Newsfeed Active Items", "savefile"), f => f.m_ID == "F1");
         }
+
+        [Fact]
+        public void StoryScreenShowsItsLinesInTurnThenMovesOn()
+        {
+            World world = Boot(false, "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true},{\"roomID\":\"Story\"}]}");
+            StoryScreen prefab = Room("Story").gameObject.AddComponent<StoryScreen>();
+            prefab.displayText = Child<Text>(prefab.gameObject, "Line");
+            prefab.textGroup = prefab.gameObject.AddComponent<CanvasGroup>();
+            prefab.fadeCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            prefab.Story = new[] { new StoryScreen.StoryBit { line = "Long ago" }, new StoryScreen.StoryBit { line = "Today" } };
+            prefab.nextScene = "Hub";
+            Child<Button>(prefab.gameObject, "Next").onClick.AddListener(prefab.Continue);
+            Go(world, "Story");
+            CanvasGroup group = world.currentRoom.GetComponent<CanvasGroup>();
+            Text line = Find<Text>("Line");
+            Button next = Find<Button>("Next");
+
+            TestGame.RunUntil(() => group.alpha >= 1f);
+            Assert.Equal("Long ago", line.text);
+            next.onClick.Invoke();
+            Assert.False(group.interactable);
+            TestGame.RunUntil(() => line.text == "Today" && group.alpha >= 1f && group.interactable);
+            Room("Hub");
+            next.onClick.Invoke();
+            TestGame.RunUntil(() => world.isReady && world.currentRoom.name == "Hub");
+            Assert.Equal("Hub", SaveManager.Load<string>(World.kRoomSaveKey, World.kSaveFile));
+        }
     }
 }
