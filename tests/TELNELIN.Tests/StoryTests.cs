@@ -21,6 +21,8 @@ namespace TELNELIN.Tests
         MainUI ui;
         VALNEBEXManager manager;
         VALNEBEXTextUI panel;
+        VALNEBEX side;
+        ContactsPanel contacts;
 
         public void Dispose() { server?.Stop(); }
 
@@ -48,6 +50,7 @@ namespace TELNELIN.Tests
             ui.mainMenuRoot.AddComponent<GenericFlyin>();
             foreach (Component unused in new Component[] { ui.m_questBubblePanel, ui.dormMenuRoot, ui.eventBonusDialog }) unused.gameObject.SetActive(false);
             ui.dressUpRoot.SetActive(false);
+            ui.taskWindowRoot = SidePanel(ui.transform).gameObject;
             ui.gameObject.SetActive(true);
             manager = TestGame.Make<VALNEBEXManager>(active: false);
             foreach (string flyout in new[] { "m_VALNEBEXButtons", "m_completionFlyout", "m_chatIndicatorFlyout", "m_progressFlyout", "m_newFriendFlyout", "m_newsfeedFlyout" })
@@ -96,6 +99,22 @@ namespace TELNELIN.Tests
             TestGame.Get<Button>(panel, "m_MainBubbleButton").onClick.AddListener(() => panel.HandleDialogAnswer(0));
             panel.gameObject.SetActive(true);
             return panel;
+        }
+
+        // The side panel prefab with its contacts page (closed), whose rows are copies of a contact entry with its button.
+        VALNEBEX SidePanel(Transform parent)
+        {
+            side = TestGame.Make<VALNEBEX>(parent: parent);
+            side.tutorialArrowMessage.gameObject.SetActive(false);
+            contacts = TestGame.Make<ContactsPanel>(active: false, parent: side.transform);
+            side.contactRoot = contacts.gameObject;
+            TestGame.Get<GameObject>(contacts, "m_contactsSpawner").AddComponent<CharacterSpawn>();
+            GameObject entry = TestGame.Get<GameObject>(contacts, "m_contactsRef");
+            ContactsEntry template = entry.AddComponent<ContactsEntry>();
+            TestGame.Set(template, "m_contactName", Child<Text>(entry, "Name"));
+            TestGame.Set(template, "m_thumbnail", Child<RawImage>(entry, "Portrait"));
+            entry.AddComponent<Button>().onClick.AddListener(template.OnContactSelected);
+            return side;
         }
 
         // A room prefab the game loads by name: its RoomAsset answered from the asset cache (again after each release).
@@ -183,6 +202,7 @@ namespace TELNELIN.Tests
             ProgressFlyout progress = TestGame.Get<ProgressFlyout>(manager, "m_progressFlyout");
             CompletionFlyout completion = TestGame.Get<CompletionFlyout>(manager, "m_completionFlyout");
             Accept(indicator, indicator.OnChatIndicatorClicked).onClick.Invoke();
+            TestGame.RunUntil(() => panel.open);
             Find<Button>("Answer").onClick.Invoke();
             TestGame.RunUntil(() => !panel.open);
 
@@ -249,6 +269,28 @@ namespace TELNELIN.Tests
             next.onClick.Invoke();
             TestGame.RunUntil(() => world.isReady && world.currentRoom.name == "Hub");
             Assert.Equal("Hub", SaveManager.Load<string>(World.kRoomSaveKey, World.kSaveFile));
+        }
+
+        [Fact]
+        public void AddedContactIsAnnouncedSavedAndListed()
+        {
+            Boot(false,
+                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Meeting,Hub,,,\n",
+                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Autocomplete: Meet,Add Contact: JAY,\n",
+                "RelationshipDatabase.json", "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"},{\"m_NPCID\":\"MAL\",\"m_NPCName\":\"Mal\"}]}",
+                "StringTable.csv", "Key,English\n$valnebex_contacts_newfriend,{0} is a new contact\n$npc_Jay,Jay\n$npc_JAY,Jay\n");
+            NewFriendFlyout flyout = TestGame.Get<NewFriendFlyout>(manager, "m_newFriendFlyout");
+            TestGame.RunUntil(() => flyout.isDisplaying);
+            Assert.Equal("Jay is a new contact", TestGame.Get<Text>(flyout, "m_text").text);
+            Assert.Equal(new[] { "JAY" }, SaveManager.Load<List<string>>("RelationshipManager_Met", "savefile"));
+
+            Accept(flyout, flyout.OnAcceptClicked).onClick.Invoke();
+            side.ContactClick();
+            Assert.True(contacts.gameObject.activeInHierarchy);
+            Assert.Equal(new[] { "Jay" }, TestGame.Get<Transform>(contacts, "m_gridPanelRoot").GetComponentsInChildren<ContactsEntry>().Select(e => e.ContactName));
+            Assert.Equal("Jay", side.GetCurrentContact());
         }
     }
 }
