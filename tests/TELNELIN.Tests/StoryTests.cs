@@ -292,5 +292,39 @@ namespace TELNELIN.Tests
             Assert.Equal(new[] { "Jay" }, TestGame.Get<Transform>(contacts, "m_gridPanelRoot").GetComponentsInChildren<ContactsEntry>().Select(e => e.ContactName));
             Assert.Equal("Jay", side.GetCurrentContact());
         }
+
+        [Fact]
+        public void SocialQuestStartsForTheContactAndASecondStartAbortsTheFirst()
+        {
+            Boot(false,
+                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Meeting,Hub,,,\nS1,Social,Social,Social,Hangout,Hub,Jay,,\nS2,Social,Social,Social,Hangout,Hub,Mal,,\n",
+                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Autocomplete: Meet,Add Contact: JAY,\n,,Add Contact: MAL,\nS1,Wait: 1,,\nS2,Wait: 1,,\n",
+                "RelationshipDatabase.json", "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"},{\"m_NPCID\":\"MAL\",\"m_NPCName\":\"Mal\"}]}",
+                "SocialRewardDatabase.json", "{\"socialTiers\":[{\"tier\":0,\"chance1hr\":1,\"reward1ShieldPercent\":40}],"
+                    + "\"socialRewards\":[{\"questDuration\":1,\"questCurrencyRequired\":3}],\"socialClothingRewards\":[{\"NPC\":\"Jay\"},{\"NPC\":\"Mal\"}]}");
+            Button message = side.socialQuestMessageButton.AddComponent<Button>();
+            message.onClick.AddListener(ui.SocialQuestMessageButtonPressed);
+            TestGame.RunUntil(() => RelationshipManager.instance.GetContacts().Count == 2);
+
+            side.ContactClick(true);
+            Assert.True(side.socialQuestMessageButton.activeSelf);
+            message.onClick.Invoke();
+            Quest first = GameQuestManager.GetActiveSocialQuest();
+            Assert.Equal("S1", first.questKey);
+            GameQuestManager.GetSocialQuestCharacterAndLocation(out string character, out string location);
+            Assert.Equal(("Jay", "Hub"), (character, location));
+            Assert.Equal(("3", "40"), (first[QuestDataHeaders.kHeaderQuestCurrencyRequired], first[QuestDataHeaders.kHeader_REWARD_1_SHIELD_PERCENT]));
+            Assert.Equal("S1", RoomInstanceManager.CurrentQuestRoom);
+
+            TestGame.Frames(1);
+            side.ContactClick(true);
+            TestGame.Get<Transform>(contacts, "m_gridPanelRoot").GetComponentsInChildren<ContactsEntry>().Single(e => e.ContactName == "Mal").GetComponent<Button>().onClick.Invoke();
+            message.onClick.Invoke();
+            Assert.Equal("S2", GameQuestManager.GetActiveSocialQuest().questKey);
+            Assert.DoesNotContain(first, GameQuestManager.activeQuests);
+            Assert.Equal("inactive", SaveManager.Load<Dictionary<string, object>>("quest_" + first.uuid, GameQuestManager.kQuestSaveFile)["questStatus"]);
+        }
     }
 }
