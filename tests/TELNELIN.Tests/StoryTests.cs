@@ -15,7 +15,7 @@ namespace TELNELIN.Tests
     public class StoryTests : IDisposable
     {
         const string kConversations = "Bubble Type,Type,Conv,Line,Opt,Gen,Speaker,TextID,Dialog,Next,Energy Cost,Coins Cost,Gems Cost,Energy Reward,Coins Reward,Gems Reward,XP Reward,Char Impact,Player Impact,Animation Duration,Animation,VO Audio,Location\n";
-        const string kQuestData = "Quest ID,Category,Type,Arc / Procedural Type,Name,Location,Characters,Quest Duration (hours),Variable Legend Reward\n";
+        const string kQuestData = "Quest ID,Category,Type,Arc / Procedural Type,Name,Location,Characters,Quest Duration (hours),Variable Legend Reward,Quest Currency Required\n";
 
         ServerStandIn server;
         MainUI ui;
@@ -23,6 +23,8 @@ namespace TELNELIN.Tests
         VALNEBEXTextUI panel;
         VALNEBEX side;
         ContactsPanel contacts;
+        ZoneFlyout zone;
+        Action<Room> furnish; // what a test adds to the hub room's prefab
 
         public void Dispose() { server?.Stop(); }
 
@@ -38,7 +40,8 @@ namespace TELNELIN.Tests
             server = TestGame.Boot(data: data, restart: restart);
             World world = World.instance;
             world.firstRoom = "Hub";
-            Room("Hub");
+            Room hub = Room("Hub");
+            furnish?.Invoke(hub);
             Room("Street");
 
             new GameObject("NewsfeedManager", typeof(NewsfeedManager));
@@ -66,6 +69,9 @@ namespace TELNELIN.Tests
             TestGame.Get<DormMenu>(manager, "m_DormMenuUI").gameObject.SetActive(false);
             TestGame.Set(manager, "m_VALNEBEXTextUI", panel = TextPanel());
             manager.gameObject.SetActive(true);
+            zone = TestGame.Make<ZoneFlyout>();
+            zone.progressMeter = new List<Image> { Child<Image>(zone.gameObject, "Shield"), Child<Image>(zone.gameObject, "Shield") };
+            zone.progressMeterBG = new List<Image>();
             TestGame.RunUntil(() => world.isReady && world.currentRoom != null);
             return world;
         }
@@ -325,6 +331,34 @@ namespace TELNELIN.Tests
             Assert.Equal("S2", GameQuestManager.GetActiveSocialQuest().questKey);
             Assert.DoesNotContain(first, GameQuestManager.activeQuests);
             Assert.Equal("inactive", SaveManager.Load<Dictionary<string, object>>("quest_" + first.uuid, GameQuestManager.kQuestSaveFile)["questStatus"]);
+        }
+
+        [Fact]
+        public void RoomEventShowsOnTheZoneBannerUntilItsTimerEnds()
+        {
+            furnish = hub =>
+            {
+                RoomEvent party = new RoomEvent { m_eventID = "E1", m_eventName = "Party" };
+                TestGame.Set(party, "m_actionPoints", new ActionPoint[0]);
+                TestGame.Set(hub.gameObject.AddComponent<EventManager>(), "m_events", new[] { party });
+            };
+            World world = Boot(false,
+                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true,\"spawnPoints\":[],\"actionPointSets\":[\"E1\"]}]}",
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Party,Hub,,0.0005,,4\n",
+                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Start Action Sequence: E1,,\n,Complete Action Sequence: E1,,\n");
+
+            Assert.True(zone.eventProgressFlyout.activeSelf);
+            Assert.Equal("Party", zone.missionTextField.text);
+            Assert.True(zone.progressMeterObject.activeSelf);
+            Assert.All(zone.progressMeter, shield => Assert.Equal(0f, shield.fillAmount));
+            Assert.True(zone.eventTimerObject.activeSelf);
+            Assert.False(GameQuestManager.IsQuestComplete("Q1"));
+
+            TestGame.RunUntil(() => GameQuestManager.IsQuestComplete("Q1"));
+            Assert.False(zone.eventProgressFlyout.activeSelf);
+            Assert.Equal("Hub", zone.zoneTextField.text);
+            Assert.Null(ActionSequenceController.GetActionSequence("E1"));
         }
     }
 }
