@@ -16,6 +16,8 @@ namespace TELNELIN.Tests
     {
         const string kConversations = "Bubble Type,Type,Conv,Line,Opt,Gen,Speaker,TextID,Dialog,Next,Energy Cost,Coins Cost,Gems Cost,Energy Reward,Coins Reward,Gems Reward,XP Reward,Char Impact,Player Impact,Animation Duration,Animation,VO Audio,Location\n";
         const string kQuestData = "Quest ID,Category,Type,Arc / Procedural Type,Name,Location,Characters,Quest Duration (hours),Variable Legend Reward,Quest Currency Required\n";
+        const string kRooms = "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true,\"spawnPoints\":[],\"actionPointSets\":[\"E1\"]},{\"roomID\":\"Street\"},{\"roomID\":\"Story\"}]}";
+        const string kRelationships = "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"},{\"m_NPCID\":\"MAL\",\"m_NPCName\":\"Mal\"}]}";
 
         ServerStandIn server;
         MainUI ui;
@@ -28,8 +30,9 @@ namespace TELNELIN.Tests
 
         public void Dispose() { server?.Stop(); }
 
-        // The shipped data with the test's own files over it, the game booted on it, its first room "Hub" handed to the
-        // game as the room asset, and the hub's screen: main UI, message queue with its flyouts, text panel, newsfeed.
+        // The shipped data with the test's own files over it (or the same folders again on a restart), the game booted on
+        // it, its first room "Hub" handed to the game as the room asset, and the hub's screen: main UI with its side panel,
+        // message queue with its flyouts, text panel, newsfeed window and zone banner.
         World Boot(bool restart = false, params string[] files)
         {
             string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
@@ -42,7 +45,6 @@ namespace TELNELIN.Tests
             world.firstRoom = "Hub";
             Room hub = Room("Hub");
             furnish?.Invoke(hub);
-            Room("Street");
 
             new GameObject("NewsfeedManager", typeof(NewsfeedManager));
             TestGame.Set(TestGame.Make<NewsfeedWindow>(), "m_flyinController", Flyin(new GameObject("NewsfeedWindowFlyin")));
@@ -74,6 +76,14 @@ namespace TELNELIN.Tests
             zone.progressMeterBG = new List<Image>();
             TestGame.RunUntil(() => world.isReady && world.currentRoom != null);
             return world;
+        }
+
+        // Boot on the test's quests (rows of kQuestData and script rows), the arc "Intro" starting with Q1, and its other files.
+        World Play(string quests, string scripts, params string[] files)
+        {
+            return Boot(false, new[] { "RoomManifest.json", kRooms,
+                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
+                "QuestData.csv", kQuestData + quests, "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\n" + scripts }.Concat(files).ToArray());
         }
 
         static GenericFlyin Flyin(GameObject go)
@@ -162,11 +172,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void TextConversationIsAcceptedAnsweredAndRestartedAfterLeavingTheRoom()
         {
-            World world = Boot(false,
-                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true},{\"roomID\":\"Street\"}]}",
-                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
-                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Texting,Hub,,,\n",
-                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Complete Text: C1,,\n",
+            World world = Play("Q1,Story,Main,Intro,Texting,Hub\n", "Q1,Complete Text: C1\n",
                 "Conversations.csv", kConversations + "Text,Statement,C1,L1,,,JAY,,,C1L2\nText,Answerable,C1,L2,,,JAY,,,\nText,Answer,C1,L2,1,,PLAYER,,,END\n",
                 "StringTable.csv", "Key,English\n$script_C1L1,Hey there\n$script_C1L2,Coming over?\n$script_C1L21,Sure\n$npc_JAY,Jay\n");
             ChatIndicatorFlyout indicator = TestGame.Get<ChatIndicatorFlyout>(manager, "m_chatIndicatorFlyout");
@@ -196,13 +202,9 @@ namespace TELNELIN.Tests
         [Fact]
         public void QuestCompletionWaitsUntilTheRelationshipProgressIsAccepted()
         {
-            Boot(false,
-                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
-                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
-                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Texting,Hub,,,\n",
-                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Complete Text: C1,,\n,End Quest,,\n",
+            Play("Q1,Story,Main,Intro,Texting,Hub\n", "Q1,Complete Text: C1\n,End Quest\n",
                 "Conversations.csv", kConversations + "Text,Answerable,C1,L1,,,JAY,,,\nText,Answer,C1,L1,1,,PLAYER,,,END,,,,,,,,JAY:5\n",
-                "RelationshipDatabase.json", "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"}]}",
+                "RelationshipDatabase.json", kRelationships,
                 "StringTable.csv", "Key,English\n$valnebex_relationship_tier_progress,[CHARACTER] likes you\n$npc_JAY,Jay\n$Q1_name,Texting\n");
             ChatIndicatorFlyout indicator = TestGame.Get<ChatIndicatorFlyout>(manager, "m_chatIndicatorFlyout");
             ProgressFlyout progress = TestGame.Get<ProgressFlyout>(manager, "m_progressFlyout");
@@ -222,15 +224,10 @@ namespace TELNELIN.Tests
         [Fact]
         public void NewsfeedOfAResultShowsOnceAndACompletedQuestQueuesItsFeed()
         {
-            string[] data = {
-                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
-                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
-                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Gossip,Hub,,,3\n",
-                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Autocomplete: News,Send Newsfeed: F1,\n",
+            Play("Q1,Story,Main,Intro,Gossip,Hub,,,3\n", "Q1,Autocomplete: News,Send Newsfeed: F1\n",
                 "NewsfeedCollection.json", "{\"m_Data\":[{\"m_Type\":\"Quest\",\"m_NewsfeedID\":\"F1\",\"m_SourceID\":\"JAY\"},"
                     + "{\"m_Type\":\"Quest\",\"m_NewsfeedID\":\"Q1_newsfeed_P\",\"m_SourceID\":\"JAY\",\"m_Delay\":60}]}",
-                "StringTable.csv", "Key,English\n$F1,Jay was seen downtown\n$npc_JAY,Jay\n" };
-            Boot(false, data);
+                "StringTable.csv", "Key,English\n$F1,Jay was seen downtown\n$npc_JAY,Jay\n");
             NewsfeedFlyout flyout = TestGame.Get<NewsfeedFlyout>(manager, "m_newsfeedFlyout");
             TestGame.RunUntil(() => flyout.isDisplaying);
             Assert.Equal("Jay", TestGame.Get<Text>(flyout, "m_textTitle").text);
@@ -242,7 +239,7 @@ namespace TELNELIN.Tests
             Assert.Equal("Jay was seen downtown", TestGame.Get<Text>(NewsfeedWindow.instance, "m_Body").text);
             NewsfeedWindow.instance.OnClosePressed();
 
-            Boot(true, data);
+            Boot(true);
             TestGame.Frames(10);
             flyout = TestGame.Get<NewsfeedFlyout>(manager, "m_newsfeedFlyout");
             Assert.False(flyout.isDisplaying);
@@ -253,7 +250,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void StoryScreenShowsItsLinesInTurnThenMovesOn()
         {
-            World world = Boot(false, "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true},{\"roomID\":\"Story\"}]}");
+            World world = Boot(false, "RoomManifest.json", kRooms);
             StoryScreen prefab = Room("Story").gameObject.AddComponent<StoryScreen>();
             prefab.displayText = Child<Text>(prefab.gameObject, "Line");
             prefab.textGroup = prefab.gameObject.AddComponent<CanvasGroup>();
@@ -280,12 +277,8 @@ namespace TELNELIN.Tests
         [Fact]
         public void AddedContactIsAnnouncedSavedAndListed()
         {
-            Boot(false,
-                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
-                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
-                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Meeting,Hub,,,\n",
-                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Autocomplete: Meet,Add Contact: JAY,\n",
-                "RelationshipDatabase.json", "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"},{\"m_NPCID\":\"MAL\",\"m_NPCName\":\"Mal\"}]}",
+            Play("Q1,Story,Main,Intro,Meeting,Hub\n", "Q1,Autocomplete: Meet,Add Contact: JAY\n",
+                "RelationshipDatabase.json", kRelationships,
                 "StringTable.csv", "Key,English\n$valnebex_contacts_newfriend,{0} is a new contact\n$npc_Jay,Jay\n$npc_JAY,Jay\n");
             NewFriendFlyout flyout = TestGame.Get<NewFriendFlyout>(manager, "m_newFriendFlyout");
             TestGame.RunUntil(() => flyout.isDisplaying);
@@ -302,12 +295,9 @@ namespace TELNELIN.Tests
         [Fact]
         public void SocialQuestStartsForTheContactAndASecondStartAbortsTheFirst()
         {
-            Boot(false,
-                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true}]}",
-                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
-                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Meeting,Hub,,,\nS1,Social,Social,Social,Hangout,Hub,Jay,,\nS2,Social,Social,Social,Hangout,Hub,Mal,,\n",
-                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Autocomplete: Meet,Add Contact: JAY,\n,,Add Contact: MAL,\nS1,Wait: 1,,\nS2,Wait: 1,,\n",
-                "RelationshipDatabase.json", "{\"m_relationships\":[{\"m_NPCID\":\"JAY\",\"m_NPCName\":\"Jay\"},{\"m_NPCID\":\"MAL\",\"m_NPCName\":\"Mal\"}]}",
+            Play("Q1,Story,Main,Intro,Meeting,Hub\nS1,Social,Social,Social,Hangout,Hub,Jay\nS2,Social,Social,Social,Hangout,Hub,Mal\n",
+                "Q1,Autocomplete: Meet,Add Contact: JAY\n,,Add Contact: MAL\nS1,Wait: 1\nS2,Wait: 1\n",
+                "RelationshipDatabase.json", kRelationships,
                 "SocialRewardDatabase.json", "{\"socialTiers\":[{\"tier\":0,\"chance1hr\":1,\"reward1ShieldPercent\":40}],"
                     + "\"socialRewards\":[{\"questDuration\":1,\"questCurrencyRequired\":3}],\"socialClothingRewards\":[{\"NPC\":\"Jay\"},{\"NPC\":\"Mal\"}]}");
             Button message = side.socialQuestMessageButton.AddComponent<Button>();
@@ -342,11 +332,7 @@ namespace TELNELIN.Tests
                 TestGame.Set(party, "m_actionPoints", new ActionPoint[0]);
                 TestGame.Set(hub.gameObject.AddComponent<EventManager>(), "m_events", new[] { party });
             };
-            World world = Boot(false,
-                "RoomManifest.json", "{\"roomData\":[{\"roomID\":\"Hub\",\"isHub\":true,\"spawnPoints\":[],\"actionPointSets\":[\"E1\"]}]}",
-                "QuestArcData.json", "{ \"allArcData\": [ { \"arcID\": \"Intro\", \"startingQuest\": \"Q1\", \"storyArc\": true, \"order\": 1 } ] }",
-                "QuestData.csv", kQuestData + "Q1,Story,Main,Intro,Party,Hub,,0.0005,,4\n",
-                "QuestScripts.csv", "Quest ID,Tasks,Results,NOTES\nQ1,Start Action Sequence: E1,,\n,Complete Action Sequence: E1,,\n");
+            Play("Q1,Story,Main,Intro,Party,Hub,,0.0005,,4\n", "Q1,Start Action Sequence: E1\n,Complete Action Sequence: E1\n");
 
             Assert.True(zone.eventProgressFlyout.activeSelf);
             Assert.Equal("Party", zone.missionTextField.text);
