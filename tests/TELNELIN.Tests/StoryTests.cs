@@ -25,14 +25,13 @@ namespace TELNELIN.Tests
         VALNEBEXTextUI panel;
         VALNEBEX side;
         ContactsPanel contacts;
-        ZoneFlyout zone;
         Action<Room> furnish; // what a test adds to the hub room's prefab
 
         public void Dispose() { server?.Stop(); }
 
         // The shipped data with the test's own files over it (or the same folders again on a restart), the game booted on
         // it, its first room "Hub" handed to the game as the room asset, and the hub's screen: main UI with its side panel,
-        // message queue with its flyouts, text panel, newsfeed window and zone banner.
+        // message queue with its flyouts, text panel and newsfeed window.
         World Boot(bool restart = false, params string[] files)
         {
             string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
@@ -71,9 +70,6 @@ namespace TELNELIN.Tests
             TestGame.Get<DormMenu>(manager, "m_DormMenuUI").gameObject.SetActive(false);
             TestGame.Set(manager, "m_VALNEBEXTextUI", panel = TextPanel());
             manager.gameObject.SetActive(true);
-            zone = TestGame.Make<ZoneFlyout>();
-            zone.progressMeter = new List<Image> { Child<Image>(zone.gameObject, "Shield"), Child<Image>(zone.gameObject, "Shield") };
-            zone.progressMeterBG = new List<Image>();
             TestGame.RunUntil(() => world.isReady && world.currentRoom != null);
             return world;
         }
@@ -332,10 +328,15 @@ namespace TELNELIN.Tests
                 TestGame.Set(party, "m_actionPoints", new ActionPoint[0]);
                 TestGame.Set(hub.gameObject.AddComponent<EventManager>(), "m_events", new[] { party });
             };
-            Play("Q1,Story,Main,Intro,Party,Hub,,0.0005,,4\n", "Q1,Start Action Sequence: E1\n,Complete Action Sequence: E1\n");
+            Play("Q1,Story,Main,Intro,Party,Hub,,0.0015,,4\n", "Q1,Start Action Sequence: E1\n,Complete Action Sequence: E1\n",
+                "StringTable.csv", "Key,English\n$Q1_name,Party time\n");
+            ZoneFlyout zone = TestGame.Make<ZoneFlyout>();
+            zone.progressMeter = new List<Image> { Child<Image>(zone.gameObject, "Shield"), Child<Image>(zone.gameObject, "Shield") };
+            zone.progressMeterBG = new List<Image>();
+            TestGame.Frames(2);
 
             Assert.True(zone.eventProgressFlyout.activeSelf);
-            Assert.Equal("Party", zone.missionTextField.text);
+            Assert.Equal("Party time", zone.missionTextField.text);
             Assert.True(zone.progressMeterObject.activeSelf);
             Assert.All(zone.progressMeter, shield => Assert.Equal(0f, shield.fillAmount));
             Assert.True(zone.eventTimerObject.activeSelf);
