@@ -277,8 +277,7 @@ namespace TELNELIN.Tests
                 "RelationshipDatabase.json", kRelationships,
                 "StringTable.csv", "Key,English\n$valnebex_contacts_newfriend,{0} is a new contact\n$npc_Jay,Jay\n$npc_JAY,Jay\n");
             NewFriendFlyout flyout = TestGame.Get<NewFriendFlyout>(manager, "m_newFriendFlyout");
-            TestGame.RunUntil(() => flyout.isDisplaying);
-            Assert.Equal("Jay is a new contact", TestGame.Get<Text>(flyout, "m_text").text);
+            TestGame.RunUntil(() => TestGame.Get<Text>(flyout, "m_text").text == "Jay is a new contact");
             Assert.Equal(new[] { "JAY" }, SaveManager.Load<List<string>>("RelationshipManager_Met", "savefile"));
 
             Accept(flyout, flyout.OnAcceptClicked).onClick.Invoke();
