@@ -180,8 +180,36 @@ public class ContactsPanel : UIPanel
 		}
 	}
 
+	/// <summary>
+	/// Asks the gateway for the player's friends, then for each friend's outfit and wallet; a friend is
+	/// listed, as the contacts are, once both have come.
+	/// </summary>
 	private void PopulateFriendsList()
 	{
+		TELNELINGateway.instance.GetFriends( delegate( TELNELIN.Model.PlayerList _friends )
+		{
+			foreach( TELNELIN.Model.Player player in _friends.players )
+			{
+				FriendInfo info = new FriendInfo();
+				info.player = player;
+				TELNELINGateway.instance.GetFriendOutfit( player.uuid, delegate( TELNELIN.Model.CurrentOutFit _outfit )
+				{
+					info.outfit = _outfit;
+					TELNELINGateway.instance.GetFriendWallet( player.uuid, delegate( TELNELIN.Model.Wallet _wallet )
+					{
+						info.wallet = _wallet;
+						GameObject NewFriend = (GameObject) Instantiate( m_friendsRef, Vector3.zero, Quaternion.identity );
+						NewFriend.SetActive( true );
+						FriendEntry NewFriendEntry = NewFriend.GetComponent<FriendEntry>();
+						NewFriendEntry.SetUpProfile( info );
+						NewFriend.transform.SetParent( m_gridPanelRoot );
+						NewFriend.transform.localScale = Vector3.one;
+						NewFriendEntry.RegisterForOnFriendSelected( OnFriendSelected );
+						m_friends.Add( NewFriendEntry );
+					}, null );
+				}, null );
+			}
+		}, null );
 	}
 
 	/// <summary>
