@@ -52,8 +52,7 @@ namespace TELNELIN.Tests
         // A copy of the shipped data with the test's own files added (name, text, name, text...).
         static string Data(params string[] files)
         {
-            string data = TestGame.NewFolder("data");
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            string data = TestGame.CopyOfShippedData();
             for (int i = 0; i < files.Length; i += 2) File.WriteAllText(Path.Combine(data, files[i]), files[i + 1]);
             return data;
         }

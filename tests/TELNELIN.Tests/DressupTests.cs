@@ -24,8 +24,7 @@ namespace TELNELIN.Tests
         {
             if (!restart)
             {
-                TestGame.Reset(TestGame.NewFolder("data"));
-                foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
+                TestGame.Reset(TestGame.CopyOfShippedData());
                 string[] shirt = { "Shirt" }, pants = { "Pants" };
                 var items = new[] { ("Tee", shirt, ""), ("Blouse", shirt, ""), ("Jeans", pants, ""), ("Cargo", pants, ""),
                     ("Overalls", new[] { "Pants", "Shirt" }, ",\"softCurrencyCost\":100"), ("Polo", shirt, ",\"maleItem\":true") };

@@ -23,8 +23,7 @@ namespace TELNELIN.Tests
         // The boot scene on the shipped data with the test's own files written over it, run until the server handshake is done.
         void Boot(params (string file, string text)[] files)
         {
-            string data = TestGame.NewFolder("data");
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            string data = TestGame.CopyOfShippedData();
             foreach (var f in files) File.WriteAllText(Path.Combine(data, f.file), f.text);
             server = TestGame.Boot(data: data);
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);

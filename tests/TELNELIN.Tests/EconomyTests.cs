@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -47,8 +46,7 @@ namespace TELNELIN.Tests
         // packs in the store's item records (the larger listed first).
         void BootOnCopy(string strings = "", bool gemPacks = false)
         {
-            string data = TestGame.NewFolder("data");
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            string data = TestGame.CopyOfShippedData();
             server = TestGame.Boot(data: data);
             TestGame.Write("StringTable.csv", "Key,English\n" + strings);
             if (!gemPacks) return;
@@ -84,7 +82,7 @@ namespace TELNELIN.Tests
             room.SetActive(false);
             RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
             asset.prefab = room;
-            ((IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))["RoomAsset:" + name] = asset;
+            Resources.prefabs[name] = asset;
             var pools = new List<PoolSpawner.Pool>();
             foreach (RewardType type in new[] { RewardType.Cash, RewardType.Gems, RewardType.Energy })
                 foreach (string size in new[] { "small", "medium", "large" })

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using elveNex;
 using TELNELIN.Server;
 using UnityEngine;
@@ -30,8 +28,7 @@ namespace TELNELIN.Tests
         // conversation rows written over a copy of the shipped data, and the server stand-in started.
         void Sheets(string quests, string scripts, string conversations = "")
         {
-            TestGame.Reset(TestGame.NewFolder("data"));
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(Engine.resourcesPath, Path.GetFileName(file)));
+            TestGame.Reset(TestGame.CopyOfShippedData());
             TestGame.Write("QuestData.csv", "Quest ID,Category,Arc / Procedural Type,Name,Fixed Soft Currency Reward,Hard Currency Reward,Quest Delay (hours),Task 1\n" + quests);
             TestGame.Write("QuestScripts.csv", "Quest ID,Tasks,Results\n" + scripts);
             TestGame.Write("QuestArcData.json", kArcs);
@@ -81,7 +78,7 @@ namespace TELNELIN.Tests
             new GameObject("Playfield", typeof(Playfield)).transform.SetParent(room.transform);
             RoomAsset asset = ScriptableObject.CreateInstance<RoomAsset>();
             asset.prefab = room;
-            ((Dictionary<string, object>)typeof(AssetManager).GetField("m_loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["RoomAsset:Hub"] = asset;
+            Resources.prefabs["Hub"] = asset;
             World.instance.poolSpawner.pools = new[] { "small", "medium", "large" }.Select(size =>
             {
                 GameObject pickup = new GameObject(size + "Cash", typeof(Reward), typeof(Rigidbody2D));

@@ -27,13 +27,6 @@ namespace TELNELIN.Tests
             World.instance.firstRoom = firstRoom;
         }
 
-        static string CopyOfShippedData()
-        {
-            string data = TestGame.NewFolder("data");
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-            return data;
-        }
-
         // A prefab the game loads by path: kept under an inactive holder, so it never runs itself.
         static T Prefab<T>(string path) where T : Component
         {
@@ -111,7 +104,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void DoorTakesThePlayerToAnUnlockedRoomAndTheUnlockSurvivesARestart()
         {
-            string data = CopyOfShippedData();
+            string data = TestGame.CopyOfShippedData();
             BootInto(data, "Hall");
             Manifest("Hall", "Garden", "Attic");
             TestGame.Write("ExitNodeIconsAsset.json", "{\"m_icon_roomExit\":\"icon_exit\",\"m_icon_locked\":\"icon_world_lockicon_\",\"m_icon_blueBG\":\"bg_blue\"}");
@@ -140,7 +133,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void DragScrollsTheRoomAndATalkZoomsAlongTheCurve()
         {
-            BootInto(CopyOfShippedData(), "Lounge");
+            BootInto(TestGame.CopyOfShippedData(), "Lounge");
             Manifest("Lounge");
             Room lounge = Room("Lounge");
             ParallaxManager parallax = lounge.gameObject.AddComponent<ParallaxManager>();
@@ -265,7 +258,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void DormPieceBoughtIsPlacedAndSavedAndARejectedOneLeavesIt()
         {
-            string data = CopyOfShippedData();
+            string data = TestGame.CopyOfShippedData();
             BootInto(data, "Player_Dorm");
             Manifest("Player_Dorm", "Hall");
             Dorm dorm = DormScene();
@@ -287,7 +280,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void ActionSequenceNeedingThreeCreditsCompletesOnTheThirdTap()
         {
-            string data = CopyOfShippedData();
+            string data = TestGame.CopyOfShippedData();
             BootInto(data, "Library");
             string row = "Quest00010,Story,Main,Intro,Welcome,Tidy the library,,,,Library,,0,0,0,0,1,0,0,3,0,0,0,0,0,0,0";
             TestGame.Write("QuestData.csv", File.ReadAllLines(Path.Combine(data, "QuestData.csv"))[0] + "\n" + row + "\n");

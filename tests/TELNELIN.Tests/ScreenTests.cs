@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -29,10 +28,9 @@ namespace TELNELIN.Tests
         void Boot(string room = null, bool restart = false, string conversations = "")
         {
             server?.Stop();
-            string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
+            string data = restart ? Engine.resourcesPath : TestGame.CopyOfShippedData();
             if (!restart)
             {
-                foreach (string file in Directory.GetFiles(TestGame.ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
                 File.WriteAllText(Path.Combine(data, "Conversations.csv"), "Type,Conv,Line,Speaker,Dialog,Location\n" + conversations);
             }
             server = TestGame.Boot(data: data, restart: restart);
@@ -43,8 +41,6 @@ namespace TELNELIN.Tests
             }
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady && (room == null || World.instance.isReady));
         }
-
-        static IDictionary Loaded() { return (IDictionary)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
 
         // A prefab holding the given components, handed to the game as the asset it loads by that name: a room (with a
         // playfield and its dropped rewards) or a character; kept under an inactive holder, out of play, as prefabs are.
@@ -57,7 +53,7 @@ namespace TELNELIN.Tests
             T asset = ScriptableObject.CreateInstance<T>();
             asset.name = name;
             asset.prefab = prefab;
-            Loaded()[typeof(T).Name + ":" + name] = asset;
+            Resources.prefabs[name] = asset;
         }
 
         static void Room(string name) { Prefab<RoomAsset>(name, typeof(Room), typeof(Playfield), typeof(RewardTracker)); }
@@ -464,7 +460,7 @@ namespace TELNELIN.Tests
             VALNEBEX tasks = ui.taskWindowRoot.GetComponent<VALNEBEX>();
             Room("Player_Dorm");
             Room("Character Selection");
-            ((GameObject)((RoomAsset)Loaded()["RoomAsset:Character Selection"]).prefab).AddComponent<BasicScreen>();
+            ((GameObject)((RoomAsset)Resources.prefabs["Character Selection"]).prefab).AddComponent<BasicScreen>();
 
             World.instance.conversation.StartConversation(new CharacterConversation("C1", null));
             TestGame.Frames(1);

@@ -34,10 +34,8 @@ namespace TELNELIN.Tests
         // message queue with its flyouts, text panel and newsfeed window.
         World Boot(bool restart = false, params string[] files)
         {
-            string data = restart ? Engine.resourcesPath : TestGame.NewFolder("data");
+            string data = restart ? Engine.resourcesPath : TestGame.CopyOfShippedData();
             rooms.Clear();
-            foreach (string file in Directory.GetFiles(TestGame.ShippedData).Where(f => !restart))
-                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
             for (int i = 0; i + 1 < files.Length; i += 2) File.WriteAllText(Path.Combine(data, files[i]), files[i + 1]);
             server = TestGame.Boot(data: data, restart: restart);
             World world = World.instance;
@@ -129,7 +127,7 @@ namespace TELNELIN.Tests
             return side;
         }
 
-        // A room prefab the game loads by name: its RoomAsset answered from the asset cache (again after each release).
+        // A room prefab the game loads by name, its RoomAsset handed to Resources.
         readonly Dictionary<string, RoomAsset> rooms = new Dictionary<string, RoomAsset>();
         Room Room(string name)
         {
@@ -139,9 +137,8 @@ namespace TELNELIN.Tests
                 rooms[name].prefab = new GameObject(name);
                 rooms[name].prefab.SetActive(false);
                 rooms[name].prefab.AddComponent<Room>();
+                Resources.prefabs[name] = rooms[name];
             }
-            var cache = (Dictionary<string, object>)typeof(AssetManager).GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            cache["RoomAsset:" + name] = rooms[name];
             return rooms[name].prefab.GetComponent<Room>();
         }
 
@@ -264,7 +261,6 @@ namespace TELNELIN.Tests
             next.onClick.Invoke();
             Assert.False(group.interactable);
             TestGame.RunUntil(() => line.text == "Today" && group.alpha >= 1f && group.interactable);
-            Room("Hub");
             next.onClick.Invoke();
             TestGame.RunUntil(() => world.isReady && world.currentRoom.name == "Hub");
             Assert.Equal("Hub", SaveManager.Load<string>(World.kRoomSaveKey, World.kSaveFile));

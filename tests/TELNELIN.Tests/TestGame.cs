@@ -72,6 +72,14 @@ namespace TELNELIN.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "telnelin-" + kind + "-" + Guid.NewGuid())).FullName;
         }
 
+        // A new data folder holding a copy of the shipped data, for a test to write its own files over.
+        public static string CopyOfShippedData()
+        {
+            string data = NewFolder("data");
+            foreach (string file in Directory.GetFiles(ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            return data;
+        }
+
         // A file in the data folder, as Resources reads it (name with its extension).
         public static void Write(string file, string content)
         {
