@@ -1,6 +1,4 @@
 // Stand-in for the game engine's asset types: plain objects that hold what the game reads from them.
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace UnityEngine
@@ -10,15 +8,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(System.Type type)
         {
-            ScriptableObject so;
-            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null)
-                so = (ScriptableObject)System.Activator.CreateInstance(type, true);
-            else
-            {
-                // A type without a parameterless constructor is created without calling its own constructors, as the engine does.
-                so = (ScriptableObject)RuntimeHelpers.GetUninitializedObject(type);
-                typeof(ScriptableObject).GetConstructor(System.Type.EmptyTypes).Invoke(so, null);
-            }
+            var so = (ScriptableObject)Resources.Create(type);
             so.name = "";
             return so;
         }

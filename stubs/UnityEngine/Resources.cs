@@ -65,6 +65,19 @@ namespace UnityEngine
                         f.SetValue(target, Read(f.FieldType, value));
         }
 
+        // Creates an object as the engine does when it loads one: through its parameterless constructor, or, for a type that
+        // has none, without calling its own constructors (the nearest base class's parameterless one still runs).
+        internal static object Create(Type type)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(any, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(type, true);
+            object instance = RuntimeHelpers.GetUninitializedObject(type);
+            Type basis = type.BaseType;
+            while (basis.GetConstructor(any, null, Type.EmptyTypes, null) == null) basis = basis.BaseType;
+            basis.GetConstructor(any, null, Type.EmptyTypes, null).Invoke(instance, null);
+            return instance;
+        }
+
         static object Read(Type type, JsonElement json)
         {
             if (json.ValueKind == JsonValueKind.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
@@ -94,9 +107,7 @@ namespace UnityEngine
                 foreach (JsonElement e in json.EnumerateArray()) list.Add(Read(type.GetGenericArguments()[0], e));
                 return list;
             }
-            // A serialized class without a parameterless constructor is created without a constructor call, as the engine does.
-            object instance = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+            object instance = Create(type);
             Fill(instance, json);
             return instance;
         }
