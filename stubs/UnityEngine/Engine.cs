@@ -51,8 +51,7 @@ namespace UnityEngine
             UseMainThread();
             Time.Advance();
             s_context.Run();
-            MonoBehaviour[] live = s_objects.ToArray().Where(g => g.activeInHierarchy)
-                .SelectMany(g => g.m_components.OfType<MonoBehaviour>()).Where(Alive).ToArray();
+            MonoBehaviour[] live = Running();
             foreach (var mb in live) if (!mb.m_started && Alive(mb)) { mb.m_started = true; Send(mb, "Start"); }
             foreach (string message in new[] { "FixedUpdate", "Update" })
                 foreach (var mb in live) if (Alive(mb)) Send(mb, message);
@@ -75,8 +74,13 @@ namespace UnityEngine
         // A message the engine sends to every running script, such as OnApplicationQuit, OnApplicationPause or OnApplicationFocus.
         public static void SendToAll(string message, object arg = null)
         {
-            foreach (var mb in s_objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<MonoBehaviour>()).ToArray())
-                if (Alive(mb)) Send(mb, message, arg);
+            foreach (var mb in Running()) if (Alive(mb)) Send(mb, message, arg);
+        }
+
+        // The scripts running now, on active objects.
+        static MonoBehaviour[] Running()
+        {
+            return s_objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<MonoBehaviour>()).Where(Alive).ToArray();
         }
 
         // Clears every object, coroutine, timer and the clock (for tests); old objects compare equal to null afterwards.
