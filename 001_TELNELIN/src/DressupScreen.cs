@@ -162,7 +162,7 @@ public class DressupScreen : UIPanel
         int length = tutorialArrows.Count();
         for (int i = 0; i < length; i++)
         {
-            if(tutorialArrows[i].name == testName)
+            if(tutorialArrows[i].name.Equals(testName, StringComparison.InvariantCultureIgnoreCase))
             {
                 return i;
             }
@@ -1472,6 +1472,13 @@ public class DressupScreen : UIPanel
 
                     // Update the actual item
                     Equip(slot, oldSlotItem);
+
+                    // A shirt put back on the legs a dress left bare comes with the default bottom; clear it so
+                    // KeepClothed puts back the bottom worn before.
+                    if (slot == ItemData.CustomizationSlot.Shirt && item.itemSlots.Count > 1)
+                    {
+                        m_Character.outfitData.SetItemInSlot(ItemData.CustomizationSlot.Pants, "NONE");
+                    }
                 }
             }
         }

@@ -264,7 +264,7 @@ public class QuestArcManager
             ignoredArcs.Add(proceduralQuest["Arc / Procedural Type"]);
             string newArc = arcData.GetNextArc(remainingArcs);
             string firstQuest = arcData.GetStartingQuest(newArc);
-            if (questTriggers.ContainsKey(firstQuest))
+            if (firstQuest != null && questTriggers.ContainsKey(firstQuest))
             {
                 return GameQuestManager.GetQuest(questTriggers[firstQuest]);
             }

@@ -27,7 +27,8 @@ namespace TELNELIN.Tests
                 TestGame.Reset(TestGame.CopyOfShippedData());
                 string[] shirt = { "Shirt" }, pants = { "Pants" };
                 var items = new[] { ("Tee", shirt, ""), ("Blouse", shirt, ""), ("Jeans", pants, ""), ("Cargo", pants, ""),
-                    ("Overalls", new[] { "Pants", "Shirt" }, ",\"softCurrencyCost\":100"), ("Polo", shirt, ",\"maleItem\":true") };
+                    ("Overalls", new[] { "Pants", "Shirt" }, ",\"softCurrencyCost\":100"), ("Polo", shirt, ",\"maleItem\":true"),
+                    ("Dress", new[] { "Shirt", "Skirt" }, ",\"softCurrencyCost\":100") };
                 TestGame.Write("ItemDataDB.json", "{\"entityList\":[" + string.Join(",", items.Select(i => "\"" + i.Item1 + "\"")) + "]}");
                 for (int i = 0; i < items.Length; i++)
                     TestGame.Write(items[i].Item1 + ".json", $"{{\"uniqueID\":{i + 1},\"itemSlot\":\"{items[i].Item2[0]}\",\"itemSlots\":[\"{string.Join("\",\"", items[i].Item2)}\"]{items[i].Item3}}}");
@@ -170,6 +171,13 @@ namespace TELNELIN.Tests
 
             Assert.Equal("Cargo", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants));
             Assert.False(closet.gameObject.activeSelf);
+
+            Open(closet);
+            TestGame.Frames(2); // the reopened closet rebuilds its grid
+            Click(closet, DressupTab.TabType.Shirts, "Dress");
+            closet.CloseButton.GetComponent<Button>().onClick.Invoke();
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Reject").onClick.Invoke();
+            Assert.Equal(("Blouse", "Cargo"), (player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Shirt), player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants)));
         }
 
         [Fact]

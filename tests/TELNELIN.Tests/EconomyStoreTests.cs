@@ -228,6 +228,14 @@ namespace TELNELIN.Tests
             MessageCenter.PushMessage("Closet_Closed");
             Assert.Equal(1, closed);
             Assert.False(ui.IsAnUpdateOrMotDPanelActive);
+
+            // A later start checks again against the revision the first check saved.
+            string data = Engine.resourcesPath;
+            server.Stop();
+            server = TestGame.Boot(data: data, restart: true);
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+            Hub(TestGame.Make<BundlePackPanel>(active: false)).CheckForUpdate();
+            Assert.Equal(File.ReadAllLines(Path.Combine(TestGame.ShippedData, "AssetVersion.txt"))[1], SaveManager.Load<string>(MainUI.kServerUpdateRevisionKey, "savefile"));
         }
 
         // E12

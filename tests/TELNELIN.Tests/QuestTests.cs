@@ -232,6 +232,8 @@ namespace TELNELIN.Tests
         public void StartNowPaysForADelayedTaskAndAbortingTheOnlySocialQuestReturns()
         {
             Sheets("Q1,Social,Intro,Meet,,,2.5,Say hi", "Q1,UI Open: Newsfeed [AnyTask; Delay; Task1],\nQ1,UI Open: Contacts,");
+            // "Intro" is the last arc left.
+            TestGame.Write("QuestArcData.json", "{\"allArcData\":[{\"arcID\":\"Intro\",\"startingQuest\":\"Q1\",\"storyArc\":true,\"order\":1}]}");
             TestGame.Write("portrait_generic.json", "{}");
             Boot();
             QuestSidebarPanel sidebar = TestGame.Make<QuestSidebarPanel>(active: false);

@@ -341,7 +341,7 @@ namespace TELNELIN.Tests
             swipeAnimator.gameObject.AddComponent<CanvasGroup>();
             TutorialSwipePopup swipe = swipeAnimator.gameObject.AddComponent<TutorialSwipePopup>();
 
-            MessageCenter.PushMessageParams("Show Arrow FTUE", "Arrow_Name", "ClosetArrow", "Delay_Time", 0.5f);
+            MessageCenter.PushMessageParams("Show Arrow FTUE", "Arrow_Name", "closetArrow", "Delay_Time", 0.5f); // names match ignoring case
             Assert.True(arrowAnimator.GetTrigger("Fade_In"));
             Assert.Equal(new[] { "Shirt_Blue" }, TestGame.Get<System.Collections.Generic.List<string>>(closet, "m_ClothingItemStrings"));
             TestGame.Frames(10);

@@ -289,6 +289,7 @@ namespace TELNELIN
             m_useLocalSave   = !m_migrateToLocalSave;
 
             LoadVersionData();
+            LoadAssetVersionData();
             CheckServerValidity();
 
             // initialize lock toggles
