@@ -14,11 +14,6 @@ public static class PauseManager
 
     private static EntityMask m_paused = EntityMask.None;
 
-    public static void SetPaused(EntityMask mask, bool paused)
-    {
-        m_paused = paused ? m_paused | mask : m_paused & ~mask;
-    }
-
     public static bool IsPaused(EntityMask mask)
     {
         return (m_paused & mask) != 0;

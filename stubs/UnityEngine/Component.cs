@@ -70,7 +70,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddTimer(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.s_timers.RemoveAll(t => t.owner == this); }
         public void CancelInvoke(string methodName) { Engine.s_timers.RemoveAll(t => t.owner == this && t.method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.s_timers.Exists(t => t.owner == this && t.method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -80,10 +80,7 @@ namespace UnityEngine
         public bool GetTrigger(string name) { return Get<bool>(name); }
         public void SetBool(string name, bool value) { m_params[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
-        public void SetInteger(string name, int value) { m_params[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
         public void SetFloat(string name, float value) { m_params[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
         T Get<T>(string name) { return m_params.TryGetValue(name, out object v) && v is T t ? t : default(T); }
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_state = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(m_state); }

@@ -27,7 +27,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
@@ -37,7 +36,7 @@ namespace UnityEngine
     {
         // Held buttons/keys, and those pressed or released this frame; the driver of the frame clears the *Down/*Up sets.
         public static readonly HashSet<int> mouseButtonsHeld = new HashSet<int>(), mouseButtonsDown = new HashSet<int>(), mouseButtonsUp = new HashSet<int>();
-        public static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        public static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         public static readonly List<Touch> touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
@@ -46,15 +45,13 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => mouseButtonsHeld.Contains(button);
         public static bool GetMouseButtonDown(int button) => mouseButtonsDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => mouseButtonsUp.Contains(button);
-        public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
 
         public static void ClearFrameState()
         {
-            mouseButtonsDown.Clear(); mouseButtonsUp.Clear(); keysDown.Clear(); keysUp.Clear();
+            mouseButtonsDown.Clear(); mouseButtonsUp.Clear(); keysDown.Clear();
         }
     }
 
@@ -80,7 +77,6 @@ namespace UnityEngine
         private static readonly string[] s_builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public int value;
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_builtin, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_builtin.Length ? s_builtin[layer] : "";
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
     }

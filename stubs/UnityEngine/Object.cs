@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_id; }
 
         public static implicit operator bool(Object exists) { return !IsNull(exists); }
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }

@@ -11,8 +11,6 @@ namespace UnityEngine
         public static float deltaTime { get { return Step; } }
         public static float unscaledDeltaTime { get { return Step; } }
         public static float time { get; private set; }
-        public static float unscaledTime { get { return time; } }
-        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
         internal static void Advance() { frameCount++; time = frameCount * Step; }
         internal static void Reset() { frameCount = 0; time = 0f; }
@@ -23,7 +21,6 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.WriteLine("[warning] " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("[error] " + message); }
@@ -35,7 +32,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "telnelin-data");
-        public static string dataPath { get { return Engine.resourcesPath; } }
         public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int loadedLevel { get { return 0; } }

@@ -72,7 +72,6 @@ namespace UnityEngine
             for (Transform t = this; t != null; t = t.m_parent) if (t == parent) return true;
             return false;
         }
-        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (m_parent == null) return;
@@ -80,7 +79,6 @@ namespace UnityEngine
             m_parent.m_children.Insert(System.Math.Clamp(index, 0, m_parent.m_children.Count), this);
         }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     }
 

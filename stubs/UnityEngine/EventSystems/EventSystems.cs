@@ -38,13 +38,9 @@ namespace UnityEngine.EventSystems
         public void Use() { used = true; }
     }
 
-    public enum MoveDirection { Left, Up, Right, Down, None }
-
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; } = MoveDirection.None;
     }
 
     public class PointerEventData : BaseEventData
@@ -54,7 +50,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
     }
 
     public struct RaycastResult
@@ -70,13 +65,11 @@ namespace UnityEngine.EventSystems
     public abstract class BaseRaycaster : UIBehaviour
     {
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
-        public abstract Camera eventCamera { get; }
     }
 
     // There is no physics engine in this stand-in: physics raycasts hit nothing.
     public class PhysicsRaycaster : BaseRaycaster
     {
-        public override Camera eventCamera { get { Camera c = GetComponent<Camera>(); return c ? c : Camera.main; } }
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
     }
 

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate call) { if (call != null) m_listeners.Add(call); }
         protected void Remove(Delegate call) { int i = m_listeners.LastIndexOf(call); if (i >= 0) m_listeners.RemoveAt(i); }
         public virtual void RemoveAllListeners() { m_listeners.Clear(); }
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

@@ -22,12 +22,8 @@ namespace UnityEngine
 
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains((Vector2)point);
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
-
         public static Vector2 PointToNormalized(Rect rectangle, Vector2 point) =>
             new Vector2(Mathf.InverseLerp(rectangle.xMin, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.yMin, rectangle.yMax, point.y));
-        public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 n) =>
-            new Vector2(Mathf.Lerp(rectangle.xMin, rectangle.xMax, n.x), Mathf.Lerp(rectangle.yMin, rectangle.yMax, n.y));
 
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
         public static bool operator !=(Rect a, Rect b) => !a.Equals(b);

@@ -16,7 +16,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Text : MaskableGraphic
@@ -46,15 +45,12 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
 
     // Hits the raycast-target graphics under this object whose rect (in world units = screen pixels) holds the
     // pointer, topmost first; graphics under a CanvasGroup that doesn't block raycasts are skipped.
     public class GraphicRaycaster : BaseRaycaster
     {
-        public override Camera eventCamera => null;
-
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             Graphic[] graphics = GetComponentsInChildren<Graphic>();

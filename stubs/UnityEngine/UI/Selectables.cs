@@ -109,14 +109,11 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> m_toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
 
         public void NotifyToggleOn(Toggle toggle)
         {
             foreach (Toggle t in m_toggles.ToArray()) if (t != toggle) t.isOn = false;
         }
-        public bool AnyTogglesOn() => m_toggles.Exists(t => t.isOn);
-        public void SetAllTogglesOff() { foreach (Toggle t in m_toggles.ToArray()) t.isOn = false; }
     }
 
     public class Slider : Selectable, IDragHandler
@@ -142,7 +139,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, m_value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
 
         public virtual void OnDrag(PointerEventData eventData) { }
     }
@@ -180,8 +176,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-        public float horizontalNormalizedPosition { get => m_normalizedPosition.x; set => normalizedPosition = new Vector2(value, m_normalizedPosition.y); }
-        public float verticalNormalizedPosition { get => m_normalizedPosition.y; set => normalizedPosition = new Vector2(m_normalizedPosition.x, value); }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { m_dragging = true; velocity = Vector2.zero; }
         public virtual void OnDrag(PointerEventData eventData) { }
