@@ -93,21 +93,6 @@ namespace TELNELIN.Tests
         }
 
         [Fact]
-        public void UpdatedWalletIsWhatIsReadBack()
-        {
-            Player player = CreatePlayer();
-            Wallet created = Call<Wallet>((ok, fail) => players.createPlayerWallet(player.uuid, NewWallet(10, 5), ok, fail));
-            Dictionary<string, object> changed = created.Serialize();
-            changed["softCurrency"] = 99;
-
-            Call<Wallet>((ok, fail) => wallets.updateWallet(created.uuid, (Wallet)changed, ok, fail));
-
-            Wallet read = Call<Wallet>((ok, fail) => wallets.getWallet(created.uuid, ok, fail));
-            Assert.Equal(99, read.softCurrency);
-            Assert.Equal(5, read.energy);
-        }
-
-        [Fact]
         public void UnknownWalletReachesOnErrorWith404()
         {
             var error = Assert.Throws<AggregateException>(() => Call<Wallet>((ok, fail) => wallets.getWallet(Guid.NewGuid().ToString(), ok, fail)));

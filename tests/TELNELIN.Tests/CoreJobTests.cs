@@ -166,13 +166,15 @@ namespace TELNELIN.Tests
             OptionsPanel options = TestGame.Make<OptionsPanel>();
             TestGame.Set(options, "m_flyinController", TestGame.Make<GenericFlyin>());
             TestGame.Set(hub, "mainMenuRoot", options.gameObject);
+            TestGame.Make<NewsfeedWindow>(); // with the messages' manager, the hub windows the popup checks
+            TestGame.Make<VALNEBEXManager>();
             TestGame.Frames(1);
             TELNELINGateway.instance.PlayerName = "Robin";
             Wallet.instance.Cash += 500;
             hub.UnlockHUD();
 
-            // The reset confirmation's accept, as the popup calls it.
-            typeof(MainUI).GetMethod("OnResetClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hub, null);
+            hub.ResetButtonClicked();
+            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
             IAPListener.DeliverPurchase("gems_10", "order-1");
@@ -243,20 +245,10 @@ namespace TELNELIN.Tests
             button.SetActive(false);
             button.SetActive(true);
 
-            string output = ConsoleOutput(() => { button.GetComponent<Button>().onClick.Invoke(); title.ReferralStoreCallback(); });
+            string output = TestGame.ConsoleOutput(() => { button.GetComponent<Button>().onClick.Invoke(); title.ReferralStoreCallback(); });
 
             Assert.Single(Regex.Matches(output, "OpenURL: https://example.invalid/news"));
             Assert.Contains("[java] LaunchCyteraStore", output);
-        }
-
-        // What the game wrote to the console while doing something.
-        static string ConsoleOutput(Action action)
-        {
-            TextWriter console = System.Console.Out;
-            var output = new StringWriter();
-            System.Console.SetOut(output);
-            try { action(); } finally { System.Console.SetOut(console); }
-            return output.ToString();
         }
     }
 }

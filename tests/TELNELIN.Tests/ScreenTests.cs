@@ -127,16 +127,6 @@ namespace TELNELIN.Tests
             return flyin;
         }
 
-        // What the engine stand-in logs while the action runs.
-        static string Logged(Action action)
-        {
-            TextWriter console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); } finally { Console.SetOut(console); }
-            return log.ToString();
-        }
-
         [Fact]
         public void CreditsShowTheirText()
         {
@@ -231,8 +221,8 @@ namespace TELNELIN.Tests
             LoadNextScene splash = TestGame.Make<LoadNextScene>();
             splash.delay = 1f;
 
-            Assert.DoesNotContain("LoadLevel(1)", Logged(() => TestGame.Frames(20)));
-            Assert.Contains("LoadLevel(1)", Logged(() => TestGame.Frames(20)));
+            Assert.DoesNotContain("LoadLevel(1)", TestGame.ConsoleOutput(() => TestGame.Frames(20)));
+            Assert.Contains("LoadLevel(1)", TestGame.ConsoleOutput(() => TestGame.Frames(20)));
 
             GameObject first = new GameObject("First"), second = new GameObject("Second");
             first.SetActive(false);
@@ -323,7 +313,7 @@ namespace TELNELIN.Tests
             about.OnCustomerSupportPressed();
 
             Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Contains("OpenURL: http://help.studio.example/Games/Descendants", Logged(() => Click("Accept")));
+            Assert.Contains("OpenURL: http://help.studio.example/Games/Descendants", TestGame.ConsoleOutput(() => Click("Accept")));
         }
 
         [Fact]

@@ -126,6 +126,16 @@ namespace TELNELIN.Tests
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
+        // What the game wrote to the console while doing something.
+        public static string ConsoleOutput(Action action)
+        {
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { action(); } finally { Console.SetOut(console); }
+            return output.ToString();
+        }
+
         public static void Frames(int count) { for (int i = 0; i < count; i++) Engine.RunFrame(); }
 
         public static void RunUntil(Func<bool> done, double seconds = 15)
