@@ -48,7 +48,7 @@ namespace TELNELIN.Tests
             RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
             Assert.Contains("could not be reached", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
             server.Start();
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+            TestGame.Click("Accept");
 
             RunUntil(() => server.requests.Contains("GET /api/serverinfo/self/"));
         }
@@ -63,7 +63,7 @@ namespace TELNELIN.Tests
             Assert.Contains("out of date", message.text);
             Assert.False(Engine.quitRequested);
 
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+            TestGame.Click("Accept");
 
             Assert.True(Engine.quitRequested);
         }

@@ -174,7 +174,7 @@ namespace TELNELIN.Tests
             hub.UnlockHUD();
 
             hub.ResetButtonClicked();
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke();
+            TestGame.Click("Accept");
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             Disney.DI.InAppPurchase.resultCode = Disney.DI.InAppPurchase.kVerified;
             IAPListener.DeliverPurchase("gems_10", "order-1");

@@ -167,7 +167,7 @@ namespace TELNELIN.Tests
 
             Click(closet, DressupTab.TabType.Bottoms, "Overalls");
             closet.CloseButton.GetComponent<Button>().onClick.Invoke();
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Reject").onClick.Invoke(); // the buy panel's "take off"
+            TestGame.Click("Reject"); // the buy panel's "take off"
 
             Assert.Equal("Cargo", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants));
             Assert.False(closet.gameObject.activeSelf);
@@ -176,7 +176,7 @@ namespace TELNELIN.Tests
             TestGame.Frames(2); // the reopened closet rebuilds its grid
             Click(closet, DressupTab.TabType.Shirts, "Dress");
             closet.CloseButton.GetComponent<Button>().onClick.Invoke();
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Reject").onClick.Invoke();
+            TestGame.Click("Reject");
             Assert.Equal(("Blouse", "Cargo"), (player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Shirt), player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Pants)));
         }
 

@@ -119,10 +119,10 @@ namespace TELNELIN.Tests
             Tile(closet, "Star").onClick.Invoke();
             TestGame.Frames(5);
             Tile(closet, "Star").onClick.Invoke();
-            Click("Utility");
+            TestGame.Click("Utility");
             closet.SelectTabExternal((int)DressupTab.TabType.Hair);
             closet.colorItemRoot.GetComponentsInChildren<Toggle>().First(t => t.GetComponent<ColorSelectorSwatch>()).isOn = true;
-            Click("Utility");
+            TestGame.Click("Utility");
 
             Assert.Equal((50, 3), (Wallet.instance.Cash, Wallet.instance.Gems));
             Assert.False(World.instance.clothingManager.IsLocked(2));
@@ -184,21 +184,16 @@ namespace TELNELIN.Tests
             var answers = new System.Collections.Generic.List<bool>();
 
             prompt.Initialize(bed, answers.Add, "Bed_Blue", "Dorm_Furniture");
-            Click("Accept");
+            TestGame.Click("Accept");
             TestGame.Frames(30);
             prompt.Initialize(rug, answers.Add, "Rug_Red", "Dorm_Furniture");
-            Click("Reject");
+            TestGame.Click("Reject");
 
             Assert.Equal(new[] { true, false }, answers);
             Assert.Equal((300, 6), (Wallet.instance.Cash, Wallet.instance.Gems));
             Assert.Equal(300, SaveManager.Load<int>("Cash", "savefile"));
             Assert.False(bed.IsLocked());
             Assert.True(rug.IsLocked());
-        }
-
-        static void Click(string button)
-        {
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == button).onClick.Invoke();
         }
 
         // E16

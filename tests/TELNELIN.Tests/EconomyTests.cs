@@ -95,7 +95,6 @@ namespace TELNELIN.Tests
             World.instance.poolSpawner.pools = pools.ToArray();
         }
 
-        static void Click(string name) { UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name).onClick.Invoke(); }
 
         static string PopupText() { return UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text; }
 
@@ -194,7 +193,7 @@ namespace TELNELIN.Tests
             Assert.False(Wallet.instance.TrySpendCurrency(0, 5, 0));
             Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
             Assert.Equal("You need more gems", PopupText());
-            Click("Accept");
+            TestGame.Click("Accept");
 
             InGameShopPanel shop = ui.inGameStoreRoot.GetComponent<InGameShopPanel>();
             Assert.True(InGameShopPanel.isOpen);
@@ -238,7 +237,7 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
             Assert.Equal("The purchase could not be confirmed", PopupText());
             Assert.Equal(0, Wallet.instance.Gems);
-            Click("Accept");
+            TestGame.Click("Accept");
 
             // A start over boots the gateway again before the next purchase.
             World.instance.Reset();

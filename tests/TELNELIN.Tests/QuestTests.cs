@@ -129,8 +129,6 @@ namespace TELNELIN.Tests
             return string.Join(",", planner.questPanelRoot.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<QuestFlyout>().questAssetID));
         }
 
-        // The popup's accept button clicked.
-        static void ClickAccept() { UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Accept").onClick.Invoke(); }
 
         static string Slots() { return string.Join(",", GameQuestManager.activeQuests.Select(q => q == null ? "-" : q.questKey + "@" + q.currentTask)); }
 
@@ -250,7 +248,7 @@ namespace TELNELIN.Tests
             EnterHub();
 
             TestGame.Get<List<QuestSidebarBubble>>(sidebar, "m_questSBubbles")[0].OnStartNow();
-            ClickAccept();
+            TestGame.Click("Accept");
             Assert.Equal(4, Wallet.instance.Gems);
             QuestMessage.SendBasicQuestMessage("UI Open", "Newsfeed");
             Assert.Equal("Q1@1,-,-,-,-", Slots());
@@ -277,7 +275,7 @@ namespace TELNELIN.Tests
             NewsfeedPanel panel = TestGame.Make<NewsfeedPanel>(active: false);
             panel.m_panelName = "Newsfeed";
             panel.gameObject.SetActive(true);
-            ClickAccept();
+            TestGame.Click("Accept");
             Assert.Equal(2, Wallet.instance.Gems);
             Assert.True(GameQuestManager.IsQuestComplete("Q1"));
 

@@ -250,11 +250,6 @@ namespace TELNELIN.Tests
             UnityEngine.Object.FindObjectsOfType<DormGridItem>()[piece].GetComponent<Button>().onClick.Invoke();
         }
 
-        static void Answer(string button)
-        {
-            UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == button).onClick.Invoke();
-        }
-
         [Fact]
         public void DormPieceBoughtIsPlacedAndSavedAndARejectedOneLeavesIt()
         {
@@ -265,9 +260,9 @@ namespace TELNELIN.Tests
             Wallet.instance.Cash = 20;
 
             Pick(7);
-            Answer("Accept");
+            TestGame.Click("Accept");
             Pick(8);
-            Answer("Reject");
+            TestGame.Click("Reject");
 
             Assert.Equal("FancyBed", dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset.name);
             Assert.Equal(15, Wallet.instance.Cash);

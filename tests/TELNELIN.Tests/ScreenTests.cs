@@ -19,9 +19,7 @@ namespace TELNELIN.Tests
         // The popup prefab as the boot scene builds it.
         static void Popup() { typeof(global::Boot).GetMethod("CreatePopup", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null); }
 
-        static T Find<T>(string name) where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name); }
 
-        static void Click(string button) { Find<Button>(button).onClick.Invoke(); }
 
         // The boot scene on a copy of the shipped data, to which the test adds its own (or, on a restart, on the same data
         // and saves), with the test's conversation rows, run until the gateway is idle and, given a room, the player is in it.
@@ -258,15 +256,15 @@ namespace TELNELIN.Tests
             popup.DisplayMessage("MESSAGE%$tip_coins%IMAGE%" + TutorialImageIconTypes.tutorialIconCoin);
             popup.DisplayMessageImmediate(false, "Urgent");
 
-            Assert.Equal("First", Find<Text>("Message").text);
-            Click("Accept");
+            Assert.Equal("First", TestGame.Find<Text>("Message").text);
+            TestGame.Click("Accept");
             Assert.True(accepted);
-            Assert.Equal("Urgent", Find<Text>("Message").text);
-            Click("Accept");
+            Assert.Equal("Urgent", TestGame.Find<Text>("Message").text);
+            TestGame.Click("Accept");
             TestGame.Frames(1);
-            Assert.Equal("Coins buy clothes", Find<Text>("Message").text);
-            Assert.Equal("coin_sprite", Find<Image>("Image").sprite.name);
-            Click("Accept");
+            Assert.Equal("Coins buy clothes", TestGame.Find<Text>("Message").text);
+            Assert.Equal("coin_sprite", TestGame.Find<Image>("Image").sprite.name);
+            TestGame.Click("Accept");
             Assert.False(popup.isDisplayingMessage);
         }
 
@@ -286,9 +284,9 @@ namespace TELNELIN.Tests
             input.text = "Grumble Bee";
             panel.Confirm();
 
-            Assert.Equal("Please pick another name", Find<Text>("Message").text);
+            Assert.Equal("Please pick another name", TestGame.Find<Text>("Message").text);
             Assert.True(panel.gameObject.activeSelf);
-            Click("Accept");
+            TestGame.Click("Accept");
 
             input.text = "Mal";
             panel.Confirm();
@@ -313,7 +311,7 @@ namespace TELNELIN.Tests
             about.OnCustomerSupportPressed();
 
             Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Contains("OpenURL: http://help.studio.example/Games/Descendants", TestGame.ConsoleOutput(() => Click("Accept")));
+            Assert.Contains("OpenURL: http://help.studio.example/Games/Descendants", TestGame.ConsoleOutput(() => TestGame.Click("Accept")));
         }
 
         [Fact]
@@ -396,7 +394,7 @@ namespace TELNELIN.Tests
             Wallet.instance.Cash += 500;
             new Result("quest", "Enable Feature", "Planner").FireResult();
             ui.ResetButtonClicked();
-            Click("Accept");
+            TestGame.Click("Accept");
             TestGame.Frames(2);
 
             Assert.False(SaveManager.HasData(World.kRoomSaveKey, World.kSaveFile));
@@ -418,7 +416,7 @@ namespace TELNELIN.Tests
             Wallet.instance.Experience = 100;
 
             Assert.True(ui.IsDialogQueuedXUP);
-            Click("Accept");
+            TestGame.Click("Accept");
             Assert.True(ui.IsDialogShowingXUP);
             Assert.Equal("+50", ui.levelUpDialog.cashAmount.text);
 

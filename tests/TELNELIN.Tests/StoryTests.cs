@@ -149,11 +149,6 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => world.isReady && world.currentRoom.name == room);
         }
 
-        static T Find<T>(string name) where T : Component
-        {
-            return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
-        }
-
         // A flyout's accept button as its prefab wires it.
         static Button Accept(Component flyout, UnityEngine.Events.UnityAction onClick)
         {
@@ -187,7 +182,7 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => line.text == "Coming over?");
             Assert.Equal("Sure", TestGame.Get<Text[]>(panel, "responseTexts")[0].text);
             Assert.False(GameQuestManager.IsQuestComplete("Q1"));
-            Find<Button>("Answer").onClick.Invoke();
+            TestGame.Click("Answer");
             TestGame.RunUntil(() => GameQuestManager.IsQuestComplete("Q1"));
             Assert.False(panel.open);
         }
@@ -204,7 +199,7 @@ namespace TELNELIN.Tests
             CompletionFlyout completion = TestGame.Get<CompletionFlyout>(manager, "m_completionFlyout");
             Accept(indicator, indicator.OnChatIndicatorClicked).onClick.Invoke();
             TestGame.RunUntil(() => panel.open);
-            Find<Button>("Answer").onClick.Invoke();
+            TestGame.Click("Answer");
             TestGame.RunUntil(() => !panel.open);
 
             Assert.Equal("Jay likes you", TestGame.Get<Text>(progress, "m_text").text);
@@ -253,8 +248,8 @@ namespace TELNELIN.Tests
             Child<Button>(prefab.gameObject, "Next").onClick.AddListener(prefab.Continue);
             Go(world, "Story");
             CanvasGroup group = world.currentRoom.GetComponent<CanvasGroup>();
-            Text line = Find<Text>("Line");
-            Button next = Find<Button>("Next");
+            Text line = TestGame.Find<Text>("Line");
+            Button next = TestGame.Find<Button>("Next");
 
             TestGame.RunUntil(() => group.alpha >= 1f);
             Assert.Equal("Long ago", line.text);

@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using TELNELIN.Server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -125,6 +126,12 @@ namespace TELNELIN.Tests
             }
             throw new MissingFieldException(target.GetType().Name, name);
         }
+
+        // The scene's object of type T with the given name.
+        public static T Find<T>(string name) where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name); }
+
+        // The button with the given name clicked, as a tap on it does.
+        public static void Click(string button) { Find<Button>(button).onClick.Invoke(); }
 
         // What the game wrote to the console while doing something.
         public static string ConsoleOutput(Action action)
