@@ -20,7 +20,7 @@ namespace TELNELIN.Tests
         public ServerFixture()
         {
             server.Start();
-            basePath = "http://127.0.0.1:" + server.port + "/api";
+            basePath = TestGame.Url(server);
         }
 
         public void Dispose()

@@ -31,30 +31,11 @@ namespace TELNELIN.Tests
             else
             {
                 TestGame.Reset(data ?? TestGame.ShippedData, restart);
-                global::Boot.CreateScene(Url(server));
+                global::Boot.CreateScene(TestGame.Url(server));
             }
             servers.Add(server);
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             return server;
-        }
-
-        static string Url(ServerStandIn server) { return "http://127.0.0.1:" + server.port + "/api"; }
-
-        // A server call's answer, delivered on the frame loop.
-        static T Answer<T>(Action<Action<T>, Action<wfHttpsException>> call) where T : class
-        {
-            T answer = null;
-            call(received => answer = received, error => Assert.Fail(error.Message));
-            TestGame.RunUntil(() => answer != null);
-            return answer;
-        }
-
-        // A copy of the shipped data with the test's own files added (name, text, name, text...).
-        static string Data(params string[] files)
-        {
-            string data = TestGame.CopyOfShippedData();
-            for (int i = 0; i < files.Length; i += 2) File.WriteAllText(Path.Combine(data, files[i]), files[i + 1]);
-            return data;
         }
 
         [Fact]
@@ -112,11 +93,11 @@ namespace TELNELIN.Tests
         {
             var server = new ServerStandIn(ServerStandIn.FreePort());
             server.Start();
-            TestGame.Reset(Data("Default_Male.json", "{\"clothingIDs\":[\"MaleBase\"]}"));
-            var players = new PlayersApi(Url(server));
-            Player player = Answer<Player>((ok, fail) => players.createPlayer((Player)new Dictionary<string, object> {
+            TestGame.Reset(TestGame.CopyOfShippedData(("Default_Male.json", "{\"clothingIDs\":[\"MaleBase\"]}")));
+            var players = new PlayersApi(TestGame.Url(server));
+            Player player = TestGame.Answer<Player>((ok, fail) => players.createPlayer((Player)new Dictionary<string, object> {
                 { "name", "Sam" }, { "gender", "Female" }, { "age", 15 } }, ok, fail));
-            Answer<CurrentEvent>((ok, fail) => players.createPlayerCurrentEvent(player.uuid, (CurrentEvent)new Dictionary<string, object> {
+            TestGame.Answer<CurrentEvent>((ok, fail) => players.createPlayerCurrentEvent(player.uuid, (CurrentEvent)new Dictionary<string, object> {
                 { "eventId", "eventProgressE2" }, { "accumulatedCredit", 3 }, { "progress", 0.3f }, { "actionPoints", "" }, { "active", true } }, ok, fail));
             SaveManager.Save(PlayerInfo.kPlayerUUIDKey, player.uuid, "des");
 
@@ -159,8 +140,8 @@ namespace TELNELIN.Tests
         [Fact]
         public void StartingOverEmptiesTheSavesAndAPurchaseIsThenGrantedOnce()
         {
-            Boot(Data("PurchasableItemAssetDB.json", "{\"entityList\":[\"Gems10\"]}",
-                "Gems10.json", "{\"m_purchaseID\":\"gems_10\",\"m_purchaseCategory\":\"HardCurrency\",\"m_amountToAdd\":10}"));
+            Boot(TestGame.CopyOfShippedData(("PurchasableItemAssetDB.json", "{\"entityList\":[\"Gems10\"]}"),
+                ("Gems10.json", "{\"m_purchaseID\":\"gems_10\",\"m_purchaseCategory\":\"HardCurrency\",\"m_amountToAdd\":10}")));
             int startCash = Wallet.instance.Cash, startGems = Wallet.instance.Gems;
             MainUI hub = TestGame.Make<MainUI>();
             OptionsPanel options = TestGame.Make<OptionsPanel>();
@@ -202,8 +183,8 @@ namespace TELNELIN.Tests
         [Fact]
         public void LosingFocusSchedulesTheSheetsEnergyFullNotification()
         {
-            Boot(Data("LocalNotifications.csv", "ID,Notes,Type,Notification,Image,Sound,Description,Trigger,ValueX,ValueY,ValueZ\n" +
-                "notify_energy,,energy_full,,,,,,,,\n"));
+            Boot(TestGame.CopyOfShippedData(("LocalNotifications.csv", "ID,Notes,Type,Notification,Image,Sound,Description,Trigger,ValueX,ValueY,ValueZ\n" +
+                "notify_energy,,energy_full,,,,,,,,\n")));
             TestGame.Make<LocalNotificationManager>();
             TestGame.Frames(1);
             Wallet.instance.TrySpendCurrency(0, 0, 5);
@@ -217,7 +198,7 @@ namespace TELNELIN.Tests
         [Fact]
         public void WithoutAnAdTheFreeVideoItemShowsItsAmountAndItsOfferIsDeclined()
         {
-            ServerStandIn server = Boot(Data("VideoGems.json", "{\"m_Category\":\"HardCurrency\",\"m_itemIcon\":\"GemIcon\",\"m_ItemAmount\":\"5\"}"));
+            ServerStandIn server = Boot(TestGame.CopyOfShippedData(("VideoGems.json", "{\"m_Category\":\"HardCurrency\",\"m_itemIcon\":\"GemIcon\",\"m_ItemAmount\":\"5\"}")));
             VideoFreeItemObject item = TestGame.Make<VideoFreeItemObject>();
             TestGame.Set(item, "m_AdCategory", PurchasableItemCategory.Ignore);
             int gems = Wallet.instance.Gems;

@@ -23,9 +23,7 @@ namespace TELNELIN.Tests
         // The boot scene on the shipped data with the test's own files written over it, run until the server handshake is done.
         void Boot(params (string file, string text)[] files)
         {
-            string data = TestGame.CopyOfShippedData();
-            foreach (var f in files) File.WriteAllText(Path.Combine(data, f.file), f.text);
-            server = TestGame.Boot(data: data);
+            server = TestGame.Boot(data: TestGame.CopyOfShippedData(files));
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
         }
 

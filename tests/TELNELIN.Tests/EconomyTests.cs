@@ -96,7 +96,6 @@ namespace TELNELIN.Tests
         }
 
 
-        static string PopupText() { return UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text; }
 
         [Fact]
         public void WalletBalancesComeBackAfterARestart()
@@ -192,7 +191,7 @@ namespace TELNELIN.Tests
 
             Assert.False(Wallet.instance.TrySpendCurrency(0, 5, 0));
             Assert.True(GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Equal("You need more gems", PopupText());
+            Assert.Equal("You need more gems", TestGame.Find<Text>("Message").text);
             TestGame.Click("Accept");
 
             InGameShopPanel shop = ui.inGameStoreRoot.GetComponent<InGameShopPanel>();
@@ -223,7 +222,7 @@ namespace TELNELIN.Tests
 
             shop.OnRestorePurchasesSelected();
             TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Equal("Nothing to restore", PopupText());
+            Assert.Equal("Nothing to restore", TestGame.Find<Text>("Message").text);
             Assert.Equal(500, Wallet.instance.Gems);
         }
 
@@ -235,7 +234,7 @@ namespace TELNELIN.Tests
 
             IAPListener.DeliverPurchase("gems_small", "order-1");
             TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Equal("The purchase could not be confirmed", PopupText());
+            Assert.Equal("The purchase could not be confirmed", TestGame.Find<Text>("Message").text);
             Assert.Equal(0, Wallet.instance.Gems);
             TestGame.Click("Accept");
 

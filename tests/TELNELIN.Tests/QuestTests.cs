@@ -43,19 +43,8 @@ namespace TELNELIN.Tests
         void Boot()
         {
             TestGame.Reset(restart: true);
-            global::Boot.CreateScene(Url());
+            global::Boot.CreateScene(TestGame.Url(server));
             TestGame.RunUntil(() => GameQuestManager.AllowAnalytics);
-        }
-
-        string Url() { return "http://127.0.0.1:" + server.port + "/api"; }
-
-        // A record created on the server stand-in through the game's API client.
-        static T Created<T>(Action<Action<T>, Action<wfHttps.wfHttpsException>> create) where T : class
-        {
-            T record = null;
-            create(made => record = made, error => Assert.Fail(error.Message));
-            TestGame.RunUntil(() => record != null);
-            return record;
         }
 
         // A hub room entered, as World's room entry raises it.
@@ -151,11 +140,11 @@ namespace TELNELIN.Tests
         public void QuestInProgressOnTheServerIsMigratedToTheLocalSaveAndReadBack()
         {
             Sheets(kQuests, kScripts);
-            var players = new TELNELIN.Api.PlayersApi(Url());
-            var player = Created<TELNELIN.Model.Player>((ok, fail) => players.createPlayer((TELNELIN.Model.Player)new Dictionary<string, object> { { "name", "Sam" } }, ok, fail));
-            var quest = Created<TELNELIN.Model.Quest>((ok, fail) => players.createPlayerQuest(player.uuid, (TELNELIN.Model.Quest)new Dictionary<string, object> {
+            var players = new TELNELIN.Api.PlayersApi(TestGame.Url(server));
+            var player = TestGame.Answer<TELNELIN.Model.Player>((ok, fail) => players.createPlayer((TELNELIN.Model.Player)new Dictionary<string, object> { { "name", "Sam" } }, ok, fail));
+            var quest = TestGame.Answer<TELNELIN.Model.Quest>((ok, fail) => players.createPlayerQuest(player.uuid, (TELNELIN.Model.Quest)new Dictionary<string, object> {
                 { "questKey", "Q1" }, { "questStatus", "active" }, { "taskProgress", 1 }, { "taskCompletion", "10" } }, ok, fail));
-            var list = Created<TELNELIN.Model.QuestList>((ok, fail) => players.createPlayerQuestList(player.uuid, (TELNELIN.Model.QuestList)new Dictionary<string, object> { { "questOne", quest.uuid } }, ok, fail));
+            var list = TestGame.Answer<TELNELIN.Model.QuestList>((ok, fail) => players.createPlayerQuestList(player.uuid, (TELNELIN.Model.QuestList)new Dictionary<string, object> { { "questOne", quest.uuid } }, ok, fail));
             SaveManager.Save(TELNELIN.PlayerInfo.kPlayerUUIDKey, player.uuid, "des");
             SaveManager.Save(TELNELIN.QuestsInfo.kQuestListUUIDKey, list.uuid, "des");
             Boot();

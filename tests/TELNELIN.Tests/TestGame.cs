@@ -73,11 +73,12 @@ namespace TELNELIN.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "telnelin-" + kind + "-" + Guid.NewGuid())).FullName;
         }
 
-        // A new data folder holding a copy of the shipped data, for a test to write its own files over.
-        public static string CopyOfShippedData()
+        // A new data folder holding a copy of the shipped data, with the test's own files (name with extension, text) over it.
+        public static string CopyOfShippedData(params (string file, string text)[] files)
         {
             string data = NewFolder("data");
             foreach (string file in Directory.GetFiles(ShippedData)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            foreach (var f in files) File.WriteAllText(Path.Combine(data, f.file), f.text);
             return data;
         }
 
@@ -156,13 +157,25 @@ namespace TELNELIN.Tests
             }
         }
 
+        // The address of the server stand-in's API.
+        public static string Url(ServerStandIn server) { return "http://127.0.0.1:" + server.port + "/api"; }
+
+        // A server call's answer, delivered on the frame loop.
+        public static T Answer<T>(Action<Action<T>, Action<wfHttps.wfHttpsException>> call) where T : class
+        {
+            T answer = null;
+            call(received => answer = received, error => Assert.Fail(error.Message));
+            RunUntil(() => answer != null);
+            return answer;
+        }
+
         // The server stand-in on a free loopback port, and the boot scene pointed at it (the shipped data unless given).
         public static ServerStandIn Boot(string minimumClientVersion = "1.0.0", bool serverUp = true, string data = null, bool restart = false)
         {
             var server = new ServerStandIn(ServerStandIn.FreePort(), minimumClientVersion);
             if (serverUp) server.Start();
             Reset(data ?? ShippedData, restart);
-            global::Boot.CreateScene("http://127.0.0.1:" + server.port + "/api");
+            global::Boot.CreateScene(Url(server));
             return server;
         }
     }
