@@ -34,7 +34,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        // Held buttons/keys, and those pressed or released this frame; the driver of the frame clears the *Down/*Up sets.
+        // Held buttons, and buttons and keys pressed or released this frame; the driver of the frame clears the *Down/*Up sets.
         public static readonly HashSet<int> mouseButtonsHeld = new HashSet<int>(), mouseButtonsDown = new HashSet<int>(), mouseButtonsUp = new HashSet<int>();
         public static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         public static readonly List<Touch> touches = new List<Touch>();
