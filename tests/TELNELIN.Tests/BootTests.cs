@@ -46,7 +46,7 @@ namespace TELNELIN.Tests
             StartGame("1.0.0", serverUp: false);
 
             RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
-            Assert.Contains("could not be reached", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.Contains("could not be reached", TestGame.Find<Text>("Message").text);
             server.Start();
             TestGame.Click("Accept");
 
@@ -59,7 +59,7 @@ namespace TELNELIN.Tests
             StartGame("9.0.0");
 
             RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
-            Text message = UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message");
+            Text message = TestGame.Find<Text>("Message");
             Assert.Contains("out of date", message.text);
             Assert.False(Engine.quitRequested);
 

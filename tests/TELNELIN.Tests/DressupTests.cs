@@ -91,6 +91,17 @@ namespace TELNELIN.Tests
             DressupScreen closet = TestGame.Make<DressupScreen>(active: false, parent: ui.transform);
             ui.dressUpRoot = closet.gameObject;
             uiObject.SetActive(true);
+            ClosetParts(closet);
+            closet.CloseButton.AddComponent<Button>().onClick.AddListener(closet.OnClose);
+            TestGame.Make<NewsfeedWindow>();
+            new GameObject("VALNEBEX", typeof(VALNEBEXManager));
+            return closet;
+        }
+
+        // The closet's parts as its prefab has them: the paper doll's player spawn, banners, currency boxes and tabs, its
+        // item tile, colour selector, swatch and buy panel, and the newsfeed its purchases report to.
+        internal static void ClosetParts(DressupScreen closet)
+        {
             var prefabs = new GameObject("Closet Prefabs");
             prefabs.SetActive(false);
             TestGame.Make<CharacterSpawn>("Paperdoll Spawner", parent: closet.paperdoll.transform).playerSpawn = true;
@@ -108,11 +119,7 @@ namespace TELNELIN.Tests
             swatch.gameObject.AddComponent<Image>();
             closet.colorItemPrefab = swatch.gameObject;
             closet.buyItemPrefab = TestGame.Make<BuyItemPanel>(parent: closet.transform).gameObject;
-            closet.CloseButton.AddComponent<Button>().onClick.AddListener(closet.OnClose);
             new GameObject("Newsfeed", typeof(NewsfeedManager));
-            TestGame.Make<NewsfeedWindow>();
-            new GameObject("VALNEBEX", typeof(VALNEBEXManager));
-            return closet;
         }
 
         static CharacterComposite Open(DressupScreen closet)

@@ -130,7 +130,7 @@ namespace TELNELIN.Tests
             Tile(closet, "Gold").onClick.Invoke();
             TestGame.Frames(5);
             Tile(closet, "Gold").onClick.Invoke();
-            Assert.Equal("You need more coins", UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "Message").text);
+            Assert.Equal("You need more coins", TestGame.Find<Text>("Message").text);
             Assert.True(World.instance.clothingManager.IsLocked(3));
         }
 
@@ -139,10 +139,7 @@ namespace TELNELIN.Tests
         static DressupScreen Closet()
         {
             DressupScreen closet = TestGame.Make<DressupScreen>(active: false);
-            TestGame.Make<CharacterSpawn>(parent: closet.paperdoll.transform).playerSpawn = true;
-            foreach (GameObject banner in new[] { closet.SpiritBanner, closet.SocialBanner }) banner.AddComponent<Text>();
-            foreach (TickingCurrencyBox box in new[] { closet.GemsCurrencyBox, closet.CoinsCurrencyBox }) box.gameObject.AddComponent<Text>();
-            closet.m_Tabs = Enumerable.Range(0, 6).Select(i => TestGame.Make<DressupTab>(parent: closet.transform)).ToArray();
+            DressupTests.ClosetParts(closet);
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             GameObject player = new GameObject("Player");
@@ -150,16 +147,6 @@ namespace TELNELIN.Tests
             foreach (Type part in new[] { typeof(CharacterObject), typeof(CharacterComposite), typeof(CharacterAnimator) }) player.AddComponent(part);
             player.GetComponent<CharacterComposite>().blitMat = new Material();
             Resources.prefabs["Player"] = player;
-            TestGame.Set(closet.m_Grid, "m_GridItemPrefab", TestGame.Make<ShopGridItem>(parent: prefabs.transform).gameObject);
-            TestGame.Get<GameObject>(closet.m_Grid, "m_GridItemPrefab").AddComponent<Button>();
-            ColorSelector selector = TestGame.Make<ColorSelector>(parent: prefabs.transform);
-            selector.SelectorButton.AddComponent<Toggle>().isOn = true;
-            closet.colorSelectorPrefab = selector.gameObject;
-            closet.colorItemPrefab = TestGame.Make<ColorSelectorSwatch>(parent: prefabs.transform).gameObject;
-            closet.colorItemPrefab.AddComponent<Toggle>();
-            closet.colorItemPrefab.AddComponent<Image>();
-            closet.buyItemPrefab = TestGame.Make<BuyItemPanel>(parent: closet.transform).gameObject;
-            new GameObject("Newsfeed", typeof(NewsfeedManager));
             closet.gameObject.SetActive(true);
             TestGame.RunUntil(() => TestGame.Get<bool>(closet, "m_IsReady"));
             return closet;
