@@ -97,19 +97,11 @@ namespace TELNELIN.Tests
             return flyout;
         }
 
-        // A prefab: an object kept under an inactive holder, so only its copies run.
-        static T Prefab<T>() where T : Component
-        {
-            GameObject holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            return TestGame.Make<T>(parent: holder.transform);
-        }
-
         // The planner screen with its entry prefab.
         static QuestPanel Planner()
         {
             QuestPanel planner = TestGame.Make<QuestPanel>(active: false);
-            planner.questPanelPrefab = Prefab<QuestFlyout>().gameObject;
+            planner.questPanelPrefab = TestGame.Prefab<QuestFlyout>().gameObject;
             return planner;
         }
 
@@ -224,8 +216,8 @@ namespace TELNELIN.Tests
             TestGame.Write("portrait_generic.json", "{}");
             Boot();
             QuestSidebarPanel sidebar = TestGame.Make<QuestSidebarPanel>(active: false);
-            QuestSidebarBubble prefab = Prefab<QuestSidebarBubble>();
-            TestGame.Set(prefab, "m_taskPanelPrefab", Prefab<QuestTaskPanel>().gameObject);
+            QuestSidebarBubble prefab = TestGame.Prefab<QuestSidebarBubble>();
+            TestGame.Set(prefab, "m_taskPanelPrefab", TestGame.Prefab<QuestTaskPanel>().gameObject);
             TestGame.Set(sidebar, "m_questBubblePrefab", prefab.gameObject);
             TestGame.Get<QuestPanel>(sidebar, "m_PlannerQuestPanel").gameObject.SetActive(false);
             TestGame.Set(sidebar, "m_PlannerQuestPanel", Planner());

@@ -27,12 +27,10 @@ namespace TELNELIN.Tests
             World.instance.firstRoom = firstRoom;
         }
 
-        // A prefab the game loads by path: kept under an inactive holder, so it never runs itself.
+        // A prefab the game loads by path.
         static T Prefab<T>(string path) where T : Component
         {
-            GameObject holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            T prefab = TestGame.Make<T>(path, parent: holder.transform);
+            T prefab = TestGame.Prefab<T>(path);
             Resources.prefabs[path] = prefab.gameObject;
             return prefab;
         }

@@ -116,6 +116,14 @@ namespace TELNELIN.Tests
         }
 
         // A field of the game's object, as the scene or the object itself set it.
+        // A prefab: an object kept under an inactive holder, so only its copies run.
+        public static T Prefab<T>(string name = null) where T : Component
+        {
+            GameObject holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            return Make<T>(name, parent: holder.transform);
+        }
+
         public static void Set(object target, string name, object value) { Field(target, name).SetValue(target, value); }
         public static T Get<T>(object target, string name) { return (T)Field(target, name).GetValue(target); }
         static FieldInfo Field(object target, string name)
