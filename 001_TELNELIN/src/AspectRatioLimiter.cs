@@ -18,7 +18,7 @@ public class AspectRatioLimiter : MonoBehaviour {
     private float cachedRatio = 0f;
 
     void Awake() {
-        Destroy(gameObject);
+        CheckRatio();
     }
 
     void Update() {
