@@ -270,8 +270,8 @@ public class BuyItemPanel : MonoBehaviour
 
 		m_TitleText = Localizer.GetLocalizedString(m_LKeyTitle);
 
-		// For a single item or colour, a price in both cash and gems matches neither branch, so
-		// the description keeps its previous value.
+		// For a single item or colour, a price in both cash and gems, or in neither, uses the
+		// combined key.
 		if (m_ItemsToBuy == null)
 		{
 			if (m_TotalCashCost > 0 && m_TotalGemCost == 0)
@@ -285,6 +285,11 @@ public class BuyItemPanel : MonoBehaviour
 			{
 				m_DescriptionText = Localizer.GetLocalizedString(m_LKeyConfirmGems);
 				m_DescriptionText = String.Format(m_DescriptionText, m_TotalGemCost);
+			}
+			else
+			{
+				m_DescriptionText = Localizer.GetLocalizedString(m_LKeyConfirmCreditsGems);
+				m_DescriptionText = String.Format(m_DescriptionText, m_TotalCashCost, m_TotalGemCost);
 			}
 		}
 		else
