@@ -82,11 +82,11 @@ public class CharacterBase : InteractableBase, IPointerDownHandler, IPointerUpHa
 
 	public void ForceDespawn()
 	{
-		// The player case is only logged; execution continues and the player can still be
-		// despawned.
+		// The player is never despawned; the attempt is only logged.
 		if(characterID == kPlayerID)
 		{
 			Debug.LogError("Cannot despawn PLAYER!");
+			return;
 		}
 
 		// A character who is the speaker of the running conversation is kept, and a warning is
