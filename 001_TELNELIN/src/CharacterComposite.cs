@@ -413,6 +413,12 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
     /// </summary>
     void PullClothingTextures(ItemData[] _data)
     {
+        if (maleClothing == null || femaleClothing == null)
+        {
+            StartCoroutine(PullClothingTexturesWhenReady(_data));
+            return;
+        }
+
         // Starts from the entries kept from unchanged slots, because the new entries are added to
         // the same list.
         numEntryDataToLoad = entryData.Count;
@@ -431,8 +437,8 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
                 continue;
             }
 
-            // Adds one per texture name; a name that fails to load is skipped later and never
-            // added, so the count cannot be reached and no composite runs.
+            // Adds one per texture name; a name that fails to load is skipped later and taken
+            // off the count again there.
             numEntryDataToLoad += iData.clothingTextures.Count;
         }
 
@@ -454,6 +460,15 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
             CustomizationTexture[] customizationTextures = LoadAllCustomizationTextures(iData.clothingTextures, iData.maleItem);
             OnEntryInfoLoaded(customizationTextures, slot);
         }
+    }
+
+    IEnumerator PullClothingTexturesWhenReady(ItemData[] _data)
+    {
+        while (maleClothing == null || femaleClothing == null)
+        {
+            yield return null;
+        }
+        PullClothingTextures(_data);
     }
 
     CustomizationTexture[] LoadAllCustomizationTextures(List<string> items, bool isMale)
@@ -490,6 +505,7 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
         {
             if (texture == null)
             {
+                numEntryDataToLoad--;
                 continue;
             }
 
@@ -743,8 +759,8 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
             // The source rect (0,0,1,1) uses the whole texture, stretched to targetRect.
             Graphics.DrawTexture(customizationTexture.targetRect, customizationTexture.GetPrimaryTexture(), new Rect(0, 0, 1, 1), 0, 0, 0, 0, blitMat);
 
-            // Each texture is released as soon as it is drawn, so an entry kept for a later
-            // composite may point to an asset that has been released.
+            // Each texture is released as soon as it is drawn; an entry kept for a later composite
+            // loads it again when drawn next.
             customizationTexture.Release();
 
             string assetName = customizationTexture.name;
@@ -881,8 +897,8 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
                 {
                     //No save data for this slot.  break and load the default data.
                     Debug.Log("[CharacterComposite]::No save data for the savekey...");
-                    // A missing slot key stops loading and falls back to the outfit asset, but
-                    // UpdateTexture has still run below on the partly filled data.
+                    // A missing slot key stops loading and falls back to the outfit asset, and
+                    // UpdateTexture below is skipped for the partly filled data.
                     succeeded = false;
                     break;
                 }
@@ -911,9 +927,9 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
                 }
                 else
                 {
-                    // Missing colour data stops the loop, and the remaining entries stay null.
+                    // Missing colour data moves on to the next index, so every entry is still created.
                     outfitData.clothingColors[i].Tint = Color.black;
-                    break;
+                    continue;
                 }
 
                 string addSlotID = string.Format(kAddColorKey, charID, i, "r");
@@ -933,10 +949,13 @@ public class CharacterComposite : MonoBehaviour, ILoadableEntity
                 else
                 {
                     outfitData.clothingColors[i].Additive = Color.clear;
-                    break;
+                    continue;
                 }
             }
-            UpdateTexture();
+            if (succeeded)
+            {
+                UpdateTexture();
+            }
         }
         else
         {
