@@ -26,6 +26,7 @@ public class CharacterSpawn : MonoBehaviour, IRoomStateListener
     
     private String loadedAsset = String.Empty;
     private OutfitData outfitOverride;
+    private int m_spawnRequest = 0;
 
     private void OnEnable()
     {
@@ -204,16 +205,17 @@ public class CharacterSpawn : MonoBehaviour, IRoomStateListener
 	    outfitOverride = overrideOutfit;
 
 	    EntityDatabase database = AssetManager.GetDatabase<SpecialNPCData>();
+	    int request = ++m_spawnRequest;
 
         // Names found in the SpecialNPCData database load as that type; UnloadAsset uses the same
         // test so the release matches the load.
         if (database.Contains(npcData))
         {
-            AssetManager.GetObjectAsync<SpecialNPCData>(npcData, CharacterDataLoaded);
+            AssetManager.GetObjectAsync<SpecialNPCData>(npcData, d => { if (request == m_spawnRequest) CharacterDataLoaded(d); });
         }
         else
         {
-            AssetManager.GetObjectAsync<NPCData>(npcData, CharacterDataLoaded); 
+            AssetManager.GetObjectAsync<NPCData>(npcData, d => { if (request == m_spawnRequest) CharacterDataLoaded(d); }); 
         }
         
 	}
