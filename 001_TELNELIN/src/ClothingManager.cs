@@ -39,7 +39,7 @@ public class ClothingManager : MonoBehaviour
 	private bool[]						m_ItemAttention		= null;
 
 	/// <summary>
-	/// Set by the last SetAttention call, not worked out from m_ItemAttention.
+	/// Set by SetAttention(bool); a call for one item works it out from m_ItemAttention.
 	/// </summary>
 	private bool						m_AnyAttention		= false;
 	private Action<bool>				onAttentionChange	= null;
@@ -387,9 +387,8 @@ public class ClothingManager : MonoBehaviour
 		}
 
 		m_ItemAttention[_uniqueID]	= _attention;
-		// This sets the global flag to the value just given, so clearing one item clears it even
-		// when other items are still flagged.
-		SetAttention(_attention);
+		// The global flag stays set while any item is still flagged.
+		SetAttention(DetermineAnyAttention());
 	}
 
 	public void SetAttention(string _itemName, bool _attention)
