@@ -101,10 +101,10 @@ public class DormMenu : UIPanel
     /// </summary>
     private void QueueCloseAndHideUI(Message m)
     {
-        // Only fires the trigger and leaves m_State untouched; CallPrioritizedActions sets m_State
+        // Setting the property records the state and fires the trigger; CallPrioritizedActions sets m_State
         // directly.
         if (State != MenuState.CloseAndHide)
-            m_Animator.SetTrigger(MenuState.CloseAndHide.ToString());
+            State = MenuState.CloseAndHide;
     }
 
     /// <summary>
