@@ -88,8 +88,9 @@ public class DressupGrid : MonoBehaviour
 
         for (int t_Row = 0; t_Row < m_NumPerColumn; t_Row++)
         {
-            m_Rows[t_Row].m_SpawnerHandles = new ShopGridItemSpawner[m_NumPerRow];
-            for (int t_Spawn = 0; t_Spawn < m_NumPerRow; t_Spawn++)
+            int t_NumInRow = Mathf.Min(m_NumPerRow, m_MaxSpawners - t_Row * m_NumPerRow);
+            m_Rows[t_Row].m_SpawnerHandles = new ShopGridItemSpawner[t_NumInRow];
+            for (int t_Spawn = 0; t_Spawn < t_NumInRow; t_Spawn++)
             {
                 // Row-major index: row 2 with 6 per row starts at slot 12.
                 int t_ItemIdx = t_Row * m_NumPerRow + t_Spawn;
