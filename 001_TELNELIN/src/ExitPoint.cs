@@ -234,7 +234,10 @@ public class ExitPoint : MonoBehaviour, IRoomStateListener
             {
                 doorSprite = icons.GetIcon(ExitNodeTypes.blueBG);
             }
-            spawnedNode.SetDoorBackground(doorSprite);
+            if (spawnedNode != null)
+            {
+                spawnedNode.SetDoorBackground(doorSprite);
+            }
         });
 
         AssetManager.GetObjectAsync<ExitNodeIcons>("ExitNodeIconsAsset", delegate (ExitNodeIcons icons)
