@@ -504,6 +504,8 @@ public class GameCamera : MonoBehaviour {
 		
 		Vector3 pos2 = currentPosition + EvaluateShakes(); // applied, but doesn't get stored in last position...
 		pos2.x = Mathf.Clamp(pos2.x, minX, maxX);
+		transform.position = pos2;
+		lastPosition = currentPosition;
 
 		center = (Vector2)transform.position;
 	}
