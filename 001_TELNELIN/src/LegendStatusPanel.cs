@@ -41,6 +41,10 @@ public class LegendStatusPanel : MonoBehaviour {
 	
 	void OnDestroy() {
 		MessageCenter.RemoveListener("X UP Dialog Complete", OnEventBonusClose);
+		if(Wallet.instance != null) {
+			Wallet.instance.OnWalletInitialized -= InitializeValues;
+			Wallet.instance.OnSpiritUpdate -= UpdateSpirit;
+		}
 	}
 
 	void OnEventBonusClose(Message m)
