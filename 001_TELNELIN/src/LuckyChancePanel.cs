@@ -74,7 +74,8 @@ public class LuckyChancePanel : MonoBehaviour {
             return p1.GetWinChance().CompareTo(p2.GetWinChance());
         });
 
-        m_PrizesLoaded = true;
+        // Counts as loaded only when some prize can win, so FindWinPrize always ends.
+        m_PrizesLoaded = m_Prizes.Exists(p => p.GetWinChance() > 0);
     }
 
     private LuckyChancePrize FindWinPrize() {
@@ -239,8 +240,8 @@ public class LuckyChancePanel : MonoBehaviour {
     }
 
     public void OnPrizeSelected(LuckyChancePrizeObject _prize) {
-        // Ignores taps outside SelectPrize or while any box is still animating.
-        if(m_State != LuckyChancePanel.State.SelectPrize || !AllPrizeObjectTransitionsComplete()) {
+        // Ignores taps outside SelectPrize, before the prizes have loaded, or while any box is still animating.
+        if(m_State != LuckyChancePanel.State.SelectPrize || !m_PrizesLoaded || !AllPrizeObjectTransitionsComplete()) {
             return;
         }
 
