@@ -650,6 +650,12 @@ public class MainUI : MonoBehaviour
         {
             AssetManager.GetObjectAsync<UpdatePanelsAsset>("UpdatePanelsAsset", delegate (UpdatePanelsAsset panelData)
             {
+                if (panelData == null)
+                {
+                    Debug.LogError("[MainUI::LoadUpdateMotDPanelsWithoutTimeSave] - Could not load UpdatePanelsAsset!");
+                    return;
+                }
+
                 GameObject mainPanel = (GameObject) Instantiate(panelData.GetMainUpdatePanelPrefab());
                 m_UpdateMotDPanel = mainPanel.GetComponent<UpdateDialogMotdPanel>();
                 m_UpdateMotDPanel.Initialize();
@@ -702,6 +708,13 @@ public class MainUI : MonoBehaviour
         m_IsUpdateMotDLoading = true;
         AssetManager.GetObjectAsync<UpdatePanelsAsset>("UpdatePanelsAsset", delegate (UpdatePanelsAsset panelData)
         {
+            if (panelData == null)
+            {
+                m_IsUpdateMotDLoading = false;
+                Debug.LogError("[MainUI::LoadUpdateMotDPanels] - Could not load UpdatePanelsAsset!");
+                return;
+            }
+
             GameObject mainPanel = (GameObject) Instantiate(panelData.GetMainUpdatePanelPrefab());
             m_UpdateMotDPanel = mainPanel.GetComponent<UpdateDialogMotdPanel>();
             m_UpdateMotDPanel.Initialize();
@@ -1937,8 +1950,8 @@ public class MainUI : MonoBehaviour
     //Spirit Challenge Fade methods
     public void FadeCanvasOut(float fadeSpeed = kFadeSpeed)
     {
-        // Repeated fade-outs are ignored, but isFadedOut changes only when a fade finishes. So a
-        // fade-in interrupted early can be cut off by a later fade-out.
+        // Repeated fade-outs are ignored. isFadedOut changes when a fade starts, so a fade-in
+        // still running can be cut off by a later fade-out.
         if (isFadedOut) return;
 
         if (fader != null)
@@ -1946,6 +1959,7 @@ public class MainUI : MonoBehaviour
             StopCoroutine(fader);
         }
 
+        isFadedOut = true;
         fader = StartCoroutine(fadeCanvas(true, fadeSpeed));
     }
     public void FadeCanvasIn(float fadeSpeed = kFadeSpeed)
@@ -1957,6 +1971,7 @@ public class MainUI : MonoBehaviour
             StopCoroutine(fader);
         }
 
+        isFadedOut = false;
         fader = StartCoroutine(fadeCanvas(false, fadeSpeed));
     }
     
