@@ -102,8 +102,9 @@ public class NewsfeedPanel : UIPanel {
             return;
         }
 
-        // Only the list entry is removed; the item's object stays under the grid.
+        // The list entry is removed and the item's object is destroyed.
         m_NewsfeedItems.Remove(item);
+        Destroy(item.gameObject);
         m_AnyChanges = true;
     }
     #endregion
@@ -129,6 +130,7 @@ public class NewsfeedPanel : UIPanel {
 
         //Initialize Item
         comp.Initialize(this, _data, _asset);
+        m_NewsfeedItems.Add(comp);
         return comp;
     }
 
