@@ -38,8 +38,7 @@ public class ParallaxSet : MonoBehaviour
 	void Awake()
 	{
 		// Skips the second Initialize when the manager already ran it from its own Awake.
-		if (m_Initialized) return;
-		Initialize();
+		if (!m_Initialized) Initialize();
 		
 		// Base x is taken after Initialize has recentered the transform on its sprite bounds.
 		m_BasePosX = transform.position.x;
