@@ -176,7 +176,10 @@ public class PassThroughRaycaster : GraphicRaycaster
         string desiredQuestName = message.GetParameter<string>("Quest_Key");
 
         PointerEventData newEventData = new PointerEventData(null);
-        newEventData.position = m_LastPointerEventData.position;
+        if (m_LastPointerEventData != null)
+        {
+            newEventData.position = m_LastPointerEventData.position;
+        }
 
         int exitCountResult = ShootRayToFindLayeredUIComponent(newEventData, m_CurrentSideBarBubbleButton);
         // A result of exactly 1 leaves the bubble open. More than one closes it with an empty
