@@ -21,6 +21,9 @@ public static class RoomInstanceManager
 
     static Dictionary<string, List<Quest>> actionPointQuestPairs = new Dictionary<string, List<Quest>>();
 
+    // Room changes requested before the manifest has loaded, run in order once it arrives.
+    static List<System.Action> pendingRoomActions = new List<System.Action>();
+
     public static string CurrentQuestRoom
     {
         get { return questRoom; }
@@ -37,12 +40,17 @@ public static class RoomInstanceManager
     {
         CurrentQuestRoom = SaveManager.LoadOrGetDefault(saveKey, string.Empty, "questSave");
 
-        // The manifest loads asynchronously; until the callback runs, methods that use
-        // roomManifest will fail.
+        // The manifest loads asynchronously; until the callback runs, task events are held in
+        // pendingRoomActions and the other methods that use roomManifest will fail.
         AssetManager.GetObjectAsync<RoomManifest>("RoomManifest", data =>
         {
             roomManifest = data;
             initialized = true;
+            for (int i = 0; i < pendingRoomActions.Count; i++)
+            {
+                pendingRoomActions[i]();
+            }
+            pendingRoomActions.Clear();
         });
 
         // Task events may arrive before the manifest has loaded.
@@ -115,6 +123,11 @@ public static class RoomInstanceManager
 
     private static void AddActionRoom(string actionSequence, Quest q)
     {
+        if (!initialized)
+        {
+            pendingRoomActions.Add(() => AddActionRoom(actionSequence, q));
+            return;
+        }
         string room = roomManifest.GetRoomForActionSet(actionSequence);
         if(room == null)
         {
@@ -135,6 +148,11 @@ public static class RoomInstanceManager
 
     private static void RemoveActionRoom(string actionSequence, Quest q)
     {
+        if (!initialized)
+        {
+            pendingRoomActions.Add(() => RemoveActionRoom(actionSequence, q));
+            return;
+        }
         string room = roomManifest.GetRoomForActionSet(actionSequence);
         if (room == null)
         {
@@ -205,6 +223,7 @@ public static class RoomInstanceManager
         
         // Drops quests that are no longer active.
         returnSet.IntersectWith(GameQuestManager.activeQuests);
+        returnSet.Remove(null);
 
         HashSet<Quest> socialSet = new HashSet<Quest>();
         for(int i = 0; i < GameQuestManager.activeQuests.Length; i++)
