@@ -28,6 +28,7 @@ public class ShopGridItem : MonoBehaviour {
 
 	// Cached Parameters
 	private GameObject m_ChildArrow;
+	private string m_PendingIcon; // Texture name the latest LoadIcon asked for, null once unloaded
 
 	// Creatue Getters & Setters
 
@@ -101,6 +102,7 @@ public class ShopGridItem : MonoBehaviour {
         // MaleIconTexture, and any other name loads as FemaleIconTexture. UnloadIcon repeats this
         // test so each texture is released under the type it was loaded as.
         bool isMale = itemData.iconTexture.ToLower().Contains("shopicon_m");
+        m_PendingIcon = itemData.iconTexture;
         if(isMale) {
             AssetManager.GetObjectAsync<MaleIconTexture>(itemData.iconTexture, OnIconLoadedCallback<MaleIconTexture>);
         } else {
@@ -110,15 +112,21 @@ public class ShopGridItem : MonoBehaviour {
 
     /// <summary>
     /// The load is asynchronous, so this can run after the cell has been reused or destroyed. A
-    /// null texture or a missing RawImage is ignored.
+    /// null texture is ignored; a texture no longer wanted by this cell is released again.
     /// </summary>
     void OnIconLoadedCallback<T>(T tex) where T : IconTexture {
-        if(tex != null && itemIcon != null) {
-            itemIcon.texture = tex.icon;
+        if(tex == null) {
+            return;
         }
+        if(itemIcon == null || tex.name != m_PendingIcon) {
+            AssetManager.ReleaseAsset<T>(tex.name);
+            return;
+        }
+        itemIcon.texture = tex.icon;
     }
 
     public void UnloadIcon() {
+        m_PendingIcon = null;
         // The "icon_world_lock" texture is never released through AssetManager, because it is not
         // loaded by LoadIcon.
         if(itemIcon && itemIcon.texture != null && itemIcon.texture.name != "icon_world_lock") {
