@@ -40,7 +40,7 @@ namespace Spine {
 
 		/// <summary>
 		/// Reads the layout ReadDrawOrders writes; a key frame stored with count zero comes back as
-		/// an empty array.
+		/// null.
 		/// </summary>
 		private int[][] WriteDrawOrders(byte[] data){
 			int[][] result;
@@ -52,7 +52,7 @@ namespace Spine {
 
 				for (int i = 0; i != keyFrameCount; i++) {
 					int drawOrderCount = b.ReadInt32();
-					result[i] = new int[drawOrderCount];
+					result[i] = drawOrderCount == 0 ? null : new int[drawOrderCount];
 					for (int n = 0; n != drawOrderCount; n++) {
 						result[i][n] = b.ReadInt32();
 					}
@@ -80,8 +80,7 @@ namespace Spine {
 			using (BinaryWriter b = new BinaryWriter(ms)) {
 				b.Write(drawOrders.Length);
 				for(int i = 0; i != drawOrders.Length; ++i) {
-					// Null is written as count 0, so after a round trip it becomes an empty array,
-					// not null.
+					// Null is written as count 0, which WriteDrawOrders reads back as null.
 					if (drawOrders[i] != null) {
 						b.Write(drawOrders[i].Length);
 						for(int n = 0; n != drawOrders[i].Length; ++n)
