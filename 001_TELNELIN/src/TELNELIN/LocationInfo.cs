@@ -162,10 +162,14 @@ namespace TELNELIN {
         }
 
         /// <summary>
-        /// Replaces the local copy even when no request is sent; once FTUEComplete is true the new
+        /// Does nothing until a record has been received; after that it replaces the local copy even
+        /// when no request is sent; once FTUEComplete is true the new
         /// value is only sent by Push, which PlayerInfo.Save calls.
         /// </summary>
         public void UpdateCurrLocation( string location ) {
+            if ( m_currentLocation == null ) {
+                return;
+            }
             m_currentLocation = DefaultCurrLocation( location, m_currentLocation.uuid );
             if ( !World.instance.FTUEComplete ) {
                 m_currLocationApi.updateCurrentLocation( m_currentLocation.uuid, m_currentLocation, ReveiveCurrLocation, ReceiveUpdateFail, null, TELNELINGateway.instance.GetHeader() );
