@@ -127,17 +127,19 @@ namespace TELNELIN {
 
         private void RetryGet() {
 			TELNELINGateway.instance.playerInfo.AddToResponseList (this);
-            // Fetches using the player uuid, unlike Load, which uses the locally saved room uuid.
-            m_lockedRoomsApi.getLockedRoom( TELNELINGateway.instance.playerInfo.UUID, ReceiveLockedRoom, ReceivedLockedRoomsError, null, TELNELINGateway.instance.GetHeader() );
+            // Fetches using the locally saved room uuid when there is one, else the player uuid.
+            string id = CanLoad() ? SaveManager.Load<string>( kLockedRoomUUIDKey, kSaveGameKey ) : TELNELINGateway.instance.playerInfo.UUID;
+            m_lockedRoomsApi.getLockedRoom( id, ReceiveLockedRoom, ReceivedLockedRoomsError, null, TELNELINGateway.instance.GetHeader() );
         }
 
         /// <summary>
-        /// On the first run the record uuid is only saved; unlocked rooms are applied from the
-        /// server only when a saved uuid already existed, so a new record never overwrites local
-        /// unlocks.
+        /// When no uuid or a different uuid is saved, the record uuid is only saved; unlocked rooms
+        /// are applied from the server only when the saved uuid matches, so a new record never
+        /// overwrites local unlocks.
         /// </summary>
         private void SaveToLocal(Message m) {
-            if ( !CanLoad() ) {
+            string savedUuid = CanLoad() ? SaveManager.Load<string>( kLockedRoomUUIDKey, kSaveGameKey ) : null;
+            if ( savedUuid != m_currentRoom.uuid ) {
                 SaveManager.Save( kLockedRoomUUIDKey, m_currentRoom.uuid, kSaveGameKey );
             }
             else {
