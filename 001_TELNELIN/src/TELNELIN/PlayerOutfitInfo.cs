@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 using TELNELIN.Model;
@@ -246,13 +247,13 @@ namespace TELNELIN
         private string EncodeColors(Color c)
         {
             string result = string.Empty;
-            result += c.r;
+            result += c.r.ToString(CultureInfo.InvariantCulture);
             result += ",";
-            result += c.g;
+            result += c.g.ToString(CultureInfo.InvariantCulture);
             result += ",";
-            result += c.b;
+            result += c.b.ToString(CultureInfo.InvariantCulture);
             result += ",";
-            result += c.a;
+            result += c.a.ToString(CultureInfo.InvariantCulture);
 
             return result;
         }
@@ -263,16 +264,16 @@ namespace TELNELIN
 
             Color result = new Color();
             if (!string.IsNullOrEmpty(components[0]))
-                result.r = float.Parse(components[0]);
+                result.r = float.Parse(components[0], CultureInfo.InvariantCulture);
 
             if (!string.IsNullOrEmpty(components[1]))
-                result.g = float.Parse(components[1]);
+                result.g = float.Parse(components[1], CultureInfo.InvariantCulture);
 
             if (!string.IsNullOrEmpty(components[2]))
-                result.b = float.Parse(components[2]);
+                result.b = float.Parse(components[2], CultureInfo.InvariantCulture);
 
             if (!string.IsNullOrEmpty(components[3]))
-                result.a = float.Parse(components[3]);
+                result.a = float.Parse(components[3], CultureInfo.InvariantCulture);
 
             return result;
         }
