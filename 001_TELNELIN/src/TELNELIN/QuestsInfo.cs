@@ -216,10 +216,13 @@ namespace TELNELIN
 
             isReady = true;
             MessageCenter.QueueMessage(new Message("Descendants_QuestInfoLoaded"));
+            MessageCenter.QueueMessage(new Message("Descendants_Networking_ItemInitialized"));
         }
 
         private void ReceiveCompleteQuestListFail(wfHttpsException ex)
         {
+            Debug.LogError("Failed to load complete quest list: " + ex.Description);
+            TELNELINGateway.instance.playerInfo.HandleInitResponse(this, RequestCompleteQuestList);
         }
 
         public void StartQuest(string questKey)
