@@ -646,6 +646,7 @@ namespace TELNELIN
                 case State.UnInitialized: break;
                 case State.Initialization: break;
                 case State.Authentication: break;
+                case State.Error: break;
                 case State.Authenticated:
                     if (m_migrateToLocalSave)
                     {
@@ -681,6 +682,7 @@ namespace TELNELIN
                 case State.Idle: break;
                 case State.UnInitialized: break;
                 case State.Initialization: break;
+                case State.Error: break;
 
                 case State.Authentication:
                     // Do not wait for save game, it'll get loaded after the initial load of the game.
@@ -1046,7 +1048,7 @@ namespace TELNELIN
 
         public void UpdateCurrentLocation(string location)
         {
-            if (playerInfo != null && TELNELINGateway.instance.apiHost != Host.Disabled)
+            if (playerInfo != null && playerInfo.locationInfo != null && TELNELINGateway.instance.apiHost != Host.Disabled)
             {
                 playerInfo.locationInfo.UpdateCurrLocation(location);
             }
