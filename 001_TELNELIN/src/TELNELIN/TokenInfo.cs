@@ -198,7 +198,10 @@ namespace TELNELIN
 
 		void TokenError(wfHttpsException ex)
 		{
-
+			Debug.LogError("Token error: "+ex.ToString());
+			// The popup's OK button requests a new token with the same handlers, so it keeps
+			// retrying until a token is received.
+			GenericMessagePopup.instance.QueueMessage("Token error: "+ex.ToString(), "OK",()=>{Create();});
 		}
  
 		/// <summary>
