@@ -237,10 +237,12 @@ public class TimeManager : MonoBehaviour
 		{
 			CancelInvoke("HalfTickNext");
 			CancelInvoke("TickNext");
+			SaveTime();
 		}
 		else
 		{
 			SetTimers();
+			UpdatePlayedTime(new TimeSpan(0L));
 		}
 	}
 
