@@ -32,6 +32,7 @@ public class Timer : MonoBehaviour
     {
         GameObject holder = new GameObject("Timer");
         Timer t = holder.AddComponent<Timer>();
+        t.pauseOnTime = true;
         t.StartTimer(time, callback);
         return t;
     }
