@@ -146,6 +146,12 @@ public class TravelUI : UniqueAndPersistent
 
         PositionAtNode(exitNode, positionToRight);
 
+        // Already showing, so OnEnable will not run again; reset the focus tracking for the new node.
+        if (isActiveAndEnabled)
+        {
+            OnEnable();
+        }
+
         
         gameObject.SetActive(true);
 
