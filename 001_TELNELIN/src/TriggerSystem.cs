@@ -56,9 +56,11 @@ public class TriggerSystem : MonoBehaviour
 		}
 		newsfeedTrigger.EventID = _name;
 		newsfeedTrigger.AddConditional(_condition);
-		// This runs even when the trigger was found, so the same trigger can sit in the list twice
-		// and be tried twice per frame.
-		Triggers.Add(newsfeedTrigger);
+		// Only a trigger not yet in the list is added, so it is tried once per frame.
+		if (!Triggers.Contains(newsfeedTrigger))
+		{
+			Triggers.Add(newsfeedTrigger);
+		}
 		return newsfeedTrigger;
 	}
 
@@ -80,8 +82,11 @@ public class TriggerSystem : MonoBehaviour
 		{
 			trigger.AddConditional(conditional);
 		}
-		// This also runs when the trigger was found, so the list can hold it twice.
-		Triggers.Add(trigger);
+		// Only a trigger not yet in the list is added.
+		if (!Triggers.Contains(trigger))
+		{
+			Triggers.Add(trigger);
+		}
 		return trigger;
 	}
 
@@ -99,7 +104,10 @@ public class TriggerSystem : MonoBehaviour
 		{
 			newsfeedTrigger.AddConditional(conditional);
 		}
-		Triggers.Add(newsfeedTrigger);
+		if (!Triggers.Contains(newsfeedTrigger))
+		{
+			Triggers.Add(newsfeedTrigger);
+		}
 	}
 
 	public Trigger FindTrigger(string _name)
