@@ -13,6 +13,8 @@ public class UIFontScaler : MonoBehaviour
     private Text m_TextHandle       = null; /// The text component on this object
     private int m_StartFontSize     = 0;    /// The font size this object started with.
     private int m_NewFontSize       = 0;    /// The new font size of this object after scaling.
+    private int m_StartMinSize      = 0;    /// The best fit minimum size this object started with.
+    private int m_StartMaxSize      = 0;    /// The best fit maximum size this object started with.
 
     // ----------------------------------------------------------------------------------------------- member variables
 
@@ -37,10 +39,22 @@ public class UIFontScaler : MonoBehaviour
         // The unscaled size is kept so every rescale multiplies from the original, not from an
         // already scaled value.
         m_StartFontSize = m_TextHandle.fontSize;
+        m_StartMinSize = m_TextHandle.resizeTextMinSize;
+        m_StartMaxSize = m_TextHandle.resizeTextMaxSize;
         Scale(UIDisplayInfo.Instance.Scale);
 
-        // Subscribed only in Start but removed in OnDisable, so a disabled and re-enabled object
-        // stops following scale changes.
+        // Subscribed here for the first enable; OnEnable subscribes again after a re-enable.
+        UIDisplayInfo.Instance.onScalerChanged += Scale;
+    }
+
+    private void OnEnable()
+    {
+        if (m_TextHandle == null)
+        {
+            return;
+        }
+
+        Scale(UIDisplayInfo.Instance.Scale);
         UIDisplayInfo.Instance.onScalerChanged += Scale;
     }
 
@@ -73,10 +87,9 @@ public class UIFontScaler : MonoBehaviour
 
         if (m_TextHandle.resizeTextForBestFit)
         {
-            // These limits are multiplied from their current values, not the original ones, so
-            // each scale change compounds: two changes of 2 turn a minimum of 10 into 40.
-            m_TextHandle.resizeTextMinSize = (int)(m_TextHandle.resizeTextMinSize * _scale);
-            m_TextHandle.resizeTextMaxSize = (int)(m_TextHandle.resizeTextMaxSize * _scale);
+            // These limits are multiplied from their original values, so scale changes do not compound.
+            m_TextHandle.resizeTextMinSize = (int)(m_StartMinSize * _scale);
+            m_TextHandle.resizeTextMaxSize = (int)(m_StartMaxSize * _scale);
         }
     }
 
