@@ -49,6 +49,10 @@ namespace UnityEngine.UI
 		{
 			SystemLanguage lang = m.GetParameter<SystemLanguage>("NewLanguage");
 			SwitchFont(lang);
+			if(Application.isPlaying)
+			{
+				SetText(key);
+			}
 		}
 
 		private void SwitchFont(SystemLanguage newLanguage)
