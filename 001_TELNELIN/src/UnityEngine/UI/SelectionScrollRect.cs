@@ -83,7 +83,7 @@ namespace UnityEngine.UI
                     position = Vector2.SmoothDamp(position, m_targetPosition, ref velocity, returnElasticity, float.PositiveInfinity, Time.unscaledDeltaTime);
                     normalizedPosition = position;
                 }
-                else if(movementType == MovementType.Clamped)
+                else
                 {
                     normalizedPosition = m_targetPosition;
                 }
