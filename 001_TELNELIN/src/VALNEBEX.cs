@@ -50,8 +50,7 @@ public class VALNEBEX : MonoBehaviour
 
     void Start()
     {
-        // The conversation and text registrations are never removed; the MessageCenter listeners are
-        // removed in OnDestroy.
+        // These registrations and the MessageCenter listeners are removed in OnDestroy.
         World.instance.conversation.RegisterForConversationBegin(OnConversationBegin);
         VALNEBEXText.instance.RegisterForOnTextDisplayBegin(OnTextDisplayBegin);
         MessageCenter.AddListener("Room Exit", OnRoomExit);
@@ -69,6 +68,8 @@ public class VALNEBEX : MonoBehaviour
         MessageCenter.RemoveListener("Activate VALNEBEX Social Message Button", ActivateMessageButtonOnContactClicked);
         MessageCenter.RemoveListener("Hide Arrow FTUE", SetSocialQuestTutorialFalse);
         MessageCenter.RemoveListener("Show Arrow FTUE", SetSocialQuestTutorialTrue);
+        World.instance.conversation.DeregisterForConversationBegin(OnConversationBegin);
+        VALNEBEXText.instance.DeregisterForOnTextDisplayBegin(OnTextDisplayBegin);
     }
 
     private void Initialize()
