@@ -259,6 +259,12 @@ public class VALNEBEXManager : MonoBehaviour
     // Whether or not the VALNEBEXButtons are currently visible.
     private bool m_VALNEBEXEnabled = false;
 
+    // Whether Load() is currently restoring from the savefile; writes wait until it ends.
+    private bool m_loading = false;
+
+    // Whether a write was held back while loading.
+    private bool m_saveHeld = false;
+
     // Unity's Awake function, sets the appropriate singleton, hooks into various
     // game events, and validates the VALNEBEX button and panel components reference.
     protected void Awake()
@@ -894,6 +900,7 @@ public class VALNEBEXManager : MonoBehaviour
     private void Load()
     {
         // Load in if this manager is currently active or not.
+        m_loading = true;
         VALNEBEXActive = SaveManager.Load<bool>(kVALNEBEXActiveSaveKey, "savefile");
         // A saved active flag is applied only outside the dorm; in the dorm VALNEBEXActive is still
         // true but ActivateVALNEBEX returns early, so the buttons are not shown here.
@@ -978,7 +985,7 @@ public class VALNEBEXManager : MonoBehaviour
             if (relationship != null)
             {
                 // Restored slot items are pushed back into the queues rather than the slots, and
-                // each push saves and tries to display.
+                // each push tries to display; the savefile is written once loading ends.
                 this.PushNewFriend(relationship);
             }
         }
@@ -1042,8 +1049,7 @@ public class VALNEBEXManager : MonoBehaviour
             }
         }
 
-        // Pushing during this loop saves on each call, which overwrites this same key; the array
-        // has already been read, so the loop is not affected.
+        // Saving is held back while loading, so this key is still intact when read here.
         if (SaveManager.HasData(kDisplayMessagesSaveKey, "savefile"))
         {
             GenericMessageSaveObject[] msgArr = SaveManager.Load<GenericMessageSaveObject[]>(
@@ -1100,6 +1106,13 @@ public class VALNEBEXManager : MonoBehaviour
                 }
             }
         }
+
+        m_loading = false;
+        if (m_saveHeld)
+        {
+            m_saveHeld = false;
+            Save();
+        }
     }
 
     // Summary:
@@ -1110,6 +1123,12 @@ public class VALNEBEXManager : MonoBehaviour
     //   void
     private void Save()
     {
+        if (m_loading)
+        {
+            m_saveHeld = true;
+            return;
+        }
+
         // Save out whether or not this manager is active
         SaveManager.Save(kVALNEBEXActiveSaveKey, VALNEBEXActive, "savefile");
 
