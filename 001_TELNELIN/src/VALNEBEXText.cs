@@ -89,8 +89,12 @@ public class VALNEBEXText {
 		MessageCenter.PushMessageParams("VALNEBEX Text Started", "Conversation", currentConversation);
 	}
 	private void TextComplete(Message m) {
-		TextComplete (m.GetParameter<string>("Conversation ID"), m.GetParameter <bool>("Should Restart"));
-		MessageCenter.RemoveListener("VALNEBEX Text Ended", TextComplete);
+		string conversationID = m.GetParameter<string>("Conversation ID");
+		bool isCurrent = currentConversation.conversationID.Equals(conversationID, StringComparison.InvariantCultureIgnoreCase);
+		TextComplete (conversationID, m.GetParameter <bool>("Should Restart"));
+		if(isCurrent) {
+			MessageCenter.RemoveListener("VALNEBEX Text Ended", TextComplete);
+		}
 	}
 	private void TextComplete(string conversationID, bool shouldRestart) {
 		isDisplayingText = false;
