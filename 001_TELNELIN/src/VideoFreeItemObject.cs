@@ -69,6 +69,6 @@ public class VideoFreeItemObject : MonoBehaviour
 	public void OnClicked()
 	{
 		AnalyticsLogger.LogAdAction_OfferExtended(m_AdLocation.ToString());
-		AdvertismentUserInterfaceManager.instance.CreateOfferMessage(m_AdCategory, m_AdLocation, 0);
+		AdvertismentUserInterfaceManager.instance.CreateOfferMessage(m_AdCategory, m_AdLocation, m_CurrencyToReward);
 	}
 }
