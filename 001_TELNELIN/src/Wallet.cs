@@ -670,11 +670,16 @@ public class Wallet : UniqueAndPersistent {
     /// is clamped by it.
     /// </summary>
     public void AddQueuedRewards() {
-        Experience += queuedXP;
-        Spirit += queuedSpirit;
-        Energy += queuedEnergy;
-        Cash += queuedCash;
-        Gems += queuedGems;
+        int xp = queuedXP; queuedXP = 0;
+        Experience += xp;
+        int spirit = queuedSpirit; queuedSpirit = 0;
+        Spirit += spirit;
+        int energy = queuedEnergy; queuedEnergy = 0;
+        Energy += energy;
+        int cash = queuedCash; queuedCash = 0;
+        Cash += cash;
+        int gems = queuedGems; queuedGems = 0;
+        Gems += gems;
     }
     #endregion
 }
