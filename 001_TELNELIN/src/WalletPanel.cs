@@ -107,6 +107,7 @@ public class WalletPanel : MonoBehaviour
             Wallet.instance.OnGemsUpdate -= UpdateGems;
             Wallet.instance.OnExperienceUpdate -= UpdateExperience;
             Wallet.instance.OnLevelUpdate -= UpdateLevel;
+            Wallet.instance.OnWalletInitialized -= Initialize;
         }
     }
 
@@ -140,6 +141,10 @@ public class WalletPanel : MonoBehaviour
         if(gemsSpentPlayer != null)
         {
             gemsSpentPlayer.Stop();
+        }
+        if(energySpentPlayer != null)
+        {
+            energySpentPlayer.Stop();
         }
 
         if(Wallet.instance)
