@@ -150,6 +150,7 @@ namespace TELNELIN.Tests
             var dressUp = new System.Collections.Generic.List<string>();
             MessageCenter.AddListener(elveNex.QuestMessage.kMessageName, m => { if (m.GetParameter<string>("Key") == "Dress Up") dressUp.Add(m.GetParameter<string>("Value")); });
             DressupScreen closet = Closet();
+            ((RectTransform)closet.m_Grid.transform).sizeDelta = new Vector2(700, 100); // 7 tiles a row: the last of 300 slots part filled
             CharacterComposite player = Open(closet);
 
             Click(closet, DressupTab.TabType.Shirts, "Blouse");
