@@ -153,7 +153,9 @@ namespace TELNELIN.Tests
             ((RectTransform)closet.m_Grid.transform).sizeDelta = new Vector2(700, 100); // 7 tiles a row: the last of 300 slots part filled
             CharacterComposite player = Open(closet);
 
+            World.instance.clothingManager.GetItem("Blouse").clothingTextures.Add("Blouse_Layer"); // a texture the bundle lacks
             Click(closet, DressupTab.TabType.Shirts, "Blouse");
+            TestGame.RunUntil(() => player.IsReady, 2); // drawn without it
             Click(closet, DressupTab.TabType.Bottoms, "Cargo");
             Assert.Equal("Blouse", player.outfitData.GetItemInSlot(ItemData.CustomizationSlot.Shirt));
             Assert.Contains("Blouse", dressUp);
@@ -167,6 +169,7 @@ namespace TELNELIN.Tests
             Assert.True(SaveManager.HasData(ClothingManager.kSaveKey, "savefile"));
 
             server.Stop();
+            SaveManager.Delete("Clothing_Player_Female_" + (int)CustomizationTexture.TintType.Skin + "_TintColor_r", "savefile"); // one colour's data missing
             StartGame(restart: true);
             closet = Closet();
             player = Open(closet);
