@@ -533,6 +533,10 @@ namespace TELNELIN.Tests
             welcome.nextScene = "Campus";
             welcome.gameObject.SetActive(true);
             TestGame.Frames(2);
+            welcome.SelectMale();
+            welcome.SelectFemale(); // a change of mind within a frame: the paper doll respawned twice
+            TestGame.Frames(2);
+            Assert.Equal("Player_Female", TestGame.Find<CharacterSpawn>("Paperdoll Spawner").spawnedNPC);
 
             welcome.SelectMale();
 
