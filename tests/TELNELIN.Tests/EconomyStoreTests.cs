@@ -256,6 +256,16 @@ namespace TELNELIN.Tests
             panel.OnPrizeSelected(boxes[1]);
             TestGame.Frames(90);
             Assert.Equal((100, 6), (Wallet.instance.Cash, Wallet.instance.Gems));
+
+            // No prize file (the shipped data has none): a tap on a box is ignored instead of drawing forever.
+            File.Delete(Path.Combine(Engine.resourcesPath, "LuckyChancePrizes.csv"));
+            AssetManager.ReleaseAsset<TextAssetAsset>("LuckyChancePrizes");
+            LuckyChancePanel unloaded = UnityEngine.Object.Instantiate(panel);
+            unloaded.Open();
+            TestGame.Frames(30);
+            LuckyChancePrizeObject box1 = unloaded.GetComponentsInChildren<LuckyChancePrizeObject>()[0];
+            Assert.True(System.Threading.Tasks.Task.Run(() => unloaded.OnPrizeSelected(box1)).Wait(5000), "the draw never ended");
+            Assert.False(box1.IsOpen);
         }
 
         // A prize box as the panel's prefab holds it: an icon and a value text under it.
