@@ -109,6 +109,7 @@ namespace TELNELIN.Tests
             RoomsAndDoors();
             TestGame.RunUntil(() => World.instance.isReady);
             Fire("Unlock Room", "Garden");
+            Assert.DoesNotContain("NullReferenceException", TestGame.ConsoleOutput(() => TestGame.Frames(1))); // doors still hidden
             Fire("Enable Feature", "Hotspots");
             TestGame.Frames(1);
 
