@@ -269,6 +269,9 @@ namespace TELNELIN.Tests
             dorm = DormScene();
             Assert.Equal("FancyBed", dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset.name);
             Assert.False(dorm.IsFurnitureLocked(dorm.GetFurniture(FurnitureAsset.Type.Bed).Asset));
+
+            MessageCenter.PushMessage("Close Dorm Menu UI"); // a waiting message asks this and shows once the menu is hidden
+            Assert.True(MainUI.instance.dormMenuRoot.IsMenuClosedAndHidden);
         }
 
         [Fact]
