@@ -216,6 +216,13 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
             Hub(TestGame.Make<BundlePackPanel>(active: false)).CheckForUpdate();
             Assert.Equal(File.ReadAllLines(Path.Combine(TestGame.ShippedData, "AssetVersion.txt"))[1], SaveManager.Load<string>(MainUI.kServerUpdateRevisionKey, "savefile"));
+
+            // A panel asset that fails to load holds no popup back.
+            File.Delete(Path.Combine(data, "UpdatePanelsAsset.json"));
+            SaveManager.Save(MainUI.kUpdateTimePassedKey, TimeManager.Now.AddDays(-2), "savefile");
+            MainUI.instance.CheckForUpdate();
+            TestGame.Frames(2);
+            Assert.False(MainUI.instance.IsAnUpdateOrMotDPanelActive);
         }
 
         // E12
