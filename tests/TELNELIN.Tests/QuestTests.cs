@@ -228,6 +228,14 @@ namespace TELNELIN.Tests
             Wallet.instance.Gems = 10;
             EnterHub();
 
+            // The bubble's close test, with no press remembered by the raycaster, closes the bubble.
+            TestGame.Make<PassThroughRaycaster>();
+            TestGame.Frames(1);
+            QuestSidebarBubble bubble = TestGame.Get<List<QuestSidebarBubble>>(sidebar, "m_questSBubbles")[0];
+            Assert.True(bubble.toggledOn);
+            bubble.TestToggleInactive();
+            Assert.False(bubble.toggledOn);
+
             TestGame.Get<List<QuestSidebarBubble>>(sidebar, "m_questSBubbles")[0].OnStartNow();
             TestGame.Click("Accept");
             Assert.Equal(4, Wallet.instance.Gems);
