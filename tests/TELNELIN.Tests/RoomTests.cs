@@ -51,10 +51,10 @@ namespace TELNELIN.Tests
             return room;
         }
 
-        // The rooms, each holding the event named after it ("<room>Event").
+        // The rooms, each holding the event named after it ("<room>Event") and a character spot ("<room>Spot").
         static void Manifest(params string[] rooms)
         {
-            TestGame.Write("RoomManifest.json", "{\"roomData\":[" + string.Join(",", rooms.Select(r => "{\"roomID\":\"" + r + "\",\"spawnPoints\":[],\"actionPointSets\":[\"" + r + "Event\"]}")) + "]}");
+            TestGame.Write("RoomManifest.json", "{\"roomData\":[" + string.Join(",", rooms.Select(r => "{\"roomID\":\"" + r + "\",\"spawnPoints\":[\"" + r + "Spot\"],\"actionPointSets\":[\"" + r + "Event\"]}")) + "]}");
         }
 
         static ExitNode Door(string to)
@@ -105,6 +105,8 @@ namespace TELNELIN.Tests
             string data = TestGame.CopyOfShippedData();
             BootInto(data, "Hall");
             Manifest("Hall", "Garden", "Attic");
+            // A character in the garden placed by a quest the data no longer holds.
+            SaveManager.Save("Character Spawn Points", new Dictionary<string, string[]> { { "GardenSpot", new[] { "Ann", "Gone" } } }, elveNex.GameQuestManager.kQuestSaveFile);
             TestGame.Write("ExitNodeIconsAsset.json", "{\"m_icon_roomExit\":\"icon_exit\",\"m_icon_locked\":\"icon_world_lockicon_\",\"m_icon_blueBG\":\"bg_blue\"}");
             RoomsAndDoors();
             TestGame.RunUntil(() => World.instance.isReady);
