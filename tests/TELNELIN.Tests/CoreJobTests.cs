@@ -111,6 +111,29 @@ namespace TELNELIN.Tests
         }
 
         [Fact]
+        public void MigrationKeepsTheUnlockedRoomsWhenTheServerHasLostTheirRecord()
+        {
+            var server = new ServerStandIn(ServerStandIn.FreePort());
+            server.Start();
+            servers.Add(server);
+            TestGame.Reset(TestGame.ShippedData);
+            var players = new PlayersApi(TestGame.Url(server));
+            Player player = TestGame.Answer<Player>((ok, fail) => players.createPlayer((Player)new Dictionary<string, object> { { "name", "Sam" } }, ok, fail));
+            SaveManager.Save(PlayerInfo.kPlayerUUIDKey, player.uuid, "des");
+            SaveManager.Save(LockedRoomsInfo.kLockedRoomUUIDKey, "gone", "des");
+            LockedRoomManager.UnlockRoom("Dorm");
+            TestGame.Reset(restart: true);
+            global::Boot.CreateScene(TestGame.Url(server));
+
+            TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
+            TestGame.Click("Accept");
+            TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
+
+            Assert.True(LockedRoomManager.IsRoomUnlocked("Dorm"));
+            Assert.NotEqual("gone", SaveManager.Load<string>(LockedRoomsInfo.kLockedRoomUUIDKey, "des"));
+        }
+
+        [Fact]
         public void PurchaseValidationFlagIsReadFromTheServer()
         {
             var server = new ServerStandIn(ServerStandIn.FreePort(), purchaseValidation: true);
