@@ -355,6 +355,17 @@ namespace TELNELIN.Tests
                 Assert.Equal(1, fired);
                 Assert.Equal(1, TimeManager.instance.NumberOfDaysPlayedInLastThirtyDays);
                 Assert.Contains(DateTime.Now.Date, SaveManager.Load<Queue>("DaysPlayed", "savefile").Cast<DateTime>());
+
+                TimeManager.instance.TickNext();
+                TimeSpan played = TimeManager.TimePlayed;
+                DateTime start = DateTime.Now;
+                Engine.SendToAll("OnApplicationPause", true);
+                System.Threading.Thread.Sleep(300);
+                Engine.SendToAll("OnApplicationPause", false);
+                TimeManager.instance.TickNext();
+                TimeSpan away = DateTime.Now - start;
+                Assert.InRange(TimeManager.GetTimeElapsedInPause(), TimeSpan.FromMilliseconds(250), away);
+                Assert.InRange(TimeManager.TimePlayed - played, TimeSpan.Zero, away - TimeSpan.FromMilliseconds(250));
             }
             finally { SetZone(zone); }
         }
