@@ -182,6 +182,8 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => line.text == "Coming over?");
             Assert.Equal("Sure", TestGame.Get<Text[]>(panel, "responseTexts")[0].text);
             Assert.False(GameQuestManager.IsQuestComplete("Q1"));
+            // The end of another conversation (a room dialog) leaves the text's own end to come.
+            MessageCenter.PushMessageParams("VALNEBEX Text Ended", "Conversation ID", "C2", "Should Restart", false);
             TestGame.Click("Answer");
             TestGame.RunUntil(() => GameQuestManager.IsQuestComplete("Q1"));
             Assert.False(panel.open);
