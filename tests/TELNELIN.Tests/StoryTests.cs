@@ -268,12 +268,20 @@ namespace TELNELIN.Tests
         {
             Play("Q1,Story,Main,Intro,Meeting,Hub\n", "Q1,Autocomplete: Meet,Add Contact: JAY\n",
                 "RelationshipDatabase.json", kRelationships,
-                "StringTable.csv", "Key,English\n$valnebex_contacts_newfriend,{0} is a new contact\n$npc_Jay,Jay\n$npc_JAY,Jay\n");
+                "StringTable.csv", "Key,English\n$valnebex_contacts_newfriend,{0} is a new contact\n$valnebex_relationship_tier_progress,[CHARACTER] likes you\n$npc_Jay,Jay\n$npc_JAY,Jay\n");
             NewFriendFlyout flyout = TestGame.Get<NewFriendFlyout>(manager, "m_newFriendFlyout");
             TestGame.RunUntil(() => TestGame.Get<Text>(flyout, "m_text").text == "Jay is a new contact");
             Assert.Equal(new[] { "JAY" }, SaveManager.Load<List<string>>("RelationshipManager_Met", "savefile"));
 
+            // The announcement and a progress message waiting beside it both come back after a restart (the contacts read
+            // before the messages are).
+            manager.PushRelationshipProgress(RelationshipManager.instance["JAY"]);
+            furnish = hub => RelationshipManager.instance.GetContacts();
+            Boot(true);
+            flyout = TestGame.Get<NewFriendFlyout>(manager, "m_newFriendFlyout");
+            TestGame.RunUntil(() => TestGame.Get<Text>(flyout, "m_text").text == "Jay is a new contact");
             Accept(flyout, flyout.OnAcceptClicked).onClick.Invoke();
+            TestGame.RunUntil(() => TestGame.Get<Text>(TestGame.Get<ProgressFlyout>(manager, "m_progressFlyout"), "m_text").text == "Jay likes you");
             side.ContactClick();
             Assert.True(contacts.gameObject.activeInHierarchy);
             Assert.Equal(new[] { "Jay" }, TestGame.Get<Transform>(contacts, "m_gridPanelRoot").GetComponentsInChildren<ContactsEntry>().Select(e => e.ContactName));
