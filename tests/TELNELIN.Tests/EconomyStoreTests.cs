@@ -27,7 +27,6 @@ namespace TELNELIN.Tests
             TestGame.RunUntil(() => TELNELINGateway.instance.isReady);
         }
 
-        // E9
         [Fact]
         public void StarterPackIsGrantedOnlyAfterAVerifiedReceipt()
         {
@@ -91,7 +90,6 @@ namespace TELNELIN.Tests
             return ui;
         }
 
-        // E10
         [Fact]
         public void ClosetBuysAnItemForCashAndAColourForGemsAndPromptsWhenShort()
         {
@@ -157,7 +155,6 @@ namespace TELNELIN.Tests
             return closet.m_Grid.GetComponentsInChildren<ShopGridItem>().First(t => t.itemData.name == item).GetComponent<Button>();
         }
 
-        // E11
         [Fact]
         public void DormPurchaseAcceptChargesAndUnlocksRejectLeavesTheWallet()
         {
@@ -181,7 +178,6 @@ namespace TELNELIN.Tests
             Assert.True(rug.IsLocked());
         }
 
-        // E16
         [Fact]
         public void UpdatePanelShowsAndClosesWithTheCloset()
         {
@@ -225,7 +221,6 @@ namespace TELNELIN.Tests
             Assert.False(MainUI.instance.IsAnUpdateOrMotDPanelActive);
         }
 
-        // E12
         [Fact]
         public void LuckyChancePaysEachPickOnceAndPlayingAgainCostsGems()
         {
@@ -285,7 +280,6 @@ namespace TELNELIN.Tests
             return box.AddComponent<LuckyChancePrizeObject>();
         }
 
-        // E13
         [Fact]
         public void SocialTierAndRewardsComeFromTheTables()
         {
@@ -307,7 +301,6 @@ namespace TELNELIN.Tests
             Assert.Equal((40, 15), (database.GetSocialQuestRewards(length).fixedSoftCurrencyReward, database.GetSocialQuestRewards(length).fixedXpReward));
         }
 
-        // E14
         [Fact]
         public void TimedTriggerFiresOnceAndConditionsCompareAsAsked()
         {
@@ -333,7 +326,7 @@ namespace TELNELIN.Tests
             Assert.Null(triggers.FindTrigger("timed"));
         }
 
-        // E15, on a device clock far from UTC
+        // On a device clock far from UTC
         [Fact]
         public void TimeManagerKeepsServerTimeTimersAndPlayedDays()
         {
