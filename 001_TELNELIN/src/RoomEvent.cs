@@ -155,7 +155,7 @@ public class RoomEvent {
 		if (m_isCreditEvent) {
 			// A credit event with no timer or an already expired timer completes at once, even on
 			// a fresh start.
-			if (eventTimer == null || eventTimer.GetRemainingTime().TotalSeconds < 0) {
+			if (eventTimer == null || eventTimer.GetElapsedTime().TotalSeconds < 0) {
 				EventComplete();
 			}
 		}

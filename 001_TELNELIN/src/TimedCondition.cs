@@ -16,13 +16,11 @@ public class TimedCondition : Conditional
 	}
 
 	/// <summary>
-	/// GetRemainingTime returns the elapsed time, so this is true once RequiredSpan has passed
-	/// since DateStarted.
+	/// True once RequiredSpan has passed since DateStarted.
 	/// </summary>
 	public override bool Compare()
 	{
-		TimeSpan remainingTime = GetRemainingTime();
-		return remainingTime >= RequiredSpan;
+		return GetElapsedTime() >= RequiredSpan;
 	}
 
 	public override void Reset()
@@ -30,7 +28,7 @@ public class TimedCondition : Conditional
 		DateStarted = DateTime.Now;
 	}
 
-	public TimeSpan GetRemainingTime()
+	public TimeSpan GetElapsedTime()
 	{
 		return DateTime.Now.Subtract(DateStarted);
 	}

@@ -267,7 +267,7 @@ public class ZoneFlyout : MonoBehaviour {
 							{
 								// Hours appear only when nonzero. Example: 1h 5m 3s shows
 								// "01:05:03", and 4m 7s shows "04:07".
-								System.TimeSpan remainingTimeSpan = currentEventTimer.RequiredSpan - currentEventTimer.GetRemainingTime();
+								System.TimeSpan remainingTimeSpan = currentEventTimer.RequiredSpan - currentEventTimer.GetElapsedTime();
 								string time = string.Empty;
 								if (remainingTimeSpan.Hours > 0)
 								{
