@@ -417,7 +417,7 @@ public class GameCamera : MonoBehaviour {
 			if(t.phase == TouchPhase.Moved && !cameraLocked) {
 				// Velocity is the drag as a fraction of screen width, scaled by frame time
 				// relative to 60 fps; at 30 fps d is 2.
-				velocity = ((float) t.deltaPosition.x)/Screen.width;
+				velocity = t.deltaPosition.x/Screen.width;
 
                 float s = UIDisplayInfo.Instance.Scale;
     

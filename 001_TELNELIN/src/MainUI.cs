@@ -2028,7 +2028,7 @@ public class MainUI : MonoBehaviour
         bool handled = false;
         if (inGameStoreRoot != null)
         {
-            InGameShopPanel iap = (InGameShopPanel)inGameStoreRoot.GetComponent<InGameShopPanel>();
+            InGameShopPanel iap = inGameStoreRoot.GetComponent<InGameShopPanel>();
             if (iap != null)
             {
                 handled = iap.HandleAndroidBackButtonPress();

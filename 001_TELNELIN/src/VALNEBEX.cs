@@ -171,7 +171,7 @@ public class VALNEBEX : MonoBehaviour
     public void CloseClick()
     {
         // Need to have this bit of code here b/c unity will call close when scene closes if the hangout bubble is open
-        if ((UnityEngine.Object)this != null)
+        if (this != null)
         {
             SetRoot(null);
         }
@@ -196,24 +196,20 @@ public class VALNEBEX : MonoBehaviour
     /// </summary>
     private void SetRoot(GameObject root)
     {
-        // The casts to UnityEngine.Object use Unity's overloaded comparison, which also treats
-        // destroyed objects as null.
-        bool UnityObjectBase = (UnityEngine.Object)this != null;
-        bool UnityObjectBase2 = (UnityEngine.Object)gameObject != null;
-
-        if (UnityObjectBase && UnityObjectBase2)
+        // Unity's overloaded comparison also treats destroyed objects as null.
+        if (this != null && gameObject != null)
         {
-            if (((UnityEngine.Object)questRoot != null) && ((UnityEngine.Object)questRoot != (UnityEngine.Object)root))
+            if ((questRoot != null) && (questRoot != root))
             {
                 questRoot.SetActive(false);
             }
 
-            if (((UnityEngine.Object)contactRoot != null) && ((UnityEngine.Object)contactRoot != (UnityEngine.Object)root))
+            if ((contactRoot != null) && (contactRoot != root))
             {
                 contactRoot.SetActive(false);
             }
 
-            if (((UnityEngine.Object)newsfeedRoot != null) && ((UnityEngine.Object)newsfeedRoot != (UnityEngine.Object)root))
+            if ((newsfeedRoot != null) && (newsfeedRoot != root))
             {
                 newsfeedRoot.SetActive(false);
             }
@@ -289,7 +285,7 @@ public class VALNEBEX : MonoBehaviour
     void OnConversationBegin(DialogConversation conversation, CharacterBase speaker, string questName, string questDuration)
     {
         // Need to have this bit of code here b/c unity will call close when scene closes if the hangout bubble is open
-        if ((UnityEngine.Object)this != null)
+        if (this != null)
         {
             CloseClick();
         }
@@ -298,7 +294,7 @@ public class VALNEBEX : MonoBehaviour
     void OnTextDisplayBegin()
     {
         // Need to have this bit of code here b/c unity will call close when scene closes if the hangout bubble is open
-        if ((UnityEngine.Object)this != null)
+        if (this != null)
         {
             CloseClick();
         }
@@ -307,7 +303,7 @@ public class VALNEBEX : MonoBehaviour
     void OnOpenUIElement(Message message)
     {
         // Need to have this bit of code here b/c unity will call close when scene closes if the hangout bubble is open
-        if ((UnityEngine.Object)this != null)
+        if (this != null)
         {
             CloseClick();
         }
@@ -316,7 +312,7 @@ public class VALNEBEX : MonoBehaviour
     void OnRoomExit(Message message)
     {
         // Need to have this bit of code here b/c unity will call close when scene closes if the hangout bubble is open
-        if ((UnityEngine.Object)this != null)
+        if (this != null)
         {
             CloseClick();
         }

@@ -133,7 +133,7 @@ public class Wallet : UniqueAndPersistent {
             // clamped.
             int maxEnergy = Mathf.Max(MaxEnergy, _energy);
             int energyToSet = Mathf.Min(maxEnergy, value);
-            _energy = (int)energyToSet;
+            _energy = energyToSet;
 
             // Spending down to zero logs out-of-energy both here and in TrySpendCurrency.
             if (_energy == 0) {
@@ -310,13 +310,13 @@ public class Wallet : UniqueAndPersistent {
             // The last row has no next threshold, so it is taken whenever no earlier row matched.
             if (i != (int)SpiritRank.Count - 1) {
                 if (Spirit >= spiritRanks.m_spiritRanks[i].m_minSpiritRequired && Spirit < spiritRanks.m_spiritRanks[i+1].m_minSpiritRequired) {
-                    _spiritRank = (SpiritRank)spiritRanks.m_spiritRanks[i].m_spiritRank;
+                    _spiritRank = spiritRanks.m_spiritRanks[i].m_spiritRank;
                     spiritRankIcon = spiritRanks.m_spiritRanks[i].m_spiritRankIcon;
                     break;
                 }
             }
             else {
-                _spiritRank = (SpiritRank)spiritRanks.m_spiritRanks[i].m_spiritRank;
+                _spiritRank = spiritRanks.m_spiritRanks[i].m_spiritRank;
                 spiritRankIcon = spiritRanks.m_spiritRanks[i].m_spiritRankIcon;
             }
         }
@@ -519,20 +519,20 @@ public class Wallet : UniqueAndPersistent {
                 matchFound = true;
             }
             if (matchFound) {
-                SpiritRank prevRank = (SpiritRank)spiritRanks.m_spiritRanks[i].m_spiritRank;
+                SpiritRank prevRank = spiritRanks.m_spiritRanks[i].m_spiritRank;
                 if (prevRank < _spiritRank && OnStatusDecrease != null) {
-                    OnStatusDecrease((SpiritRank)prevRank);
+                    OnStatusDecrease(prevRank);
                 } else if (prevRank > _spiritRank && OnStatusIncrease != null) {
-                    OnStatusIncrease((SpiritRank)prevRank);
+                    OnStatusIncrease(prevRank);
                 }
-                _spiritRank = (SpiritRank)spiritRanks.m_spiritRanks[i].m_spiritRank;
+                _spiritRank = spiritRanks.m_spiritRanks[i].m_spiritRank;
                 spiritRankIcon = spiritRanks.m_spiritRanks[i].m_spiritRankIcon;
                 if(_highestSpiritRankAchieved < _spiritRank) {
                     _highestSpiritRankAchieved = _spiritRank;
                     if(MainUI.instance != null) {
                         // Queue the Spirit Rank Rwards into the Wallet, and then display the page.
                         instance.AdjustQueuedRewards(0, spiritRanks.m_spiritRanks[i].m_cashReward, spiritRanks.m_spiritRanks[i].m_energyReward, spiritRanks.m_spiritRanks[i].m_gemsReward, 0);
-                        MainUI.instance.TriggerSpiritUpMenu((SpiritRank)spiritRanks.m_spiritRanks[i].m_spiritRank, spiritRanks.m_spiritRanks[i].m_cashReward, spiritRanks.m_spiritRanks[i].m_energyReward, spiritRanks.m_spiritRanks[i].m_gemsReward);
+                        MainUI.instance.TriggerSpiritUpMenu(spiritRanks.m_spiritRanks[i].m_spiritRank, spiritRanks.m_spiritRanks[i].m_cashReward, spiritRanks.m_spiritRanks[i].m_energyReward, spiritRanks.m_spiritRanks[i].m_gemsReward);
                      }
                 }
 
@@ -670,15 +670,20 @@ public class Wallet : UniqueAndPersistent {
     /// is clamped by it.
     /// </summary>
     public void AddQueuedRewards() {
-        int xp = queuedXP; queuedXP = 0;
+        int xp = queuedXP;
+        queuedXP = 0;
         Experience += xp;
-        int spirit = queuedSpirit; queuedSpirit = 0;
+        int spirit = queuedSpirit;
+        queuedSpirit = 0;
         Spirit += spirit;
-        int energy = queuedEnergy; queuedEnergy = 0;
+        int energy = queuedEnergy;
+        queuedEnergy = 0;
         Energy += energy;
-        int cash = queuedCash; queuedCash = 0;
+        int cash = queuedCash;
+        queuedCash = 0;
         Cash += cash;
-        int gems = queuedGems; queuedGems = 0;
+        int gems = queuedGems;
+        queuedGems = 0;
         Gems += gems;
     }
     #endregion

@@ -261,7 +261,7 @@ namespace TELNELIN
 				Debug.Log("Saving token and refresh token");
 				SaveManager.Save(kRefreshTokenKey, SecureStorage.EncryptString(token.refreshToken.ToString()), kSaveGameKey);
 				SaveManager.Save(kBearerTokenKey, SecureStorage.EncryptString(token.accessToken.ToString()), kSaveGameKey);
-				SaveManager.Save(kTokenVersionKey, (int)kCurrentTokenVersion, kSaveGameKey);
+				SaveManager.Save(kTokenVersionKey, kCurrentTokenVersion, kSaveGameKey);
 			}
 		}
 

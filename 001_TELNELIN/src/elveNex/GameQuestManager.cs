@@ -116,12 +116,12 @@ public static class GameQuestManager
 
     public static void InitQuest()
     {
-        AssetManager.GetObjectAsync("ConversationList", (Action<ConversationList>)((ConversationList list) =>
+        AssetManager.GetObjectAsync("ConversationList", (ConversationList list) =>
         {
             conversationList = list;
 
             RunLoadedQuests();
-        }));
+        });
     }
 
     public static void RunLoadedQuests()
@@ -192,10 +192,10 @@ public static class GameQuestManager
 
         AddListeners();
         LoadFromTELNELIN(null);
-        AssetManager.GetObjectAsync("ConversationList", (Action<ConversationList>)((ConversationList list) =>
+        AssetManager.GetObjectAsync("ConversationList", (ConversationList list) =>
             {
                 conversationList = list;
-            }));
+            });
     }
 
     [Conditional("CHEATS")]
@@ -1135,8 +1135,8 @@ public static class GameQuestManager
 
     private static void QuestCreated(Message m)
     {
-        string questKey = (string)m.GetParameter<string>("key");
-        string uuid = (string)m.GetParameter<string>("uuid");
+        string questKey = m.GetParameter<string>("key");
+        string uuid = m.GetParameter<string>("uuid");
 
         Quest q = manager.allQuests.Find(x => string.Equals(x.questKey, questKey, System.StringComparison.InvariantCultureIgnoreCase));
         if (q != null)
@@ -1356,7 +1356,7 @@ public static class GameQuestManager
 
             // The saved state is applied onto the definition that matches by quest key. Saved
             // entries whose key no longer exists in the quest list are skipped.
-            quest.DeserializeQuest((Dictionary<string, object>)q.Serialize());
+            quest.DeserializeQuest(q.Serialize());
 
             string overrideKey = string.Format(kQuestOverrideSave, quest.uuid);
             if (SaveManager.HasData(overrideKey, kQuestSaveFile))

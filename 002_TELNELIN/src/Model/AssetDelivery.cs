@@ -32,49 +32,49 @@ public class AssetDelivery : IJson {
     /// </summary>
     public void Deserialize(Dictionary<string, object> obj) {
         if (obj.ContainsKey("uuid")) {
-            this.uuid = (String) ((String) Extensions.Convert(obj["uuid"], typeof(String)));
+            this.uuid = (String) Extensions.Convert(obj["uuid"], typeof(String));
         }
         else {
             this.uuid = null;
         }
         if (obj.ContainsKey("minimumClient")) {
-            this.minimumClient = (String) ((String) Extensions.Convert(obj["minimumClient"], typeof(String)));
+            this.minimumClient = (String) Extensions.Convert(obj["minimumClient"], typeof(String));
         }
         else {
             this.minimumClient = null;
         }
         if (obj.ContainsKey("deviceType")) {
-            this.deviceType = (String) ((String) Extensions.Convert(obj["deviceType"], typeof(String)));
+            this.deviceType = (String) Extensions.Convert(obj["deviceType"], typeof(String));
         }
         else {
             this.deviceType = null;
         }
         if (obj.ContainsKey("assetList")) {
-            this.assetList = (String) ((String) Extensions.Convert(obj["assetList"], typeof(String)));
+            this.assetList = (String) Extensions.Convert(obj["assetList"], typeof(String));
         }
         else {
             this.assetList = null;
         }
         if (obj.ContainsKey("fileHash")) {
-            this.fileHash = (String) ((String) Extensions.Convert(obj["fileHash"], typeof(String)));
+            this.fileHash = (String) Extensions.Convert(obj["fileHash"], typeof(String));
         }
         else {
             this.fileHash = null;
         }
         if (obj.ContainsKey("available")) {
-            this.available = (Boolean) ((Boolean) Extensions.Convert(obj["available"], typeof(Boolean)));
+            this.available = (Boolean) Extensions.Convert(obj["available"], typeof(Boolean));
         }
         else {
             this.available = default(Boolean);
         }
         if (obj.ContainsKey("createdAt")) {
-            this.createdAt = (DateTime) ((DateTime) Extensions.Convert(obj["createdAt"], typeof(DateTime)));
+            this.createdAt = (DateTime) Extensions.Convert(obj["createdAt"], typeof(DateTime));
         }
         else {
             this.createdAt = default(DateTime);
         }
         if (obj.ContainsKey("updatedAt")) {
-            this.updatedAt = (DateTime) ((DateTime) Extensions.Convert(obj["updatedAt"], typeof(DateTime)));
+            this.updatedAt = (DateTime) Extensions.Convert(obj["updatedAt"], typeof(DateTime));
         }
         else {
             this.updatedAt = default(DateTime);

@@ -56,157 +56,157 @@ public class CurrentOutFit : IJson {
     /// </summary>
     public void Deserialize(Dictionary<string, object> obj) {
         if (obj.ContainsKey("uuid")) {
-            this.uuid = (String) ((String) Extensions.Convert(obj["uuid"], typeof(String)));
+            this.uuid = (String) Extensions.Convert(obj["uuid"], typeof(String));
         }
         else {
             this.uuid = null;
         }
         if (obj.ContainsKey("basenocolor")) {
-            this.basenocolor = (String) ((String) Extensions.Convert(obj["basenocolor"], typeof(String)));
+            this.basenocolor = (String) Extensions.Convert(obj["basenocolor"], typeof(String));
         }
         else {
             this.basenocolor = null;
         }
         if (obj.ContainsKey("head")) {
-            this.head = (String) ((String) Extensions.Convert(obj["head"], typeof(String)));
+            this.head = (String) Extensions.Convert(obj["head"], typeof(String));
         }
         else {
             this.head = null;
         }
         if (obj.ContainsKey("eyebrows")) {
-            this.eyebrows = (String) ((String) Extensions.Convert(obj["eyebrows"], typeof(String)));
+            this.eyebrows = (String) Extensions.Convert(obj["eyebrows"], typeof(String));
         }
         else {
             this.eyebrows = null;
         }
         if (obj.ContainsKey("eyes")) {
-            this.eyes = (String) ((String) Extensions.Convert(obj["eyes"], typeof(String)));
+            this.eyes = (String) Extensions.Convert(obj["eyes"], typeof(String));
         }
         else {
             this.eyes = null;
         }
         if (obj.ContainsKey("eyeshadow")) {
-            this.eyeshadow = (String) ((String) Extensions.Convert(obj["eyeshadow"], typeof(String)));
+            this.eyeshadow = (String) Extensions.Convert(obj["eyeshadow"], typeof(String));
         }
         else {
             this.eyeshadow = null;
         }
         if (obj.ContainsKey("eyeoutline")) {
-            this.eyeoutline = (String) ((String) Extensions.Convert(obj["eyeoutline"], typeof(String)));
+            this.eyeoutline = (String) Extensions.Convert(obj["eyeoutline"], typeof(String));
         }
         else {
             this.eyeoutline = null;
         }
         if (obj.ContainsKey("nose")) {
-            this.nose = (String) ((String) Extensions.Convert(obj["nose"], typeof(String)));
+            this.nose = (String) Extensions.Convert(obj["nose"], typeof(String));
         }
         else {
             this.nose = null;
         }
         if (obj.ContainsKey("mouth")) {
-            this.mouth = (String) ((String) Extensions.Convert(obj["mouth"], typeof(String)));
+            this.mouth = (String) Extensions.Convert(obj["mouth"], typeof(String));
         }
         else {
             this.mouth = null;
         }
         if (obj.ContainsKey("hair")) {
-            this.hair = (String) ((String) Extensions.Convert(obj["hair"], typeof(String)));
+            this.hair = (String) Extensions.Convert(obj["hair"], typeof(String));
         }
         else {
             this.hair = null;
         }
         if (obj.ContainsKey("hairaccessory")) {
-            this.hairaccessory = (String) ((String) Extensions.Convert(obj["hairaccessory"], typeof(String)));
+            this.hairaccessory = (String) Extensions.Convert(obj["hairaccessory"], typeof(String));
         }
         else {
             this.hairaccessory = null;
         }
         if (obj.ContainsKey("jacket")) {
-            this.jacket = (String) ((String) Extensions.Convert(obj["jacket"], typeof(String)));
+            this.jacket = (String) Extensions.Convert(obj["jacket"], typeof(String));
         }
         else {
             this.jacket = null;
         }
         if (obj.ContainsKey("shirt")) {
-            this.shirt = (String) ((String) Extensions.Convert(obj["shirt"], typeof(String)));
+            this.shirt = (String) Extensions.Convert(obj["shirt"], typeof(String));
         }
         else {
             this.shirt = null;
         }
         if (obj.ContainsKey("stockingaccessory")) {
-            this.stockingaccessory = (String) ((String) Extensions.Convert(obj["stockingaccessory"], typeof(String)));
+            this.stockingaccessory = (String) Extensions.Convert(obj["stockingaccessory"], typeof(String));
         }
         else {
             this.stockingaccessory = null;
         }
         if (obj.ContainsKey("pants")) {
-            this.pants = (String) ((String) Extensions.Convert(obj["pants"], typeof(String)));
+            this.pants = (String) Extensions.Convert(obj["pants"], typeof(String));
         }
         else {
             this.pants = null;
         }
         if (obj.ContainsKey("shoes")) {
-            this.shoes = (String) ((String) Extensions.Convert(obj["shoes"], typeof(String)));
+            this.shoes = (String) Extensions.Convert(obj["shoes"], typeof(String));
         }
         else {
             this.shoes = null;
         }
         if (obj.ContainsKey("bracelet")) {
-            this.bracelet = (String) ((String) Extensions.Convert(obj["bracelet"], typeof(String)));
+            this.bracelet = (String) Extensions.Convert(obj["bracelet"], typeof(String));
         }
         else {
             this.bracelet = null;
         }
         if (obj.ContainsKey("earring")) {
-            this.earring = (String) ((String) Extensions.Convert(obj["earring"], typeof(String)));
+            this.earring = (String) Extensions.Convert(obj["earring"], typeof(String));
         }
         else {
             this.earring = null;
         }
         if (obj.ContainsKey("ring")) {
-            this.ring = (String) ((String) Extensions.Convert(obj["ring"], typeof(String)));
+            this.ring = (String) Extensions.Convert(obj["ring"], typeof(String));
         }
         else {
             this.ring = null;
         }
         if (obj.ContainsKey("purse")) {
-            this.purse = (String) ((String) Extensions.Convert(obj["purse"], typeof(String)));
+            this.purse = (String) Extensions.Convert(obj["purse"], typeof(String));
         }
         else {
             this.purse = null;
         }
         if (obj.ContainsKey("glasses")) {
-            this.glasses = (String) ((String) Extensions.Convert(obj["glasses"], typeof(String)));
+            this.glasses = (String) Extensions.Convert(obj["glasses"], typeof(String));
         }
         else {
             this.glasses = null;
         }
         if (obj.ContainsKey("neckaccessory")) {
-            this.neckaccessory = (String) ((String) Extensions.Convert(obj["neckaccessory"], typeof(String)));
+            this.neckaccessory = (String) Extensions.Convert(obj["neckaccessory"], typeof(String));
         }
         else {
             this.neckaccessory = null;
         }
         if (obj.ContainsKey("blush")) {
-            this.blush = (String) ((String) Extensions.Convert(obj["blush"], typeof(String)));
+            this.blush = (String) Extensions.Convert(obj["blush"], typeof(String));
         }
         else {
             this.blush = null;
         }
         if (obj.ContainsKey("skirt")) {
-            this.skirt = (String) ((String) Extensions.Convert(obj["skirt"], typeof(String)));
+            this.skirt = (String) Extensions.Convert(obj["skirt"], typeof(String));
         }
         else {
             this.skirt = null;
         }
         if (obj.ContainsKey("color")) {
-            this.color = (String) ((String) Extensions.Convert(obj["color"], typeof(String)));
+            this.color = (String) Extensions.Convert(obj["color"], typeof(String));
         }
         else {
             this.color = null;
         }
         if (obj.ContainsKey("createdAt")) {
-            this.createdAt = (DateTime) ((DateTime) Extensions.Convert(obj["createdAt"], typeof(DateTime)));
+            this.createdAt = (DateTime) Extensions.Convert(obj["createdAt"], typeof(DateTime));
         }
         else {
             // default(DateTime) is DateTime.MinValue. Compare against it to detect a timestamp
@@ -214,7 +214,7 @@ public class CurrentOutFit : IJson {
             this.createdAt = default(DateTime);
         }
         if (obj.ContainsKey("updatedAt")) {
-            this.updatedAt = (DateTime) ((DateTime) Extensions.Convert(obj["updatedAt"], typeof(DateTime)));
+            this.updatedAt = (DateTime) Extensions.Convert(obj["updatedAt"], typeof(DateTime));
         }
         else {
             this.updatedAt = default(DateTime);
