@@ -1,6 +1,6 @@
 // The start: does the engine's part and no more. It sets the data and save folders, builds the boot scene and runs
 // frames until the game quits, Ctrl-C, or the frame count given; then it tells every object that the program ends.
-// Settings: --data DIR (default 001_TELNELIN/Resources), --saves DIR (default: the engine's), --frames N,
+// Settings: --data DIR (default TELNELIN/Resources), --saves DIR (default: the engine's), --frames N,
 // --server URL (default TELNELIN_SERVER or http://127.0.0.1:8080/api: the server stand-in).
 // The screen is the console: a text that comes into view or changes is printed; a typed line clicks the button with
 // that label (an empty line, the first button in view).
@@ -17,7 +17,7 @@ public static class Program
     {
         string server = Environment.GetEnvironmentVariable("TELNELIN_SERVER") ?? "http://127.0.0.1:8080/api";
         int frames = int.MaxValue;
-        Engine.resourcesPath = "001_TELNELIN/Resources";
+        Engine.resourcesPath = "TELNELIN/Resources";
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             switch (args[i])

@@ -25,7 +25,7 @@ namespace TELNELIN.Tests
         static readonly List<KeyValuePair<FieldInfo, object>> s_statics = new List<KeyValuePair<FieldInfo, object>>();
 
         public static readonly string Root = FindRoot();
-        public static string ShippedData { get { return Path.Combine(Root, "001_TELNELIN", "Resources"); } }
+        public static string ShippedData { get { return Path.Combine(Root, "TELNELIN", "Resources"); } }
 
         // Taken before any test runs: the static fields of the game, its server client and the plug-in stand-ins, less
         // constant tables (read-only values, collections that start filled).
