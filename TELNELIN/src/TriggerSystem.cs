@@ -53,14 +53,12 @@ public class TriggerSystem : MonoBehaviour
 		if (newsfeedTrigger == null)
 		{
 			newsfeedTrigger = CreateTrigger<NewsfeedTrigger>(_name, null, _isRepeating);
+			// Only a new trigger is added; a found one is in the list already, so it is tried once
+			// per frame.
+			Triggers.Add(newsfeedTrigger);
 		}
 		newsfeedTrigger.EventID = _name;
 		newsfeedTrigger.AddConditional(_condition);
-		// Only a trigger not yet in the list is added, so it is tried once per frame.
-		if (!Triggers.Contains(newsfeedTrigger))
-		{
-			Triggers.Add(newsfeedTrigger);
-		}
 		return newsfeedTrigger;
 	}
 
@@ -70,6 +68,7 @@ public class TriggerSystem : MonoBehaviour
 		if (trigger == null)
 		{
 			trigger = CreateTrigger<Trigger>(_name, _action, _isRepeating);
+			Triggers.Add(trigger);
 		}
 		else
 		{
@@ -82,11 +81,6 @@ public class TriggerSystem : MonoBehaviour
 		{
 			trigger.AddConditional(conditional);
 		}
-		// Only a trigger not yet in the list is added.
-		if (!Triggers.Contains(trigger))
-		{
-			Triggers.Add(trigger);
-		}
 		return trigger;
 	}
 
@@ -96,6 +90,7 @@ public class TriggerSystem : MonoBehaviour
 		if (newsfeedTrigger == null)
 		{
 			newsfeedTrigger = CreateTrigger<NewsfeedTrigger>(_name, null, _isRepeating);
+			Triggers.Add(newsfeedTrigger);
 		}
 		newsfeedTrigger.EventID = _name;
 		newsfeedTrigger.Conditions.Clear();
@@ -103,10 +98,6 @@ public class TriggerSystem : MonoBehaviour
 		foreach (Conditional conditional in array)
 		{
 			newsfeedTrigger.AddConditional(conditional);
-		}
-		if (!Triggers.Contains(newsfeedTrigger))
-		{
-			Triggers.Add(newsfeedTrigger);
 		}
 	}
 
