@@ -206,16 +206,17 @@ public class CharacterSpawn : MonoBehaviour, IRoomStateListener
 
 	    EntityDatabase database = AssetManager.GetDatabase<SpecialNPCData>();
 	    int request = ++m_spawnRequest;
+	    Action<NPCData> loaded = d => { if (request == m_spawnRequest) CharacterDataLoaded(d); };
 
         // Names found in the SpecialNPCData database load as that type; UnloadAsset uses the same
         // test so the release matches the load.
         if (database.Contains(npcData))
         {
-            AssetManager.GetObjectAsync<SpecialNPCData>(npcData, d => { if (request == m_spawnRequest) CharacterDataLoaded(d); });
+            AssetManager.GetObjectAsync<SpecialNPCData>(npcData, loaded);
         }
         else
         {
-            AssetManager.GetObjectAsync<NPCData>(npcData, d => { if (request == m_spawnRequest) CharacterDataLoaded(d); }); 
+            AssetManager.GetObjectAsync<NPCData>(npcData, loaded); 
         }
         
 	}

@@ -138,7 +138,7 @@ namespace TELNELIN {
         /// overwrites local unlocks.
         /// </summary>
         private void SaveToLocal(Message m) {
-            string savedUuid = CanLoad() ? SaveManager.Load<string>( kLockedRoomUUIDKey, kSaveGameKey ) : null;
+            string savedUuid = SaveManager.Load<string>( kLockedRoomUUIDKey, kSaveGameKey );
             if ( savedUuid != m_currentRoom.uuid ) {
                 SaveManager.Save( kLockedRoomUUIDKey, m_currentRoom.uuid, kSaveGameKey );
             }
