@@ -89,9 +89,12 @@ public class NewsfeedManager : MonoBehaviour
 	//---------------------
 	private void OnEnable()
 	{
-		// This can run before the collection has loaded. The load also sets m_IsLoaded, so
-		// OnNewsfeedCollectionLoaded will not load a second time.
-		LoadFromServer();
+		// The first enable can run before the collection has loaded. The load also sets
+		// m_IsLoaded, so neither OnNewsfeedCollectionLoaded nor a later enable loads a second time.
+		if (m_IsLoaded == false)
+		{
+			LoadFromServer();
+		}
 		AddListeners();
 	}
 

@@ -148,8 +148,8 @@ public class RoomEvent {
 				SaveManager.Save(EventSaveKey + "ActionPointsToSpawn", m_NumActionPointsToSpawn, "savefile");
 			}
 		} else {
-			LoadProgress();
 			m_NumActionPointsToSpawn = SaveManager.Load<int>(EventSaveKey + "ActionPointsToSpawn", "savefile");
+			LoadProgress();
 			SetActionPointSubsets();
 		}
 		if (m_isCreditEvent) {

@@ -239,6 +239,7 @@ public class VALNEBEXTextUI : MonoBehaviour {
         if (conv != null)
         {
             DialogConversation dc = new DialogConversation(conv);
+            m_StartingEnergy = Wallet.instance.Energy;
             DialogBegin(dc, dc.speakerID);
         }
         else
@@ -472,8 +473,7 @@ public class VALNEBEXTextUI : MonoBehaviour {
 		{
 			bool isPlayerMale = TELNELIN.TELNELINGateway.instance.IsPlayerMale();
 			string rivalKey = isPlayerMale ? kRivalMaleKey : kRivalFemaleKey;
-			string rivalName = Localizer.GetLocalizedString (rivalKey);
-			nameField.text = Localizer.GetLocalizedString ("$npc_" + rivalName.ToUpper ());
+			nameField.text = Localizer.GetLocalizedString ("$npc_" + rivalKey.ToUpper ());
 		}
 		else
 		{

@@ -109,6 +109,7 @@ public class WalletPanel : MonoBehaviour
             Wallet.instance.OnLevelUpdate -= UpdateLevel;
             Wallet.instance.OnWalletInitialized -= Initialize;
         }
+        TimeManager.UnregisterHalfTickAction(UpdateEnergyTime);
     }
 
     // Initializes the panel by setting the initial values 

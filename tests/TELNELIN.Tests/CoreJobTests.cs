@@ -76,13 +76,41 @@ namespace TELNELIN.Tests
             roomEvent.AddCredit(6);
             Assert.Null(TELNELINGateway.instance.GetEvent("eventProgressE1"));
             Assert.Empty(SaveManager.Load<Dictionary<string, object>>(PlayerSaveData.kCurrentEventsKey, "des"));
+
+            // Resumed with every enabled point spent, the event spawns its saved number of points again.
+            string data = TestGame.CopyOfShippedData(("ActionPointData.json", "{\"m_actions\":[{\"m_actionID\":\"Dust\",\"m_energyCost\":1}]}"));
+            Boot(data);
+            ActionPoint[] points = Points();
+            roomEvent = StartedEvent(points);
+            foreach (ActionPoint point in points) point.Progress = 1f;
+            roomEvent.SaveProgress();
+            Boot(data, restart: true);
+            points = Points();
+            StartedEvent(points);
+            Assert.Equal(3, points.Count(p => TestGame.Get<UIActionPoint>(p, "myUIActionPoint").gameObject.activeSelf));
+        }
+
+        // Four action points of the data's action "Dust", with the bubble prefab they spawn.
+        static ActionPoint[] Points()
+        {
+            UIActionPoint bubble = TestGame.Prefab<UIActionPoint>("Action Point/Action Point");
+            Resources.prefabs[bubble.name] = bubble.gameObject;
+            bubble.gameObject.AddComponent<Animator>();
+            bubble.energyIcon.AddComponent<Image>();
+            ActionPoint[] points = Enumerable.Range(0, 4).Select(i => TestGame.Make<ActionPoint>()).ToArray();
+            foreach (ActionPoint point in points)
+            {
+                TestGame.Set(point, "m_actionPointID", "Dust");
+                TestGame.Set(point, "m_decals", new ActionPointDecal[0]);
+            }
+            return points;
         }
 
         // A timed credit event of 10 as the event manager starts it.
-        static RoomEvent StartedEvent()
+        static RoomEvent StartedEvent(params ActionPoint[] points)
         {
             RoomEvent roomEvent = new RoomEvent { m_eventID = "E1", m_requiredCredit = 10 };
-            TestGame.Set(roomEvent, "m_actionPoints", new ActionPoint[0]);
+            TestGame.Set(roomEvent, "m_actionPoints", points);
             roomEvent.RegisterCurrentTimer(1f);
             roomEvent.StartEvent("Quest1");
             return roomEvent;
@@ -131,6 +159,14 @@ namespace TELNELIN.Tests
 
             Assert.True(LockedRoomManager.IsRoomUnlocked("Dorm"));
             Assert.NotEqual("gone", SaveManager.Load<string>(LockedRoomsInfo.kLockedRoomUUIDKey, "des"));
+
+            // A saved player the server has lost is reported with its saved id.
+            TestGame.Reset(TestGame.ShippedData);
+            SaveManager.Save(PlayerInfo.kPlayerUUIDKey, "gone", "des");
+            TestGame.Reset(restart: true);
+            global::Boot.CreateScene(TestGame.Url(server));
+            TestGame.RunUntil(() => GenericMessagePopup.instance.isDisplayingMessage);
+            Assert.EndsWith("User ID: gone", TestGame.Find<Text>("Message").text);
         }
 
         [Fact]

@@ -190,6 +190,26 @@ namespace TELNELIN.Tests
         }
 
         [Fact]
+        public void RivalsTextShowsTheRivalsNameAndAQuitRefundsTheEnergySpentOverTheCap()
+        {
+            Play("Q1,Story,Main,Intro,Texting,Hub\n", "Q1,Complete Text: C1\n",
+                "Conversations.csv", kConversations + "Text,Answerable,C1,L1,,,RIVAL,,,\nText,Answer,C1,L1,1,,PLAYER,,,C1L2,3\n"
+                    + "Text,Answerable,C1,L2,,,RIVAL,,,\nText,Answer,C1,L2,1,,PLAYER,,,END\n",
+                "StringTable.csv", "Key,English\n$script_C1L2,Well?\nRIVAL_M,Rob\nRIVAL_F,Riley\n$npc_RIVAL_M,Rob\n$npc_RIVAL_F,Riley\n");
+            ChatIndicatorFlyout indicator = TestGame.Get<ChatIndicatorFlyout>(manager, "m_chatIndicatorFlyout");
+            Wallet.instance.AddPurchasedEnergy(10);
+            int energy = Wallet.instance.Energy;
+
+            Accept(indicator, indicator.OnChatIndicatorClicked).onClick.Invoke();
+            Assert.Equal(TELNELINGateway.instance.IsPlayerMale() ? "Rob" : "Riley", TestGame.Get<Text>(panel, "nameField").text);
+            TestGame.Click("Answer");
+            TestGame.RunUntil(() => TestGame.Get<Text>(panel, "dialog").text == "Well?");
+            Assert.Equal(energy - 3, Wallet.instance.Energy);
+            Engine.SendToAll("OnApplicationQuit");
+            Assert.Equal(energy, Wallet.instance.Energy);
+        }
+
+        [Fact]
         public void QuestCompletionWaitsUntilTheRelationshipProgressIsAccepted()
         {
             Play("Q1,Story,Main,Intro,Texting,Hub\n", "Q1,Complete Text: C1\n,End Quest\n",
@@ -228,6 +248,10 @@ namespace TELNELIN.Tests
             Assert.True(NewsfeedWindow.instance.IsVisible);
             Assert.Equal("Jay was seen downtown", TestGame.Get<Text>(NewsfeedWindow.instance, "m_Body").text);
             NewsfeedWindow.instance.OnClosePressed();
+            // Turned off and on again, the manager queues no saved feed a second time.
+            NewsfeedManager.instance.gameObject.SetActive(false);
+            NewsfeedManager.instance.gameObject.SetActive(true);
+            Assert.Single(SaveManager.Load<Newsfeed[]>("Newsfeed Waiting Items", "savefile"), f => f.m_ID == "Q1_newsfeed_P");
 
             Boot(true);
             TestGame.Frames(10);

@@ -250,7 +250,7 @@ namespace TELNELIN {
                 MessageCenter.QueueMessage( msg );
                 filteringName = false;
             } else {
-                string msg = string.Format( "Issue Creating Player.\nError Code: {0}\nUser ID: {1}", ex.StatusCode, UUID );
+                string msg = string.Format( "Issue Creating Player.\nError Code: {0}\nUser ID: {1}", ex.StatusCode, player != null ? UUID : GetPlayerUUIDFromSave() );
                 GenericMessagePopup.instance.QueueMessage( msg, "OK" );
             }
 
